@@ -1,0 +1,9 @@
+namespace Browser.BrowserUI.Controls.HintUI
+{
+	public enum MessageType
+	{
+		SUCCESS_MESSAGE,
+		WARNING_MESSAGE,
+		ERROR_MESSAGE
+	}
+}

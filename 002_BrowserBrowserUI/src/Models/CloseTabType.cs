@@ -1,0 +1,11 @@
+namespace Browser.BrowserUI.Models
+{
+	public enum CloseTabType
+	{
+		CloseAllTab,
+		CloseOtherTab,
+		CloseCurrentTab,
+		CloseLeftTab,
+		CloseRightTab
+	}
+}

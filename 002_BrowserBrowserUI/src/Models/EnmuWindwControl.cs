@@ -1,0 +1,12 @@
+namespace Browser.BrowserUI.Models
+{
+	public enum EnmuWindwControl
+	{
+		Max,
+		Min,
+		ForceClose,
+		Front,
+		Activate,
+		Hide
+	}
+}

@@ -1,0 +1,8 @@
+namespace Browser.BrowserUI.Models
+{
+	public enum MethodTypes
+	{
+		GET,
+		POST
+	}
+}

@@ -1,0 +1,13 @@
+using System.Linq;
+using System.Windows.Input;
+
+namespace Browser.BrowserUI.Models
+{
+    public class SendKeysCmd : BrowserActionCmd
+    {
+        /// <summary>
+        /// key code from <see cref="Key"/> enum
+        /// </summary>
+        public int Key { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Browser.BrowserUI.Models
+{
+	public enum SetDomValueType
+	{
+		Default,
+		ByJQuery,
+		ByEvent
+	}
+}

@@ -1,0 +1,9 @@
+namespace Browser.BrowserUI.Tabs
+{
+	public enum TabType
+	{
+		NewOpened,
+		WebSuccessLoaded,
+		NotWebTab
+	}
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace SwEnvTestTool
+{
+    public partial class App : Application
+    {
+    }
+}
