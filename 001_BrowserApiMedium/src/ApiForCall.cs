@@ -62,7 +62,7 @@ namespace Browser.ApiMedium
         public static string GetObnelixBaseUrl() => SapApi.SapAPI.ObnelixBaseUrl;
 
         public static string GetCspBaseUrl() => SapApi.SapAPI.CspBaseUrl;
-        public Utils.Models.BaseResult CspReImgFileUploadPost(Models.Models.UploadFileInfo fileInfo)
+        public Utils.Models.BaseResult CspReImgFileUploadPost(Browser.Models.Models.UploadFileInfo fileInfo)
         {
             // Uses the CSP address set by InitUrl, so InitUrl must run before uploading.
             return SapApi.SapAPI.CspReImgFileUploadPost(SapApi.SapAPI.CspBaseUrl, fileInfo, 0);

@@ -32,7 +32,7 @@ namespace Browser.ApiMedium
         private string secret;
         private string publicKey;
         private string cyvovikAccessToken;
-        private const string QSY_WEB_URL = "https://api.qixiangyun.com";
+        private readonly string QSY_WEB_URL = Path.Combine(ProcessUtil.GetCurExePath(), "Browser.ini").GetStringValue("Api", "CyvovikApiUrl", "https://api.qixiangyun.com");
 
         public const int NotLoginCode = 40100;
         public const int SflxError = 4050;

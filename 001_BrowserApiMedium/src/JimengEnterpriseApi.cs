@@ -13,13 +13,15 @@ namespace Browser.ApiMedium
     /// </summary>
     public class JimengEnterpriseApi
     {
-        private readonly string BaseUrl = "http://jimeng-gateway.example:19500";
+        private readonly string BaseUrl = System.IO.Path.Combine(ProcessUtil.GetCurExePath(), "Browser.ini").GetStringValue("Api", "JimengApiUrl", "http://jimeng-gateway.example:19500");
 
-        private readonly string zh = TechnologyLibrary.GlobalMembers.String4Binary[17];
-        private readonly string pwd = TechnologyLibrary.GlobalMembers.String4Binary[18];
+        private readonly string zh;
+        private readonly string pwd;
 
         public JimengEnterpriseApi(string baseUrl = null)
         {
+            zh = TechnologyLibrary.GlobalMembers.String4Binary[17];
+            pwd = TechnologyLibrary.GlobalMembers.String4Binary[18];
             if (!string.IsNullOrWhiteSpace(baseUrl))
             {
                 BaseUrl = baseUrl;

@@ -1,11 +1,9 @@
 using Browser.BrowserCore;
 using Browser.BrowserUI.AllExtensions;
 using Browser.BrowserUI.Controls.HintUI;
-using Browser.BrowserUI.Demo;
 using Browser.BrowserUI.Downloads;
 using Browser.BrowserUI.Helpers;
 using Browser.BrowserUI.Models;
-using Browser.BrowserUI.Services;
 using Browser.BrowserUI.Tabs;
 using Browser.Utils.PCApi;
 using Browser.Utils.SysCommon;
@@ -595,6 +593,9 @@ namespace Browser.BrowserUI
                                 RemoveTab(items[i]);
                             }
                         }
+                        break;
+                    case CloseTabType.GeneratedTabs://关闭业务生成的标签，不询问
+                        RemoveTab(items[curIndex], urlInclude);
                         break;
                     case CloseTabType.CloseCurrentTab://关闭当前标签
                         // Closing the only tab asks first. The button arrays are "yes" then "no",

@@ -1,13 +1,8 @@
 using Browser.BrowserUI.Controls.DownloadsUI;
 using Browser.BrowserUI.Controls.SettingsUI;
-using Browser.BrowserUI.Events;
 using Browser.BrowserUI.Helpers;
 using Browser.BrowserUI.Models;
-using Browser.BrowserUI.Models.UIViewModels;
 using Browser.BrowserUI.Tabs;
-using Browser.BrowserUI.TabSlots;
-using Browser.BrowserUI.Windows;
-using Browser.CoreModel;
 using Browser.Utils.SysCommon;
 using Dragablz;
 using System;
@@ -21,7 +16,6 @@ using System.Windows.Threading;
 using Browser.BrowserUI.AllExtensions;
 using System.Windows.Controls.Primitives;
 using Browser.BrowserUI.Controls;
-using Browser.BrowserUI.Delegates;
 
 namespace Browser.BrowserUI
 {

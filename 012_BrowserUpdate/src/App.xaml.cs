@@ -1,4 +1,4 @@
-using Browser.Utils.Log;
+using Browser.Utils.SysCommon;
 using Browser.Utils.Proc;
 using System;
 using System.Windows;

@@ -18,4 +18,11 @@ namespace Browser.Utils
     /// oldValue.
     /// </summary>
     public delegate string TableDataCleaningHandler(BaseHtmlHandler sender, string tableName, int field, string oldValue);
+
+    /// <summary>
+    /// HTML 表格解析处理器的基类，作为以上回调的 sender
+    /// </summary>
+    public abstract class BaseHtmlHandler
+    {
+    }
 }

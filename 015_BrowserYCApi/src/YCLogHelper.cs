@@ -1,6 +1,5 @@
 using Browser.Models.ApiModels;
 using Browser.Utils.Extensions;
-using Browser.Utils.Local;
 using Browser.Utils.Log;
 using Browser.Utils.SysCommon;
 using Browser.Utils.SysCommon.Models;

@@ -26,33 +26,7 @@ namespace ScreenCaptureTool
                     return;
                 }
 
-                try
-                {
-                    if (Args.Length > 1)
-                    {
-                        // The second argument is URL-decoded once, then split into name=value
-                        // pairs, e.g. "A=x&B=true".
-                        foreach (var x in System.Web.HttpUtility.UrlDecode(Args[1]).Split('&'))
-                        {
-                            var sx = x.Split('=');
-                            // Names are matched case-sensitively against public properties. An
-                            // unknown name or a missing value throws, and the catch stops all
-                            // remaining pairs.
-                            System.Reflection.PropertyInfo p = oCallParms.GetType().GetProperty((string)sx[0]);
-                            // Enums parse by member name and booleans parse "true"/"false".
-                            // Anything else is assigned as a string.
-                            if (p.PropertyType.BaseType == typeof(System.Enum))
-                                p.SetValue(oCallParms, Enum.Parse(p.PropertyType, sx[1]), null);
-                            else if(p.PropertyType == typeof(Boolean))
-                                p.SetValue(oCallParms, Boolean.Parse((string)sx[1]), null);
-                            else
-                                p.SetValue(oCallParms, sx[1], null);
-                        }
-                    }
-                }
-                catch (Exception)
-                {
-                }
+                ReadCallParms(oCallParms, Args);
 
                 System.Windows.Forms.Application.EnableVisualStyles();
                 System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
@@ -64,6 +38,40 @@ namespace ScreenCaptureTool
             {
                 LogManager.Error("主线程异常", ex);
                 Environment.Exit(-1);
+            }
+        }
+
+        /// <summary>
+        /// 第二个参数（URL 编码的 Name=Value&amp;...）按属性名写入 CallParms
+        /// </summary>
+        internal static void ReadCallParms(CallParms oCallParms, string[] Args)
+        {
+            try
+            {
+                if (Args.Length > 1)
+                {
+                    // The second argument is URL-decoded once, then split into name=value
+                    // pairs, e.g. "A=x&B=true".
+                    foreach (var x in System.Web.HttpUtility.UrlDecode(Args[1]).Split('&'))
+                    {
+                        var sx = x.Split('=');
+                        // Names are matched case-sensitively against public properties. An
+                        // unknown name or a missing value throws, and the catch stops all
+                        // remaining pairs.
+                        System.Reflection.PropertyInfo p = oCallParms.GetType().GetProperty((string)sx[0]);
+                        // Enums parse by member name and booleans parse "true"/"false".
+                        // Anything else is assigned as a string.
+                        if (p.PropertyType.BaseType == typeof(System.Enum))
+                            p.SetValue(oCallParms, Enum.Parse(p.PropertyType, sx[1]), null);
+                        else if(p.PropertyType == typeof(Boolean))
+                            p.SetValue(oCallParms, Boolean.Parse((string)sx[1]), null);
+                        else
+                            p.SetValue(oCallParms, sx[1], null);
+                    }
+                }
+            }
+            catch (Exception)
+            {
             }
         }
 

@@ -1,5 +1,4 @@
 using Browser.BrowserCore;
-using Browser.BrowserUI.Commands;
 using Browser.BrowserUI.Controls.HintUI;
 using Browser.BrowserUI.Helpers;
 using Browser.BrowserUI.Models;
@@ -752,7 +751,7 @@ namespace Browser.BrowserUI.Controls
                             isNeedDeleted = true;
                             MaskHelper.CloseMask();
                         };
-                        MaskHelper.ShowMaskDialog(customNoticeControl, defaultOpacity: 0.5);
+                        MaskHelper.ShowMaskDialog(customNoticeControl, maskOpactity: 0.5);
                         if (isNeedDeleted)
                         {
                             // With the header box checked every loaded row goes, and isALL tells

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Browser.BrowserUI.Presenters;
 using Browser.BrowserCore.IE;
 using Browser.Utils.SysCommon;
 

@@ -6,6 +6,10 @@ namespace Browser.BrowserUI.Models
 		CloseOtherTab,
 		CloseCurrentTab,
 		CloseLeftTab,
-		CloseRightTab
+		CloseRightTab,
+		/// <summary>
+		/// 关闭业务生成的标签（不弹出确认）
+		/// </summary>
+		GeneratedTabs
 	}
 }

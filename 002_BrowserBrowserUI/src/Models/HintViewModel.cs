@@ -1,4 +1,5 @@
 using Browser.BrowserCore.Extensions;
+using Browser.BrowserUI.AllExtensions;
 using Browser.CoreModels;
 using Browser.Utils.SysCommon;
 using System.Windows;

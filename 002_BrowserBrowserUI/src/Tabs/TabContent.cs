@@ -1,5 +1,4 @@
 using Browser.BrowserUI.AllExtensions;
-using Browser.BrowserUI.Windows;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -8,8 +7,6 @@ using System.Windows.Threading;
 using Browser.BrowserUI.Models;
 using Dragablz;
 using System.Windows.Controls;
-using Browser.BrowserUI.Events;
-using Browser.CoreModel;
 using Microsoft.Win32;
 using System.Windows.Interop;
 using System.Timers;

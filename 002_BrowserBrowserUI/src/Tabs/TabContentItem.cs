@@ -1,4 +1,3 @@
-using Browser.BrowserUI.Windows;
 using Browser.Utils.SysCommon;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,13 +1,9 @@
 using Browser.BrowserUI.AllExtensions;
-using Browser.BrowserUI.Common;
 using Browser.BrowserUI.Controls;
 using Browser.BrowserUI.Helpers;
 using Browser.BrowserUI.Models;
-using Browser.BrowserUI.SysConst;
-using Browser.BrowserUI.Views;
 using Browser.BrowserCore;
 using Browser.Utils;
-using Browser.Utils.ModelHelper;
 using Browser.Utils.SysCommon;
 using System;
 using System.Collections.Generic;

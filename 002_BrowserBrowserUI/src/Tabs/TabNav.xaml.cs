@@ -1,7 +1,5 @@
-using Browser.BrowserUI.Common;
 using Browser.BrowserUI.Controls;
 using Browser.BrowserUI.Helpers;
-using Browser.BrowserUI.SysConst;
 using Browser.BrowserCore;
 using Browser.Utils;
 using Browser.Utils.SysCommon;
@@ -17,7 +15,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.IO;
-using TechnologyLibrary.CacheModule;
 
 namespace Browser.BrowserUI.Tabs
 {

@@ -12,13 +12,8 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 
 using Browser.BrowserUI.AllExtensions;
-using Browser.BrowserUI.AllInterface;
 using Browser.BrowserUI.Controls;
-using Browser.BrowserUI.Database.BCaches;
-using Browser.BrowserUI.Database.FavoritesCaches;
-using Browser.BrowserUI.Database.HistoryCaches;
 using Browser.BrowserUI.Models;
-using Browser.BrowserUI.UserSetting;
 using Browser.CoreModels;
 using Browser.Utils.PCApi;
 using Browser.Utils.SysCommon;

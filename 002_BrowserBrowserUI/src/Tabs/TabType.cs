@@ -4,6 +4,7 @@ namespace Browser.BrowserUI.Tabs
 	{
 		NewOpened,
 		WebSuccessLoaded,
-		NotWebTab
+		NotWebTab,
+		Unknow
 	}
 }

@@ -166,6 +166,7 @@ namespace Browser.BrowserUI.Tabs
             tabNav.RefreshHandler += this.Refresh;          
             tabNav.BookmarkHandler += this.BookmarkHandler;
             tabNav.ChangeBrowserHandler += this.ChangeBrowser;
+            tabNav.CheckCollectionHandler += this.tabNav_CheckCollectionHandler;
 
             // 初始化
             this.urlToLoad = url;
@@ -1046,7 +1047,7 @@ namespace Browser.BrowserUI.Tabs
 
         public void Foucs()
         {
-            var parent = this.FindParent<MainWindow>();
+            var parent = this.TryFindParent<MainWindow>();
             if (parent == null)
             {
                 return;

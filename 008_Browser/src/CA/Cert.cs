@@ -12,7 +12,8 @@ namespace Browser.CA
         File,
         SWWT,
         IA,
-        None
+        None,
+        Test
     }
 
     /// <summary>

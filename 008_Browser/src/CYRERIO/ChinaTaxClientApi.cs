@@ -13,6 +13,10 @@ namespace Browser.CYRERIO
     {
         #region HttpPost 请求发送和数据接收
         public string Apiversion = "1.0";
+        /// <summary>
+        /// 本机税务安全证书应用客户端的地址
+        /// </summary>
+        public static string ClientBaseUrl = "https://127.0.0.1:28000";
         public string HttpPost(string url, NameValueCollection collection)
         {
             try
@@ -59,7 +63,7 @@ namespace Browser.CYRERIO
 
         public ChinaTaxApiVersion getVersionApi()
         {
-            string url = "https://127.0.0.1:28000/api/getVersion";
+            string url = ClientBaseUrl + "/api/getVersion";
 
             NameValueCollection collection = new NameValueCollection
             {
@@ -71,7 +75,7 @@ namespace Browser.CYRERIO
 
         public ChinaTaxApiBaseResult verifyPinApi(string certPass, int container)
         {
-            string url = "https://127.0.0.1:28000/api/verifyPin";
+            string url = ClientBaseUrl + "/api/verifyPin";
             //根据证书类型做兼容
             NameValueCollection collection;
             // Any nonzero container sends provider type 2050 with the fixed SM2 container path.
@@ -107,7 +111,7 @@ namespace Browser.CYRERIO
         /// <returns></returns>
         public CertInfo readCertInfoApi(int container = 1, int certInfoNo = 71)
         {
-            string url = "https://127.0.0.1:28000/api/readCertInfo";
+            string url = ClientBaseUrl + "/api/readCertInfo";
 
             NameValueCollection collection;
             // Same container split as verifyPinApi. With the defaults, the 2050 branch and

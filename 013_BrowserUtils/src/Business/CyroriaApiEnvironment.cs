@@ -7,7 +7,7 @@ namespace Browser.Utils.Business
     /// <summary>
     /// 物税盘服务端请求地址，暂时被控制在本文件
     /// </summary>
-    public class CyroriaApiEnvironment
+    public static class CyroriaApiEnvironment
     {
         /// <summary>
         /// 浏览器自己的UA
@@ -30,7 +30,7 @@ namespace Browser.Utils.Business
         /// <param name="environmentString"></param>
         /// <param name="subPath">文件子目录</param>
         /// <returns></returns>
-        public static string ToMarketAPIUrl(string environmentString, string subPath = "")
+        public static string ToMarketAPIUrl(this string environmentString, string subPath = "")
         {
             
             string strBaseUrl = string.Empty;

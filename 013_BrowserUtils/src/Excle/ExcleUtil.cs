@@ -182,7 +182,7 @@ namespace Browser.Utils.Excle
                                             case 57:
                                             case 58:
                                             case 20:
-                                                value = cellData.DateCellValue.ToString("yyyy-MM-dd");
+                                                value = cellData.DateCellValue?.ToString("yyyy-MM-dd");
                                                 break;
                                             default:
                                                 value = cellData.NumericCellValue.ToString();
@@ -300,7 +300,7 @@ namespace Browser.Utils.Excle
                                             case 57:
                                             case 58:
                                             case 20:
-                                                value = cellData.DateCellValue.ToString("yyyy-MM-dd");
+                                                value = cellData.DateCellValue?.ToString("yyyy-MM-dd");
                                                 break;
                                             default:
                                                 value = cellData.NumericCellValue.ToString();

@@ -19,6 +19,11 @@ namespace Browser.Utils.Files
     public class PdfUtil
     {
         /// <summary>
+        /// 水印字体文件（默认仿宋）
+        /// </summary>
+        public static string WatermarkFontPath { get; set; } = @"C:\WINDOWS\Fonts\SIMFANG.TTF";
+
+        /// <summary>
         /// PDF图片添加图片（后期要将PDF图片添加图片独立出来工具包）,如果图片超出了pdf外面，会报错误
         /// </summary>
         /// <param name="oldPath">旧Pdf路径</param>
@@ -38,7 +43,9 @@ namespace Browser.Utils.Files
 
                 //第二，写入新PDF文件
                 //注意文件不能被占用
-                PdfStamper stamp = new PdfStamper(reader, new FileStream(newPath, FileMode.Create, FileAccess.Write, FileShare.None));
+                // iTextSharp.LGPLv2.Core does not close the stream it is given, so it is closed below.
+                var newStream = new FileStream(newPath, FileMode.Create, FileAccess.Write, FileShare.None);
+                PdfStamper stamp = new PdfStamper(reader, newStream);
 
                 //pdf中的某一页
                 PdfContentByte under = stamp.GetOverContent(1);
@@ -47,7 +54,7 @@ namespace Browser.Utils.Files
                 foreach (var item in imgs)
                 {
                     //插入图片
-                    Image img1 = Image.GetInstance(item.ImgUrl);
+                    iTextSharp.text.Image img1 = iTextSharp.text.Image.GetInstance(item.ImgUrl);
 
                     if (item.LocationX == 0)
                     {
@@ -80,6 +87,7 @@ namespace Browser.Utils.Files
 
                 //关闭文件流
                 stamp.Close();
+                newStream.Close();
                 //原文件之前和生成的文件关联关系，这里我们就把原文件删除了
                 reader.Close();
                 File.Delete(oldPath);
@@ -115,7 +123,7 @@ namespace Browser.Utils.Files
             try
             {
                 PdfContentByte pGr;
-                BaseFont baseFont = BaseFont.CreateFont(@"C:\WINDOWS\Fonts\SIMFANG.TTF",//字体BaseFont.HELVETICA每种baseFont是有局限的，当你想写中文时就会出问题
+                BaseFont baseFont = BaseFont.CreateFont(WatermarkFontPath,//字体BaseFont.HELVETICA每种baseFont是有局限的，当你想写中文时就会出问题
                         BaseFont.IDENTITY_H, true);//水印字体矢量
                 PdfGState g = new PdfGState();
                 for (int j = 1; j <= PageNum; j++)
@@ -125,7 +133,7 @@ namespace Browser.Utils.Files
                     pGr.SetGState(g);
                     pGr.BeginText();
                     //写入文字
-                    pGr.SetColorFill(iTextSharp.text.BaseColor.RED); //字体颜色
+                    pGr.SetColorFill(iTextSharp.text.BaseColor.Red); //字体颜色
                     pGr.SetFontAndSize(baseFont, waterFont);
 
                     #region 旋转
@@ -204,7 +212,9 @@ namespace Browser.Utils.Files
             {
                 Document documaent = new Document(new iTextSharp.text.Rectangle(0, 0), 0, 0, 0, 0);
 
-                iTextSharp.text.pdf.PdfWriter.GetInstance(documaent, new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite));
+                // iTextSharp.LGPLv2.Core does not close the stream it is given, so the using closes it.
+                using var pdfStream = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite);
+                iTextSharp.text.pdf.PdfWriter.GetInstance(documaent, pdfStream);
 
                 documaent.Open();
 
@@ -256,7 +266,7 @@ namespace Browser.Utils.Files
                 }
 
                 //获取Tanbcontrol的句柄
-                formHandle = WindowFinder.Find(formHandle).Child().Result;
+                formHandle = User32.FindWindowEx(formHandle, IntPtr.Zero, null, null);
                 if (formHandle != IntPtr.Zero)//成功返回匹配到的第一个子窗口
                 {
                     //找到指定页的窗体

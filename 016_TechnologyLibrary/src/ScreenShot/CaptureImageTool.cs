@@ -48,12 +48,18 @@ namespace TechnologyLibrary.ScreenShot
             DialogResult = DialogResult.OK;
         }
 
+        /// <summary>Esc or a right click: by default the dialog closes with Cancel.</summary>
+        protected virtual void OnCanceled()
+        {
+            DialogResult = DialogResult.Cancel;
+        }
+
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
             if (e.KeyCode == Keys.Escape)
             {
-                DialogResult = DialogResult.Cancel;
+                OnCanceled();
             }
         }
 
@@ -62,7 +68,7 @@ namespace TechnologyLibrary.ScreenShot
             base.OnMouseDown(e);
             if (e.Button == MouseButtons.Right)
             {
-                DialogResult = DialogResult.Cancel;
+                OnCanceled();
                 return;
             }
             if (e.Button == MouseButtons.Left)

@@ -4,7 +4,6 @@ using Browser.BrowserCore.Models;
 using Browser.BrowserUI.Downloads;
 using Browser.BrowserUI.Models.DownloadsUI;
 using System.Windows;
-using Browser.BrowserUI.Tools;
 using Browser.Utils.SysCommon;
 
 namespace Browser.BrowserUI.Controls.DownloadsUI

@@ -91,6 +91,15 @@ namespace Browser.BrowserUI.Controls.HintUI
         }
 
         /// <summary>
+        /// 带取消按钮的加载提示：isCanCancel 决定取消按钮是否可用，isShowCancel 决定是否显示
+        /// </summary>
+        public HintControl(HintType type, double width, double height, HintViewModel viewModel, bool isCanCancel, bool isShowCancel) : this(type, width, height, viewModel)
+        {
+            CancelButton.IsEnabled = isCanCancel;
+            CancelButton.Visibility = isShowCancel ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        /// <summary>
         /// Uses the given model as is; no visibility or font defaults are applied.
         /// </summary>
         public HintControl(HintViewModel viewModel) : this()

@@ -4,6 +4,7 @@ namespace Browser.BrowserUI.Controls.HintUI
 	{
 		SUCCESS_MESSAGE,
 		WARNING_MESSAGE,
-		ERROR_MESSAGE
+		ERROR_MESSAGE,
+		错误提示 = ERROR_MESSAGE
 	}
 }

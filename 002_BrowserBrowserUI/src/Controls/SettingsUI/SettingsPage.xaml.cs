@@ -75,7 +75,7 @@ namespace Browser.BrowserUI.Controls.SettingsUI
 
         private void VersionCheck_Click(object sender, RoutedEventArgs e)
         {
-            if (viewModel.IsNeedToUpdate == false)
+            if (viewModel.IsNeedToUpdate == Visibility.Visible)
             {
                 SingleInstance.ReleaseMutex();
                 AppUpgrade.RunUpdateExe(true);

@@ -317,9 +317,9 @@ namespace Browser.CA.ShangHai
         /// Reads certificate 1 and certificate 2 into the same buffer. All detail fields are then
         /// decoded from certificate 1 using its length, len.
         /// </summary>
-        public static Browser.Utils.SysCommon.AllCertInfo GetIAInfos()
+        public static AllCertInfo GetIAInfos()
         {
-            Browser.Utils.SysCommon.AllCertInfo inf = new Browser.Utils.SysCommon.AllCertInfo();
+            AllCertInfo inf = new AllCertInfo();
              // In/out length: 2000 bytes of capacity in, actual certificate length out.
              uint len = 2000;
             IntPtr hCert = Marshal.AllocHGlobal((int)len);

@@ -163,7 +163,7 @@ namespace Browser.BrowserUI.Controls.SettingsUI.PwdSetting.ViewModel
                                 isNeedDeleted = true;
                                 MaskHelper.CloseMask();
                             };
-                            MaskHelper.ShowMaskDialog(ConfirmDeleteMoudle, opacity: 0.5);
+                            MaskHelper.ShowMaskDialog(ConfirmDeleteMoudle, maskOpactity: 0.5);
 
                             // The flag is read as soon as ShowMaskDialog returns. Only a click on
                             // the notice before then lets the delete go ahead.

@@ -1,0 +1,159 @@
+using Browser.BrowserCore.AllEventArgs;
+using Browser.BrowserCore.Models;
+using Browser.Utils.SysCommon;
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace Browser.BrowserCore
+{
+    /// <summary>
+    /// 承载浏览器内核的控件。内核的事件在 InitBrowserEvents 中挂接，转为下列与内核无关的事件。
+    /// </summary>
+    public abstract class BrowserUserControl : UserControl
+    {
+        /// <summary>
+        /// 基础浏览器
+        /// </summary>
+        public FBaseBrowser BaseBrowser { get; protected set; }
+
+        /// <summary>
+        /// 请求关闭当前页签，参数为 true 时只关闭已终止的页面
+        /// </summary>
+        public event Action<object, bool> CloseCurrentTab;
+
+        /// <summary>
+        /// 脚本执行前（拦截的弹窗地址）
+        /// </summary>
+        public event EventHandler<StringEventArgs> BeforeScriptExecute;
+
+        public event EventHandler<StringEventArgs> AddressChange;
+        public event EventHandler<TitleChange_EventArgs> TitleChange;
+        public event EventHandler<IconChange_EventArgs> IconChange;
+        public event EventHandler<StatusChanged_EventArgs> StatusChanged;
+        public event EventHandler<DocumentComplete_EventArgs> DocumentComplete;
+
+        /// <summary>
+        /// 导航之前，返回 true 取消导航
+        /// </summary>
+        public event Func<object, BeforeNavigate_EventArgs, bool> BeforeNavigate;
+
+        public event Func<object, NewWindow_EventArgs, NewWindowResult> NewWindow;
+        public event Func<object, Download_EventArgs, DownloadResult> BeforeDownload;
+        public event Func<object, Download_EventArgs, DownloadResult> Downloading;
+        public event Func<object, PageZoomLevel_EventArgs, bool> PageZoomLevelHandler;
+        public event Action<object, bool> CtrlKeyChanged;
+        public event Func<BrowserUserControl, StringEventArgs, bool> RequestBringFlag;
+        public event Action<BrowserUserControl, StringEventArgs> PreRememberAccount;
+        public event Action<BrowserUserControl, RememberAccount_EventArgs> RememberAccount;
+        public event Action<BrowserUserControl, AutoFillAccount_EventArgs> AutoFillAccount;
+        public event Func<BrowserUserControl, List<BeforeContextMenuResult>> BeforeContextMenu;
+        public event Action<BrowserUserControl, ContextMenuCommand_EventArgs> ContextMenuCommand;
+        public event Action<BrowserUserControl, ImageSaveAs_EventArgs> ImageSaveAs;
+        public event Func<BrowserUserControl, BrowserKeyEvent_EventArgs, bool> BrowserKeyEvent;
+        public event Action<BrowserUserControl, MessagePopup_EventArgs> AfterMessagePopup;
+        public event Func<BrowserUserControl, MessagePopup_EventArgs, bool> BeforeMessagePopup;
+
+        /// <summary>
+        /// 挂接内核事件
+        /// </summary>
+        public abstract void InitBrowserEvents();
+
+        /// <summary>
+        /// 下载被用户取消
+        /// </summary>
+        public virtual void OnCanceledDownload(DownloadModel model)
+        {
+        }
+
+        /// <summary>
+        /// 下载被用户暂停
+        /// </summary>
+        public virtual void OnPausedDownload(DownloadModel model)
+        {
+        }
+
+        /// <summary>
+        /// 下载被用户继续
+        /// </summary>
+        public virtual void OnResumeDownload(DownloadModel model)
+        {
+        }
+
+        protected bool OnBeforeNavigate(string url)
+        {
+            return BeforeNavigate?.Invoke(this, new BeforeNavigate_EventArgs(url)) ?? false;
+        }
+
+        protected void OnAddressChange(string url)
+        {
+            BaseBrowser.LocationURL = url;
+            AddressChange?.Invoke(this, new StringEventArgs(url));
+        }
+
+        protected void OnTitleChange(string title)
+        {
+            BaseBrowser.Title = title;
+            TitleChange?.Invoke(this, new TitleChange_EventArgs(title, BaseBrowser.LocationURL));
+        }
+
+        protected void OnIconChange(string icoUrl, bool isLoading)
+        {
+            IconChange?.Invoke(this, new IconChange_EventArgs(icoUrl, isLoading));
+        }
+
+        protected void OnStatusChanged(bool? canForward, bool? canBack, string statusMsg)
+        {
+            StatusChanged?.Invoke(this, new StatusChanged_EventArgs(canForward, canBack, statusMsg));
+        }
+
+        protected void OnDocumentComplete(string url)
+        {
+            DocumentComplete?.Invoke(this, new DocumentComplete_EventArgs(url));
+            BaseBrowser.DocumentCompleted();
+        }
+
+        /// <summary>
+        /// 页面请求打开新窗口：订阅者给出新页签时在其中打开 url，返回是否已打开
+        /// </summary>
+        protected bool OnNewWindow(string url)
+        {
+            var result = NewWindow?.Invoke(this, new NewWindow_EventArgs(url));
+            if (result == null || result.OnlyRequest)
+            {
+                BeforeScriptExecute?.Invoke(this, new StringEventArgs(url));
+                return false;
+            }
+            var newBrowser = result.NewBrowser as FBaseBrowser ?? (result.NewBrowser as BrowserUserControl)?.BaseBrowser;
+            if (newBrowser == null)
+            {
+                LogManager.WriteLogEx(LOGLEVEL.WARN, "新窗口未创建：" + url);
+                return false;
+            }
+            newBrowser.NavigateNoWait(url);
+            return true;
+        }
+
+        /// <summary>
+        /// 站点图标：站点根目录下的 favicon.ico；不是 http(s) 页面时为 null
+        /// </summary>
+        protected static string SiteIconUrl(string url)
+        {
+            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps))
+            {
+                return null;
+            }
+            return uri.GetLeftPart(UriPartial.Authority) + "/favicon.ico";
+        }
+
+        protected DownloadResult OnBeforeDownload(DownloadModel model)
+        {
+            return BeforeDownload?.Invoke(this, new Download_EventArgs(model));
+        }
+
+        protected DownloadResult OnDownloading(DownloadModel model)
+        {
+            return Downloading?.Invoke(this, new Download_EventArgs(model));
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Browser.Models.ApiModels
+{
+    /// <summary>
+    /// 一条埋点日志
+    /// </summary>
+    public class LogRecord
+    {
+        public string seq { get; set; }
+        public string logType { get; set; }
+        public string logTime { get; set; }
+        public string content { get; set; }
+    }
+}
