@@ -1052,7 +1052,7 @@ namespace Browser.BrowserUI
                         // has closed its own browser. It stops after removing at most one tab.
                         for (int i = outerList.IndexOf(items); i > 0; i--)
                         {
-                            var tabV = outerList[0].Content as TabView;
+                            var tabV = outerList[i].Content as TabView;
                             if (tabV != null && (items.Content as TabView).IsClosedBrowser)
                             {
                                 LogManager.WriteLogEx(LOGLEVEL.INFO, "网页退出进程，将关闭对应页签");

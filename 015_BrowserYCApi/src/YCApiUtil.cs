@@ -259,7 +259,7 @@ namespace Browser.YCApi
             try
             {
                 // 0 表示不单独设置超时：用 WebRequest 的默认 100 秒
-                var wc = new WebClientHeir(timeout > 0 ? timeout : 100000);
+                var wc = new WebClientHeir(timeout);
                 wc.Encoding = Encoding.UTF8;
                 wc.Headers.Add("token", user.Token);
                 wc.Headers.Add("browserVersion", "v" + Device.Instance.BrowserVersion);

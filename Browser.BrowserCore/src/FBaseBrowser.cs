@@ -1,3 +1,4 @@
+using Browser.Utils.SysCommon;
 using System;
 using System.Threading;
 using System.Windows.Forms;
@@ -65,7 +66,7 @@ namespace Browser.BrowserCore
             NavigateNoWait(url);
             if (!documentCompleted.WaitOne(NavigateTimeout))
             {
-                Browser.Utils.SysCommon.LogManager.WriteLogEx(Browser.Utils.SysCommon.LOGLEVEL.WARN, "页面加载超时：" + url);
+                LogManager.WriteLogEx(LOGLEVEL.WARN, "页面加载超时：" + url);
             }
         }
 

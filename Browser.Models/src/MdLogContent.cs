@@ -26,9 +26,5 @@ namespace Browser.Models
         /// 菜单/功能名称
         /// </summary>
         public string MenuName { get; set; }
-        /// <summary>
-        /// 日志说明
-        /// </summary>
-        public string Content { get; set; }
     }
 }

@@ -509,7 +509,7 @@ namespace Browser.SapApi
         private static WebClientHeir NewClient(SapUser user, int timeout)
         {
             // 0 表示不单独设置超时：用 WebRequest 的默认 100 秒
-            WebClientHeir wb = new WebClientHeir(timeout > 0 ? timeout : 100000);
+            WebClientHeir wb = new WebClientHeir(timeout);
             System.Net.WebHeaderCollection webHeaderCollection = new System.Net.WebHeaderCollection();
             webHeaderCollection.Add("channel", "CHANNEL_SAP_WINDOWS_RPA");
             webHeaderCollection.Add("token", user.Token);

@@ -30,19 +30,23 @@ namespace Dragablz
 
         protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
         {
-            base.PrepareContainerForItemOverride(element, item);
             DragablzItem container = element as DragablzItem;
-            if (container == null || container == item)
-            {
-                return;
-            }
             HeaderedItemViewModel model = item as HeaderedItemViewModel;
-            if (model != null)
+            if (container != null && model != null)
             {
+                // The header becomes the container's logical child, so header.Parent is this DragablzItem.
+                container.DataContext = model;
                 container.Content = model.Header;
             }
-            TabablzControl owner = TemplatedParent as TabablzControl;
-            container.IsSelected = owner != null && owner.SelectedItem == item;
+            else
+            {
+                base.PrepareContainerForItemOverride(element, item);
+            }
+            if (container != null && container != item)
+            {
+                TabablzControl owner = TemplatedParent as TabablzControl;
+                container.IsSelected = owner != null && owner.SelectedItem == item;
+            }
         }
 
         protected override void ClearContainerForItemOverride(DependencyObject element, object item)

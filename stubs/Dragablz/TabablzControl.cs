@@ -134,7 +134,7 @@ namespace Dragablz
             _dragablzItemsControl = GetTemplateChild(HeaderItemsControlPartName) as DragablzItemsControl;
             if (_dragablzItemsControl != null)
             {
-                _dragablzItemsControl.ItemsSource = Items;
+                _dragablzItemsControl.ItemsSource = ItemsSource ?? Items;
             }
             _defaultAddButton = GetTemplateChild(AddButtonPartName) as Button;
             if (_defaultAddButton != null)
@@ -145,6 +145,15 @@ namespace Dragablz
             _contentPresenters.Clear();
             _itemsHolder = GetTemplateChild(ItemsHolderPartName) as Panel;
             SyncContentPresenters();
+        }
+
+        protected override void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
+        {
+            base.OnItemsSourceChanged(oldValue, newValue);
+            if (_dragablzItemsControl != null)
+            {
+                _dragablzItemsControl.ItemsSource = newValue ?? Items;
+            }
         }
 
         private void DefaultAddButton_Click(object sender, RoutedEventArgs e)

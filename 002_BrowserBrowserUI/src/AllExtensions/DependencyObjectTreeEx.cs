@@ -59,17 +59,5 @@ namespace Browser.BrowserUI.AllExtensions
                 dependencyObject = VisualTreeHelper.GetParent(dependencyObject);
             }
         }
-
-        /// <summary>
-        /// 取资源字典中指定键的值，不存在或类型不符时返回默认值
-        /// </summary>
-        public static T GetKeyValue<T>(this ResourceDictionary resources, string key)
-        {
-            if (resources != null && resources.Contains(key) && resources[key] is T value)
-            {
-                return value;
-            }
-            return default(T);
-        }
     }
 }

@@ -1,6 +1,7 @@
 using Browser.BrowserCore;
 using Browser.Utils;
 using Browser.Utils.Business;
+using Browser.Utils.Files;
 using Browser.Utils.Models;
 using Browser.Utils.SysCommon;
 using Newtonsoft.Json.Linq;

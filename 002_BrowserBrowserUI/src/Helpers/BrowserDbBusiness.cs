@@ -375,13 +375,11 @@ namespace Browser.BrowserUI.Helpers
             // inserts it with an empty value.
             BrowserKeyValuesHandler("TodayCrashTimes", ref Times);
             int result = 0;
-            // The counter is only increased when the stored text parses as an int. An empty or
-            // non-numeric value is left unchanged. For example, a stored "2" becomes "3".
-            if (int.TryParse(Times, out result))
-            {
-                Times = (result + 1).ToString();
-                BrowserKeyValuesHandler("TodayCrashTimes", ref Times);
-            }
+            // An empty or non-numeric stored value counts as 0, so the first crash stores "1". For
+            // example, a stored "2" becomes "3".
+            int.TryParse(Times, out result);
+            Times = (result + 1).ToString();
+            BrowserKeyValuesHandler("TodayCrashTimes", ref Times);
             // The message, extra text, source and stack are joined without separators. The last
             // exception is overwritten each time, or inserted on first use.
             Times = ex.Message + exMsg + ex.Source + ex.StackTrace;

@@ -1,5 +1,4 @@
 using Browser.BrowserCore.Extensions;
-using Browser.BrowserUI.AllExtensions;
 using Browser.CoreModels;
 using Browser.Utils.SysCommon;
 using System.Windows;

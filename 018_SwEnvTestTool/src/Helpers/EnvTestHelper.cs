@@ -12,6 +12,9 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
+using Browser.Utils;
+using Browser.Utils.PCApi;
+using Browser.Utils.SysCommon;
 using Microsoft.Win32;
 using SwEnvTestTool.Models;
 
@@ -348,7 +351,7 @@ namespace SwEnvTestTool.Helpers
             {
                 // 发起http GET请求
                 string responseStr = string.Empty;
-                WebRequest webRequest = System.Net.WebRequest.Create(new Uri("http://pv.sohu.com/cityjson?ie=utf-8"));
+                WebRequest webRequest = System.Net.WebRequest.Create(new Uri(BrowserIni.GetStringValue("Api", "IpCityUrl", "http://pv.sohu.com/cityjson?ie=utf-8")));
                 webRequest.Proxy = null; // 禁止寻找代理，省去解析代理的时间消耗
                 webRequest.Timeout = 5000;
                 using (Stream oStreamIn = webRequest.GetResponse().GetResponseStream())
@@ -373,7 +376,7 @@ namespace SwEnvTestTool.Helpers
                         if (cidT == "00")
                         {
                             WebRequest webRequest2 = System.Net.WebRequest.Create(new Uri(
-                                "http://whois.pconline.com.cn/ipJson.jsp?callback=ipJson"));
+                                BrowserIni.GetStringValue("Api", "IpJsonUrl", "http://whois.pconline.com.cn/ipJson.jsp?callback=ipJson")));
                             webRequest2.Proxy = null; // 禁止寻找代理，省去解析代理的时间消耗
                             using (Stream oStreamIn = webRequest2.GetResponse().GetResponseStream())
                             {
@@ -1100,9 +1103,9 @@ namespace SwEnvTestTool.Helpers
                 if (string.IsNullOrWhiteSpace(env) || env == "PROD")
                 {
                     ZipPackName = FileFullNameCollection.UpgradeFlag + ".zip";
-                    CefLibDownLoadUrl = "https://browser.example/download/ceflib.zip";
-                    downLoadUrl = "https://market.files.example/download/";
-                    VersionFileUrl = "https://market.files.example/download/" +
+                    CefLibDownLoadUrl = BrowserIni.GetStringValue("Base", "CeflibUrl", "https://browser.example/download/ceflib.zip");
+                    downLoadUrl = GetMarketUrl("PROD");
+                    VersionFileUrl = GetMarketUrl("PROD") +
                                      FileFullNameCollection.UpgradeFlag +
                                      ".json";
                 }
@@ -1114,9 +1117,9 @@ namespace SwEnvTestTool.Helpers
                         ? FileFullNameCollection.UpgradeFlag
                         : FileFullNameCollection.UpgradeFlag + suffix;
                     ZipPackName = upgradeFlag + ".zip";
-                    CefLibDownLoadUrl = "https://browsertest.example/download/ceflib.zip";
-                    downLoadUrl = "https://market" + env.ToLower() + ".files.example/download/";
-                    VersionFileUrl = "https://market" + env.ToLower() + ".files.example/download/" + upgradeFlag +
+                    CefLibDownLoadUrl = BrowserIni.GetStringValue("Base", "CeflibUrl", "https://browsertest.example/download/ceflib.zip");
+                    downLoadUrl = GetMarketUrl(env);
+                    VersionFileUrl = GetMarketUrl(env) + upgradeFlag +
                                      ".json";
                 }
             }

@@ -5,9 +5,6 @@ namespace Browser.Models.Models
     /// </summary>
     public class RPATaskRequest
     {
-        public string taskId { get; set; }
         public string taskType { get; set; }
-        public string khxxId { get; set; }
-        public string nsrsbh { get; set; }
     }
 }

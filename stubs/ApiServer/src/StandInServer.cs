@@ -92,6 +92,11 @@ namespace ApiServer
         private HttpListener listener;
         public int Port { get; private set; }
 
+        /// <summary>
+        /// Where each request's line goes (the console; null for none)
+        /// </summary>
+        public Action<string> Log = Console.WriteLine;
+
         public StandInServer(string dataFile)
         {
             Data = JObject.Parse(File.ReadAllText(dataFile, Encoding.UTF8));
@@ -154,7 +159,7 @@ namespace ApiServer
             {
                 reply = Reply.Fail(500, "5000000", "服务端异常：" + ex.Message);
             }
-            Console.WriteLine($"{DateTime.Now:HH:mm:ss} {ctx.Request.HttpMethod} {path} -> {reply.Status}");
+            Log?.Invoke($"{DateTime.Now:HH:mm:ss} {ctx.Request.HttpMethod} {path} -> {reply.Status}");
             var body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(reply.Body));
             try
             {

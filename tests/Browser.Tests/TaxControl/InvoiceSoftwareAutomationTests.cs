@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Browser.CYRERIO;
 using Browser.TaxControl.Automation;
 using Xunit;
@@ -38,6 +39,10 @@ namespace Browser.Tests.TaxControl
             Process running = Process.Start(kp, "30");
             try
             {
+                for (int i = 0; i < 100 && Process.GetProcessesByName("kp").Length == 0; i++)
+                {
+                    Thread.Sleep(50);
+                }
                 var result = new BWAutomation().Login(kp, new TaxBoxBase());
 
                 Assert.Equal(-60001, result.Code);

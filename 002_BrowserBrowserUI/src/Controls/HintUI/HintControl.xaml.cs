@@ -56,7 +56,7 @@ namespace Browser.BrowserUI.Controls.HintUI
             DataContext = ViewModel;
         }
 
-        public HintControl(HintType type, double width, double height, HintViewModel viewModel = null, bool asMask = true, bool verticalOrientation = false) : this()
+        public HintControl(HintType type, double width, double height, HintViewModel viewModel = null, bool asMask = true, bool verticalOrientation = false, bool isCanCancel = true, bool isShowCancel = true) : this()
         {
             Width = width;
             Height = height;
@@ -87,16 +87,10 @@ namespace Browser.BrowserUI.Controls.HintUI
             {
                 SetViewModel(viewModel);
             }
-            DataContext = ViewModel;
-        }
-
-        /// <summary>
-        /// 带取消按钮的加载提示：isCanCancel 决定取消按钮是否可用，isShowCancel 决定是否显示
-        /// </summary>
-        public HintControl(HintType type, double width, double height, HintViewModel viewModel, bool isCanCancel, bool isShowCancel) : this(type, width, height, viewModel)
-        {
+            // 取消按钮：isCanCancel 决定是否可用，isShowCancel 决定是否显示
             CancelButton.IsEnabled = isCanCancel;
             CancelButton.Visibility = isShowCancel ? Visibility.Visible : Visibility.Collapsed;
+            DataContext = ViewModel;
         }
 
         /// <summary>

@@ -1,3 +1,5 @@
+using Browser.Utils.SysCommon;
+using Browser.Utils.SysCommon.Processex;
 using Microsoft.Win32;
 using System;
 using System.Diagnostics;
@@ -110,7 +112,7 @@ namespace Browser.PrinterControl.Utils
                     //获取文件实际版本号
                     var executePath = ProcessUtil.GetCurExePath();
                     var directoryPath = Directory.GetParent(executePath).FullName;
-                    var ckExecuteFilePath = Path.Combine(executePath.Substring(0, directoryPath.LastIndexOf("\\")),
+                    var ckExecuteFilePath = Path.Combine(executePath.Substring(0, directoryPath.LastIndexOf(Path.DirectorySeparatorChar)),
                         "ObnelixWindowsClient.exe");
 
                     if (File.Exists(ckExecuteFilePath))
@@ -152,7 +154,7 @@ namespace Browser.PrinterControl.Utils
                 if (string.IsNullOrEmpty(cszsIniMsg))
                 {
                     var executePath = ProcessUtil.GetCurExePath();
-                    var systemIniFilePath = Path.Combine(executePath.Substring(0, executePath.LastIndexOf("\\")),
+                    var systemIniFilePath = Path.Combine(executePath.Substring(0, executePath.LastIndexOf(Path.DirectorySeparatorChar)),
                         "System.ini");
                     if (File.Exists(systemIniFilePath))
                     {

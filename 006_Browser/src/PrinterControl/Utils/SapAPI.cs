@@ -1,4 +1,6 @@
 using Browser.PrinterControl.Models;
+using Browser.Utils.SysCommon;
+using Browser.Utils.SysCommon.Http;
 using Microsoft.VisualBasic.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -496,8 +498,8 @@ namespace Browser.PrinterControl.Utils
             string environmentString = "";            
             string currentExePath = ProcessUtil.GetCurExePath();
             // Browser文件夹路径            
-            currentExePath = currentExePath.Substring(0, currentExePath.LastIndexOf('\\'));
-            string filepath = currentExePath + "\\RunEnvironment.ini";
+            currentExePath = currentExePath.Substring(0, currentExePath.LastIndexOf(Path.DirectorySeparatorChar));
+            string filepath = Path.Combine(currentExePath, "RunEnvironment.ini");
             try
             {
                 if (File.Exists(filepath))
@@ -516,6 +518,8 @@ namespace Browser.PrinterControl.Utils
         {
             string url = string.Empty;
             if (environmentString.IsEmpty()) return url;
+            // 环境串本身是地址（http:// 或 https:// 开头，如本机的服务端替身）时直接使用
+            if (environmentString.Trim().StartsWith("http://") || environmentString.Trim().StartsWith("https://")) return environmentString.Trim().TrimEnd('/');
             switch (environmentString.ToUpper())
             {
                 case "DEV":

@@ -9,7 +9,7 @@ namespace Browser.Utils.SysCommon.Http
     public class WebClientHeir : WebClient
     {
         /// <summary>
-        /// 超时毫秒数
+        /// 超时毫秒数，0 或负数用默认超时
         /// </summary>
         public int Timeout { get; set; }
 
@@ -21,7 +21,10 @@ namespace Browser.Utils.SysCommon.Http
         protected override WebRequest GetWebRequest(Uri address)
         {
             var request = base.GetWebRequest(address);
-            request.Timeout = Timeout;
+            if (Timeout > 0)
+            {
+                request.Timeout = Timeout;
+            }
             return request;
         }
     }

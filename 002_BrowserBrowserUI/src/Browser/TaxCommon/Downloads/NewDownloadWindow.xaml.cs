@@ -2,6 +2,7 @@ using Browser.BrowserCore;
 using Browser.BrowserUI;
 using Browser.BrowserUI.Controls.HintUI;
 using Browser.Utils;
+using Browser.Utils.Files;
 using Microsoft.Win32;
 using System;
 using System.Collections.ObjectModel;
