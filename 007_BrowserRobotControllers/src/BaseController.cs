@@ -71,7 +71,7 @@ namespace Browser.Robot.Controllers
 
         public string AppsRegistrys()
         {
-            return JsonConvert.SerializeObject(RegistryUtil.RegistryUtil.FindInstallationPathAll());
+            return JsonConvert.SerializeObject(Browser.Utils.RegistryUtil.RegistryUtil.FindInstallationPathAll());
         }
 
         public BaseResult IsInnerApp()

@@ -1,13 +1,9 @@
-using Browser.BrowserUI.Helpers;
 using Browser.CoreModels.Models;
 using Browser.Models;
 using Browser.Models.Models;
-using Browser.Robot.Services.Queue;
 using Browser.Services;
 using Browser.Tax;
-using Browser.Tax.Models;
 using Browser.TaxControl;
-using Browser.Utils.Communications;
 using Browser.Utils.DB;
 using Browser.Utils.Extensions;
 using Browser.Utils.HttpHost;
@@ -179,7 +175,8 @@ namespace Browser.Robot.Controllers
 
                 var argJson = JsonConvert.SerializeObject(request);
                 LogManager.WriteLogEx(LOGLEVEL.DEBUG, argJson);
-                BrowserExecutor.RunBrowser("Browser.TaxBrowser", HttpUtility.UrlEncode(argJson));
+                if (BrowserExecutor.RunBrowser("Browser.TaxBrowser", HttpUtility.UrlEncode(argJson)) != 0)
+                    return CustomError.Browser_Exception;
                 return CustomError.Success;
             }
             catch (Exception ex)

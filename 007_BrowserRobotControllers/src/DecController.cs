@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
-using TechnologyLibrary.AutoOpen;
+using Browser.CA;
 using Nancy;
 using Nancy.ModelBinding;
 using Newtonsoft.Json;

@@ -8,8 +8,6 @@ using System;
 using Browser.Models.Models;
 using Newtonsoft.Json;
 using Browser.Robot.HttpHost;
-using Browser.Utils.Api;
-using Browser.Utils.ResultWrapper;
 
 namespace Browser.Robot.Controllers
 {

@@ -91,7 +91,7 @@ namespace Browser.Robot.Controllers
                         Thread.Sleep(1500);
                     }
                     PrinterRequest printerRequest = MyBind<PrinterRequest>(true);
-                    if (!printerRequest.Invalid()) return BaseResult.ErrorResult(-9999, "缺少必要参数", null);
+                    if (printerRequest.Invalid()) return BaseResult.ErrorResult(-9999, "缺少必要参数", null);
                     return OpenPrinter(new ProcessCallArg
                     {
                         TaskName = name,
@@ -130,7 +130,7 @@ namespace Browser.Robot.Controllers
                         Thread.Sleep(1500);
                     }
                     PrinterQdRequest printerRequest = MyBind<PrinterQdRequest>(true);
-                    if (!printerRequest.Invalid()) return BaseResult.ErrorResult(-9999, "缺少必要参数", null);
+                    if (printerRequest.Invalid()) return BaseResult.ErrorResult(-9999, "缺少必要参数", null);
                     return OpenPrinter(new ProcessCallArg
                     {
                         TaskName = name,

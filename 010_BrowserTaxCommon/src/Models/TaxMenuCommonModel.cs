@@ -1,5 +1,4 @@
-using Browser.BrowserCore.IE.Models;
-using Browser.BrowserUI.Helpers.BrowserDbBusiness;
+using static Browser.BrowserUI.Helpers.BrowserDbBusiness;
 using Browser.CoreModels;
 using Browser.Models;
 using Browser.Models.Models;

@@ -9,7 +9,7 @@ using Browser.Utils.SysCommon;
 using Browser.BrowserCore.AllEventArgs;
 using Browser.TaxCommon.Models;
 using Browser.BrowserUI;
-using Browser.BrowserUI.Helpers.BrowserDbBusiness;
+using static Browser.BrowserUI.Helpers.BrowserDbBusiness;
 using Browser.TaxCommon.Controls.AutoFill;
 using Browser.BrowserUI.AllExtensions;
 using Browser.TaxCommon.Controls;
@@ -18,7 +18,6 @@ using System.Windows.Automation;
 using System.Web;
 using System.Windows.Threading;
 using Browser.Models;
-using Browser.SapApi.Models;
 
 namespace Browser.TaxCommon.Tabs
 {

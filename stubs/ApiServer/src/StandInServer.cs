@@ -1,6 +1,7 @@
 // A stand-in for the product's back-end servers, which can't be had here: the CSP middle platform
 // and the Obnelix cloud (Browser.SapApi), the YC server (Browser.YCApi), the open platform
-// (Browser.OpenApi), and the two enterprise APIs of Browser.ApiMedium (Cyvovik, Jimeng).
+// (Browser.OpenApi), the two enterprise APIs of Browser.ApiMedium (Cyvovik, Jimeng), and the
+// invoice-deduction platform and the China E-Port (Browser.Services).
 // One small HttpListener server on 127.0.0.1 that does the real work over its own data: the user
 // table, organisations, customers, code tables and permission rows come from data.json; logins,
 // cookies, logs, tasks and SMS messages are kept in memory while it runs.
@@ -106,6 +107,8 @@ namespace ApiServer
             OpenRoutes.Register(this);
             CyvovikRoutes.Register(this);
             JimengRoutes.Register(this);
+            FpdkgxRoutes.Register(this);
+            ChinaPortRoutes.Register(this);
         }
 
         public void Start(int port)

@@ -4,6 +4,7 @@ using QRCoder;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
@@ -120,6 +121,7 @@ namespace Browser.PrinterControl.Utils
             bitmap.SetResolution(100, 100);
             using (Graphics g = Graphics.FromImage(bitmap))
             {
+                g.SmoothingMode = SmoothingMode.AntiAlias;
                 g.Clear(Color.White);
                 Draw(g, template, 0, 0);
                 Draw(g, list, left, top);
@@ -221,7 +223,12 @@ namespace Browser.PrinterControl.Utils
                         {
                             format.Alignment = info.AlignType == Align.Center ? StringAlignment.Center : info.AlignType == Align.Right ? StringAlignment.Far : StringAlignment.Near;
                             format.LineAlignment = StringAlignment.Center;
-                            g.DrawString(info.Content, font, brush, rect, format);
+                            // 文本以路径绘制：字号按磅换算为百分之一英寸，预览图和打印页一致
+                            using (GraphicsPath path = new GraphicsPath())
+                            {
+                                path.AddString(info.Content, font.FontFamily, (int)font.Style, font.SizeInPoints * 100 / 72, rect, format);
+                                g.FillPath(brush, path);
+                            }
                         }
                         break;
                     case PrintType.Table:
