@@ -127,7 +127,7 @@ namespace Browser.TaxBrowser
                     SetRateProgress(new LoadingWindowViewModel("初始化完成！浏览器即将运行...", 100));
 
 
-                    Window mainWindow = new MainWindow();
+                    Window mainWindow = new TaxMainWindow();
                     mainWindow.Show();
                     mainWindow.Activate();
                 }

@@ -146,6 +146,30 @@ namespace Browser.BrowserCore
             return uri.GetLeftPart(UriPartial.Authority) + "/favicon.ico";
         }
 
+        /// <summary>
+        /// 登录框的输入框获得焦点（args 为 null：页面没有登录框）
+        /// </summary>
+        protected void OnAutoFillAccount(AutoFillAccount_EventArgs e)
+        {
+            AutoFillAccount?.Invoke(this, e);
+        }
+
+        /// <summary>
+        /// 离开有登录框的页面之前（url 为要去的地址），供读取填写的账号
+        /// </summary>
+        protected void OnPreRememberAccount(string url)
+        {
+            PreRememberAccount?.Invoke(this, new StringEventArgs(url));
+        }
+
+        /// <summary>
+        /// 从有登录框的页面来到的新页面加载完成，供提示保存账号
+        /// </summary>
+        protected void OnRememberAccount()
+        {
+            RememberAccount?.Invoke(this, new RememberAccount_EventArgs());
+        }
+
         protected DownloadResult OnBeforeDownload(DownloadModel model)
         {
             return BeforeDownload?.Invoke(this, new Download_EventArgs(model));

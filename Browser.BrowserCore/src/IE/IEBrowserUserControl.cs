@@ -1,4 +1,6 @@
+using Browser.BrowserCore.AllEventArgs;
 using System;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Browser.BrowserCore.IE
@@ -9,6 +11,11 @@ namespace Browser.BrowserCore.IE
     public class IEBrowserUserControl : BrowserUserControl
     {
         private readonly WebBrowser webBrowser;
+
+        /// <summary>
+        /// 当前页面有登录框：离开前读取填写的账号，到新页面后提示保存
+        /// </summary>
+        private bool hasLoginForm;
 
         /// <summary>
         /// 静默模式：不弹出脚本错误等对话框
@@ -50,6 +57,10 @@ namespace Browser.BrowserCore.IE
                 e.Cancel = true;
                 return;
             }
+            if (hasLoginForm)
+            {
+                OnPreRememberAccount(e.Url.ToString());
+            }
             OnIconChange(null, true);
         }
 
@@ -81,6 +92,50 @@ namespace Browser.BrowserCore.IE
             }
 
             OnDocumentComplete(url);
+
+            //记住密码、自动填充
+            if (hasLoginForm)
+            {
+                OnRememberAccount();
+            }
+            hasLoginForm = WatchLoginForm(e.Url);
+        }
+
+        /// <summary>
+        /// 页面上第一个密码框与它前面最近的文本框为登录框：它们获得焦点时报告自动填充；没有登录框时报告 null
+        /// </summary>
+        private bool WatchLoginForm(Uri url)
+        {
+            var inputs = webBrowser.Document?.GetElementsByTagName("input").Cast<HtmlElement>().ToList();
+            var password = inputs?.FirstOrDefault(a => (a.GetAttribute("type") ?? "").ToLower() == "password");
+            var username = password == null ? null : inputs.TakeWhile(a => a != password)
+                .LastOrDefault(a => new[] { "", "text", "email", "tel" }.Contains((a.GetAttribute("type") ?? "").ToLower()));
+            if (username == null)
+            {
+                OnAutoFillAccount(null);
+                return false;
+            }
+            username.GotFocus += (s, e) => OnAutoFillAccount(LoginForm(url, "text", username, password));
+            password.GotFocus += (s, e) => OnAutoFillAccount(LoginForm(url, "password", username, password));
+            return true;
+        }
+
+        private static AutoFillAccount_EventArgs LoginForm(Uri url, string nodeType, HtmlElement username, HtmlElement password)
+        {
+            return new AutoFillAccount_EventArgs { FrameName = "", Host = url.Host, NodeType = nodeType, UsernameQuery = InputQuery(username), PasswordQuery = InputQuery(password) };
+        }
+
+        /// <summary>
+        /// 输入框的属性选择器（input[...] 中的部分）：按 id，其次 name，否则 type
+        /// </summary>
+        private static string InputQuery(HtmlElement input)
+        {
+            if (!string.IsNullOrEmpty(input.Id))
+            {
+                return "id=\"" + input.Id + "\"";
+            }
+            var name = input.GetAttribute("name");
+            return !string.IsNullOrEmpty(name) ? "name=\"" + name + "\"" : "type=\"" + input.GetAttribute("type") + "\"";
         }
 
         private void WebBrowser_NewWindow(object sender, System.ComponentModel.CancelEventArgs e)

@@ -5,6 +5,8 @@ using Xunit;
 
 namespace Browser.Tests.ScreenCaptureTool
 {
+    // One collection: the classes run one after another (GDI+ under Mono).
+    [Collection("ScreenCaptureTool")]
     public class CallParmsTests
     {
         static CallParms Read(string pairs)

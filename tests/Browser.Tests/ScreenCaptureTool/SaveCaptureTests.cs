@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Browser.Tests.ScreenCaptureTool
 {
+    [Collection("ScreenCaptureTool")]
     public class SaveCaptureTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "sct-" + Guid.NewGuid().ToString("N"), "截图");

@@ -4,6 +4,7 @@ using Xunit;
 
 namespace Browser.Tests.ScreenCaptureTool
 {
+    [Collection("ScreenCaptureTool")]
     public class UnsafeBitmapTests
     {
         // Rows of the picture before and after a scroll of 5 rows: row y of "after" is row y + 5 of "before".

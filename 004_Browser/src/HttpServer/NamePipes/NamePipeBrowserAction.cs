@@ -131,6 +131,36 @@ namespace Browser.HttpServer.NamePipes
             return JsonConvert.DeserializeObject<BaseResult>(NamePipeHttpHelper.QueryByAny(request));
         }
 
+        /// <summary>
+        ///     浏览器信息（任一浏览器）
+        /// </summary>
+        /// <returns></returns>
+        public AutoBrowserInfo BrowserInfo()
+        {
+            var request = new NamePipeRequest
+            {
+                RequestType = nameof(BrowserInfo)
+            }.ToJson();
+
+            return JsonConvert.DeserializeObject<AutoBrowserInfo>(NamePipeHttpHelper.QueryByAny(request));
+        }
+
+        /// <summary>
+        ///     启动浏览器（RunBrowserCmd没有Session，由任一浏览器执行）
+        /// </summary>
+        /// <param name="cmd"></param>
+        /// <returns></returns>
+        public BaseResult<AutoBrowserInfo> RunBrowser(RunBrowserCmd cmd)
+        {
+            var request = new NamePipeRequest
+            {
+                RequestType = nameof(RunBrowser),
+                RequestContent = JsonConvert.SerializeObject(cmd)
+            }.ToJson();
+
+            return JsonConvert.DeserializeObject<BaseResult<AutoBrowserInfo>>(NamePipeHttpHelper.QueryByAny(request));
+        }
+
         #endregion
 
         #region 网页元素相关

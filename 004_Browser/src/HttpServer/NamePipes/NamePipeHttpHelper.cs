@@ -1,6 +1,7 @@
 using System;
 using Browser.BrowserUI;
 using Browser.BrowserUI.Helpers;
+using Browser.BrowserUI.Helpers.Http;
 using Browser.Utils.NamePipe;
 using Browser.Utils.SysCommon;
 using System.Collections.Concurrent;
@@ -14,7 +15,7 @@ namespace Browser.HttpServer.NamePipes
 {
     public class NamePipeHttpHelper
     {
-        public static string MainServerName;
+        public static string MainServerName = NamePipeServerHelper.MainServerName;
 
         public static string Session;
         private static ConcurrentDictionary<string, string> ClientPool = new ConcurrentDictionary<string, string>();
