@@ -1,6 +1,8 @@
 using Browser.ApiMedium;
 using Browser.BrowserUI;
 using Browser.BrowserUI.Helpers;
+using Browser.BrowserUI.Helpers.Http;
+using Browser.HttpServer.NamePipes;
 using Browser.Utils.AssemblyEx;
 using Browser.Utils.Proc;
 using Browser.Utils.SysCommon;
@@ -34,6 +36,13 @@ namespace Browser.TaxBrowser
                 BrowserData.UserDataBaseDir = settings.UserDataBaseDir;
                 BrowserData.ProviderInfo = settings.ProviderInfo;
                 BrowserData.Session = settings.Session;
+
+                if (e.Args.Length > 0 && e.Args[0] == NamePipeServerHelper.HttpServerArg)
+                {
+                    // 转发进程：承载本地服务，浏览器全部关闭后退出
+                    NamePipeHttpHelper.HttpThreadRun();
+                    return;
+                }
 
                 var callArg = StartSettings.ParseCallArg(e.Args);
                 var app = new BrowserApp(this);

@@ -7,16 +7,16 @@ using TechnologyLibrary.Encrypt;
 namespace Browser.Utils.NamePipe
 {
     /// <summary>
-    /// Sends one-line requests over a named pipe. A single stream is reused across calls, and calls
-    /// are serialized by a lock.
+    /// Sends one-line requests over a named pipe. Each call connects, and calls are serialized by a
+    /// lock.
     /// </summary>
     public class NamedPipeClient : IDisposable
     {
         private string _serverName;
         private string _pipName;
         /// <summary>
-        /// This stream is created once in the constructor and not recreated, so once it has been
-        /// used or broken every later Query reuses it.
+        /// The server closes the connection after each reply, so the stream is replaced after every
+        /// reply and the next Query connects again.
         /// </summary>
         NamedPipeClientStream _pipeClient;
         private bool _disposed = false;
@@ -74,6 +74,8 @@ namespace Browser.Utils.NamePipe
                 {
                     result = tempStr;
                 }
+                _pipeClient.Dispose();
+                _pipeClient = new NamedPipeClientStream(_serverName, _pipName, PipeDirection.InOut);
 
                 return result;
             }

@@ -60,7 +60,7 @@ namespace Browser.BrowserUI.Helpers.Http
                 {
                     Thread.Sleep(200);
                     return ConnectPipe(url, port, session);
-                }, 10000))
+                }, 30000))
             {
                 throw new Exception("本地服务连接失败：" + url + ":" + port);
             }
