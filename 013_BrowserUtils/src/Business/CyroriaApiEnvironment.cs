@@ -41,6 +41,11 @@ namespace Browser.Utils.Business
             }
             // The name is upper-cased before matching, so "dev", "Dev" and "DEV" all select the
             // same address. Any name not listed leaves the base empty.
+            // 环境名是地址（http/https）时直接作为市场地址
+            if (environmentString.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || environmentString.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+            {
+                strBaseUrl = environmentString.Trim().TrimEnd('/') + "/";
+            }
             switch (environmentString.ToUpper())
             {
                 case "DEV":
