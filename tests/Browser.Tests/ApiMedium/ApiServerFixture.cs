@@ -4,8 +4,6 @@ using Browser.OpenApi;
 using Browser.Utils.SysCommon;
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using Xunit;
 
 namespace Browser.Tests.ApiMedium
@@ -25,10 +23,7 @@ namespace Browser.Tests.ApiMedium
         public ApiServerFixture()
         {
             Server = new StandInServer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json")) { Log = null };
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            var port = Loopback.FreePort();
             Server.Start(port);
             Url = "http://127.0.0.1:" + port;
 

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.CompilerServices;
-using System.Text;
 using System.Threading;
 using Browser.BrowserCore;
 using Browser.BrowserCore.Models;
@@ -107,11 +103,7 @@ namespace Browser.Tests.AutomationApi
 
         public AutomationApiFixture()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-
+            Port = Loopback.FreePort();
             HttpServerHelper.Run(Url, Port, new NamePipeBrowserAction());
             NamePipeServerHelper.Run(Url, Port, Session, Browser);
         }
@@ -136,26 +128,9 @@ namespace Browser.Tests.AutomationApi
 
         private string Send(string method, string path, string body = null)
         {
-            var request = (HttpWebRequest)WebRequest.Create($"{AutomationApiFixture.Url}:{fixture.Port}{path}");
-            request.Method = method;
-            request.KeepAlive = false;
-            request.Timeout = 20000;
-            if (body != null)
-            {
-                var bytes = Encoding.UTF8.GetBytes(body);
-                request.ContentType = "application/json;charset=UTF-8";
-                request.ContentLength = bytes.Length;
-                using (var stream = request.GetRequestStream())
-                {
-                    stream.Write(bytes, 0, bytes.Length);
-                }
-            }
-            using (var response = (HttpWebResponse)request.GetResponse())
-            using (var reader = new StreamReader(response.GetResponseStream()))
-            {
-                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-                return reader.ReadToEnd();
-            }
+            var response = Loopback.Send(method, $"{AutomationApiFixture.Url}:{fixture.Port}{path}", body);
+            Assert.Equal(200, response.Status);
+            return response.Body;
         }
 
         private (string Name, JToken Arg, string Reply) WaitCall()

@@ -1,11 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.Net;
-using System.Net.Sockets;
+using System.Linq;
 using System.Text;
-using System.Threading.Tasks;
 using Browser.Update;
 using Xunit;
 
@@ -13,7 +10,7 @@ namespace Browser.Tests.BrowserUpdate
 {
     /// <summary>
     /// The updater's steps (Browser.Update.UpdateWorker, which LoadWindow calls) on a temporary
-    /// install folder, with the market served by a loopback HttpListener that Browser.ini
+    /// install folder, with the market served by a LoopbackServer that Browser.ini
     /// [Base] MarketUrl points at.
     /// </summary>
     public class UpdateWorkerTests : IDisposable
@@ -23,8 +20,7 @@ namespace Browser.Tests.BrowserUpdate
         readonly string root = Path.Combine(Path.GetTempPath(), "upd-" + Guid.NewGuid().ToString("N"));
         readonly string main;
         readonly UpdateWorker worker;
-        readonly List<string> requests = new List<string>();
-        HttpListener listener;
+        LoopbackServer market;
 
         public UpdateWorkerTests()
         {
@@ -38,7 +34,7 @@ namespace Browser.Tests.BrowserUpdate
 
         public void Dispose()
         {
-            listener?.Close();
+            market?.Dispose();
             Directory.Delete(root, true);
         }
 
@@ -61,28 +57,8 @@ namespace Browser.Tests.BrowserUpdate
         /// <summary>Serves body (or 404 when null) for every request and sets MarketUrl to it.</summary>
         void Market(byte[] body)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            Task.Run(() =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext ctx;
-                    try { ctx = listener.GetContext(); } catch { return; }
-                    lock (requests) requests.Add(ctx.Request.Url.AbsolutePath);
-                    if (body == null)
-                        ctx.Response.StatusCode = 404;
-                    else
-                        ctx.Response.OutputStream.Write(body, 0, body.Length);
-                    ctx.Response.Close();
-                }
-            });
-            File.WriteAllText(Path.Combine(main, "Browser.ini"), $"[Base]\r\nMarketUrl=http://127.0.0.1:{port}/download/\r\n");
+            market = new LoopbackServer((_, __) => body);
+            File.WriteAllText(Path.Combine(main, "Browser.ini"), $"[Base]\r\nMarketUrl={market.Url}download/\r\n");
         }
 
         string Read(params string[] path) => File.ReadAllText(Path.Combine(main, Path.Combine(path)));
@@ -95,7 +71,7 @@ namespace Browser.Tests.BrowserUpdate
             Assert.True(worker.DownloadPack());
             Assert.True(worker.Install());
 
-            Assert.Equal(new[] { "/download/" + Pack }, requests);
+            Assert.Equal(new[] { "/download/" + Pack }, market.Requests.Select(r => r.Path));
             Assert.Equal("new exe", Read("Browser.TaxBrowser.exe"));
             Assert.Equal("new rule", Read("taxlib", "rule.dll"));
             Assert.Equal("added", Read("taxlib", "added.dll"));
@@ -113,7 +89,7 @@ namespace Browser.Tests.BrowserUpdate
             Assert.True(worker.DownloadPack());
             Assert.True(worker.Install());
 
-            Assert.Empty(requests);
+            Assert.Empty(market.Requests);
             Assert.Equal("local pack", Read("Browser.TaxBrowser.exe"));
         }
 
@@ -124,7 +100,7 @@ namespace Browser.Tests.BrowserUpdate
 
             Assert.False(worker.DownloadPack());
 
-            Assert.Single(requests);
+            Assert.Single(market.Requests);
             Assert.False(File.Exists(worker.PackFile));
             Assert.Equal("old exe", Read("Browser.TaxBrowser.exe"));
         }

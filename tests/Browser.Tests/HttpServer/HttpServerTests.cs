@@ -1,8 +1,5 @@
 using System;
-using System.IO;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using Nancy;
 using Nancy.ModelBinding;
 using Xunit;
@@ -33,51 +30,13 @@ namespace Browser.Tests.HttpServer
 
     public class HttpServerTests
     {
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        private static (int Status, WebHeaderCollection Headers, string Body) Send(string method, string url, string contentType = null, string body = null)
-        {
-            var request = (HttpWebRequest)WebRequest.Create(url);
-            request.Method = method;
-            request.KeepAlive = false;
-            request.Timeout = 10000;
-            if (method == "POST")
-            {
-                var bytes = Encoding.UTF8.GetBytes(body ?? "");
-                request.ContentType = contentType;
-                request.ContentLength = bytes.Length;
-                using (var stream = request.GetRequestStream())
-                {
-                    stream.Write(bytes, 0, bytes.Length);
-                }
-            }
-            HttpWebResponse response;
-            try
-            {
-                response = (HttpWebResponse)request.GetResponse();
-            }
-            catch (WebException ex) when (ex.Response != null)
-            {
-                response = (HttpWebResponse)ex.Response;
-            }
-            using (response)
-            using (var reader = new StreamReader(response.GetResponseStream()))
-            {
-                return ((int)response.StatusCode, response.Headers, reader.ReadToEnd());
-            }
-        }
+        private static (int Status, WebHeaderCollection Headers, string Body) Send(string method, string url, string contentType = null, string body = null) =>
+            Loopback.Send(method, url, body, contentType);
 
         [Fact]
         public void Start_ServesTheModulesWithCorsHeaders_UntilStop()
         {
-            var port = FreePort();
+            var port = Loopback.FreePort();
             var url = $"http://127.0.0.1:{port}/HttpServerTest";
             var server = new Host("http://127.0.0.1", port, false);
             server.Start("启动HTTP服务");
@@ -109,7 +68,7 @@ namespace Browser.Tests.HttpServer
         [Fact]
         public void Start_WithTheModulesAssemblyIgnored_DoesNotServeIt()
         {
-            var port = FreePort();
+            var port = Loopback.FreePort();
             var server = new Host("http://127.0.0.1", port, false, new[] { typeof(HttpServerTestModule).Assembly.FullName });
             server.Start("启动HTTP服务");
             try

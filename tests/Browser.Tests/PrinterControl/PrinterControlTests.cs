@@ -5,11 +5,7 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Threading.Tasks;
 using Browser.PrintControl;
 using Browser.PrintControl.Frm;
 using Browser.PrinterControl.Models;
@@ -213,27 +209,11 @@ namespace Browser.Tests.PrinterControl
         [Fact]
         public void Savelog_SendsThePrintEventToTheLogServer()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var http = new HttpListener();
-            http.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            http.Start();
-            try
+            using (var server = new LoopbackServer((_, __) => "1"))
             {
-                var served = Task.Run(() =>
-                {
-                    var ctx = http.GetContext();
-                    string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                    byte[] reply = Encoding.UTF8.GetBytes("1");
-                    ctx.Response.OutputStream.Write(reply, 0, reply.Length);
-                    ctx.Response.Close();
-                    return ctx.Request.Url.AbsolutePath + "?" + body;
-                });
                 // RunEnvironment.ini may hold the stand-in server's address instead of an environment name
                 typeof(SapAPI).GetField("CspBaseUrl", BindingFlags.NonPublic | BindingFlags.Static)
-                    .SetValue(null, SapAPI.ToCspAPIUrl("http://127.0.0.1:" + port + "/\r\n"));
+                    .SetValue(null, SapAPI.ToCspAPIUrl(server.Url + "\r\n"));
                 var frm = FrmPrintSetting.CreateFrmPrint(Arg(0, InvoiceRequest(1)));
                 frm.cmbPrintNameText = "PDF";
                 frm.txtLeftMarginText = "5";
@@ -241,11 +221,11 @@ namespace Browser.Tests.PrinterControl
 
                 frm.Savelog(FrmPrintButton.PrintAndSave);
 
-                Assert.True(served.Wait(30000), "no request reached the log server");
-                string[] parts = served.Result.Split(new[] { '?' }, 2);
-                Assert.Equal("/api/log/insert", parts[0]);
-                Assert.StartsWith("log=", parts[1]);
-                var log = JObject.Parse(Uri.UnescapeDataString(parts[1].Substring(4).Replace('+', ' ')));
+                Assert.True(server.WaitRequest(30000), "no request reached the log server");
+                var (path, body) = server.Requests[0];
+                Assert.Equal("/api/log/insert", path);
+                Assert.StartsWith("log=", body);
+                var log = JObject.Parse(Uri.UnescapeDataString(body.Substring(4).Replace('+', ' ')));
                 var item = log["logItem"].Single();
                 Assert.Equal("04010026", (string)item["logType"]);
                 var content = JObject.Parse((string)item["content"]);
@@ -254,10 +234,6 @@ namespace Browser.Tests.PrinterControl
                 Assert.Equal("PrintAndSave", (string)content["buttonType"]);
                 Assert.Equal("12345678", (string)content["sfqzfphm"]);
                 Assert.NotNull(log["device"]);
-            }
-            finally
-            {
-                http.Close();
             }
         }
 

@@ -69,7 +69,7 @@ namespace Browser.Tests.Robot
         [Fact]
         public void Stop_EndsTheRobotsRun()
         {
-            var url = "http://127.0.0.1:" + RobotFixture.FreePort();
+            var url = "http://127.0.0.1:" + Loopback.FreePort();
             var run = new Thread(() => SingleRPAHost.Run("http://127.0.0.1", new Uri(url).Port)) { IsBackground = true };
             run.Start();
             JToken ping = null;

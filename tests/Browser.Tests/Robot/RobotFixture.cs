@@ -4,9 +4,6 @@ using Browser.Services.Services;
 using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using Host = Browser.Utils.HttpHost.HttpServer;
 
 namespace Browser.Tests.Robot
@@ -25,23 +22,14 @@ namespace Browser.Tests.Robot
         public RobotFixture()
         {
             Server = new StandInServer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json")) { Log = null };
-            Server.Start(FreePort());
+            Server.Start(Loopback.FreePort());
             FpdkgxService.FpdkgxBaseUrl = "http://127.0.0.1:" + Server.Port;
             CustomsDeclarationBusiness.ChinaPortBaseUrl = "http://127.0.0.1:" + Server.Port;
 
-            var port = FreePort();
+            var port = Loopback.FreePort();
             host = new Host("http://127.0.0.1", port, false);
             host.Start("启动Robot服务");
             Url = "http://127.0.0.1:" + port;
-        }
-
-        public static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         /// <summary>
@@ -49,32 +37,8 @@ namespace Browser.Tests.Robot
         /// </summary>
         public JToken Call(string path, string body = null, string userAgent = null) => Send(Url + path, body, userAgent);
 
-        public static JToken Send(string url, string body = null, string userAgent = null)
-        {
-            var request = (HttpWebRequest)WebRequest.Create(url);
-            request.KeepAlive = false;
-            request.Timeout = 20000;
-            if (userAgent != null)
-            {
-                request.UserAgent = userAgent;
-            }
-            if (body != null)
-            {
-                var bytes = Encoding.UTF8.GetBytes(body);
-                request.Method = "POST";
-                request.ContentType = "application/json";
-                request.ContentLength = bytes.Length;
-                using (var stream = request.GetRequestStream())
-                {
-                    stream.Write(bytes, 0, bytes.Length);
-                }
-            }
-            using (var response = (HttpWebResponse)request.GetResponse())
-            using (var reader = new StreamReader(response.GetResponseStream()))
-            {
-                return JToken.Parse(reader.ReadToEnd());
-            }
-        }
+        public static JToken Send(string url, string body = null, string userAgent = null) =>
+            JToken.Parse(Loopback.Send(body == null ? "GET" : "POST", url, body, "application/json", userAgent).Body);
 
         public void Dispose()
         {

@@ -1,11 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using Browser.Tests.BrowserUtils;
 using Microsoft.Win32;
 using SwEnvTestTool.Helpers;
@@ -37,10 +32,9 @@ namespace Browser.Tests.SwEnvTestTool
         readonly string root = Path.Combine(Path.GetTempPath(), "swenv" + Guid.NewGuid().ToString("N"));
         readonly string main;
         readonly string oldCwd = Environment.CurrentDirectory;
-        readonly List<string> requests = new List<string>();
         // Mono keeps the registry under ~/.mono/registry: the keys a test creates are deleted after it.
         readonly string[] newKeys = IeKeys.Where(k => Registry.CurrentUser.OpenSubKey(k) == null).ToArray();
-        HttpListener listener;
+        LoopbackServer server;
 
         public EnvTestHelperTests()
         {
@@ -53,7 +47,7 @@ namespace Browser.Tests.SwEnvTestTool
         {
             Environment.CurrentDirectory = oldCwd;
             FileFullNameCollection.FileFullNameArray = (string[])FileList.Clone();
-            listener?.Close();
+            server?.Dispose();
             foreach (var key in newKeys)
             {
                 Registry.CurrentUser.DeleteSubKeyTree(key, false);
@@ -61,40 +55,11 @@ namespace Browser.Tests.SwEnvTestTool
             Directory.Delete(root, true);
         }
 
-        /// <summary>Serves the answer of respond (status, body) on a free loopback port; returns its base URL.</summary>
-        string Serve(Func<HttpListenerRequest, (int status, string body)> respond)
+        /// <summary>Serves respond(path and query) (404 when null) on a free loopback port; returns its base URL.</summary>
+        string Serve(Func<string, string> respond)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            Task.Run(() =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext ctx;
-                    try { ctx = listener.GetContext(); } catch { return; }
-                    lock (requests) requests.Add(ctx.Request.Url.PathAndQuery);
-                    var (status, body) = respond(ctx.Request);
-                    ctx.Response.StatusCode = status;
-                    var bytes = Encoding.UTF8.GetBytes(body ?? "");
-                    ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    ctx.Response.Close();
-                }
-            });
-            return $"http://127.0.0.1:{port}/";
-        }
-
-        static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
+            server = new LoopbackServer((path, _) => respond(path));
+            return server.Url;
         }
 
         void Write(string relative, string text)
@@ -107,11 +72,11 @@ namespace Browser.Tests.SwEnvTestTool
         [Fact]
         public void IsConnectWebAddress_TrueOnlyForAnOkAnswer()
         {
-            var url = Serve(r => r.Url.AbsolutePath == "/ok" ? (200, "ok") : (404, ""));
+            var url = Serve(path => path == "/ok" ? "ok" : null);
 
             Assert.True(EnvTestHelper.IsConnectWebAddress(url + "ok"));
             Assert.False(EnvTestHelper.IsConnectWebAddress(url + "missing"));
-            Assert.False(EnvTestHelper.IsConnectWebAddress($"http://127.0.0.1:{FreePort()}/"));
+            Assert.False(EnvTestHelper.IsConnectWebAddress($"http://127.0.0.1:{Loopback.FreePort()}/"));
         }
 
         [Theory]
@@ -144,7 +109,7 @@ namespace Browser.Tests.SwEnvTestTool
             {
                 TestCompiler.Compile("[assembly: System.Reflection.AssemblyVersion(\"1.2.3\")] class P { static void Main() { } }", Path.Combine(main, exe), true);
             }
-            var url = Serve(r => serverVersion == null ? (404, "") : (200, "{\"IncrementVersion\":\"" + serverVersion + "\",\"Version\":\"1.0.0\"}"));
+            var url = Serve(path => serverVersion == null ? null : "{\"IncrementVersion\":\"" + serverVersion + "\",\"Version\":\"1.0.0\"}");
             Write("Browser.ini", "[Base]\r\nMarketUrl=" + url + "download/\r\n");
             Write("UpgradeFlag.ini", "BrowserUpgrade\r\n");
             if (env != "")
@@ -153,7 +118,7 @@ namespace Browser.Tests.SwEnvTestTool
             }
 
             Assert.Equal(expected, EnvTestHelper.CheckFilesNeedUpdate());
-            Assert.Equal(new[] { expectedRequest }, requests);
+            Assert.Equal(new[] { expectedRequest }, server.Requests.Select(r => r.Path));
         }
 
         [Theory]
@@ -162,9 +127,9 @@ namespace Browser.Tests.SwEnvTestTool
         [InlineData("00", "440300", "440300")]
         public void GetLocalWebIPCid_ReadsCidOrFallsBackToCityCode(string cid, string cityCode, string expected)
         {
-            var url = Serve(r => r.Url.AbsolutePath == "/cityjson"
-                ? (200, "var returnCitySN = {\"cip\": \"10.0.0.1\", \"cid\": \"" + cid + "\", \"cname\": \"x\"};")
-                : (200, "if(window.ipJson) {ipJson({\"ip\":\"10.0.0.1\",\"pro\":\"x\",\"cityCode\":\"" + cityCode + "\",\"city\":\"x\"});}"));
+            var url = Serve(path => path.StartsWith("/cityjson")
+                ? "var returnCitySN = {\"cip\": \"10.0.0.1\", \"cid\": \"" + cid + "\", \"cname\": \"x\"};"
+                : "if(window.ipJson) {ipJson({\"ip\":\"10.0.0.1\",\"pro\":\"x\",\"cityCode\":\"" + cityCode + "\",\"city\":\"x\"});}");
             Write("Browser.ini", "[Api]\r\nIpCityUrl=" + url + "cityjson?ie=utf-8\r\nIpJsonUrl=" + url + "ipJson.jsp?callback=ipJson\r\n");
 
             Assert.Equal(expected, EnvTestHelper.GetLocalWebIPCid());
@@ -179,7 +144,7 @@ namespace Browser.Tests.SwEnvTestTool
         public void CheckEnvIE_ReportsTheFirstSettingOutOfOrder(int activeX, int popupMgr, int secureProtocols, bool trusted, IEEnvError expected)
         {
             const string host = "etax.beijing.chinatax.gov.cn";
-            var url = Serve(r => (200, "var returnCitySN = {\"cip\": \"10.0.0.1\", \"cid\": \"110000\", \"cname\": \"x\"};"));
+            var url = Serve(path => "var returnCitySN = {\"cip\": \"10.0.0.1\", \"cid\": \"110000\", \"cname\": \"x\"};");
             Write("Browser.ini", "[Api]\r\nIpCityUrl=" + url + "cityjson\r\n");
             var rcu = Registry.CurrentUser;
             foreach (var zone in new[] { "1", "2", "3" })

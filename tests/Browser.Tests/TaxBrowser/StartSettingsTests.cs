@@ -2,9 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using Browser.CoreModels.Models;
 using Browser.TaxBrowser;
 using Newtonsoft.Json;
@@ -81,35 +78,16 @@ namespace Browser.Tests.TaxBrowser
         [Fact]
         public void HandOn_PostsTheTaskToTheRunningBrowsersProcessCall()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            File.WriteAllText(Path.Combine(dir, "settings.json"), "{\"SE\":\"Google\",\"Url\":\"http://127.0.0.1\",\"Port\":" + port + "}");
-            var settings = StartSettings.Load(dir);
-
-            using (var listener = new HttpListener())
+            using (var server = new LoopbackServer((_, __) => "已接收"))
             {
-                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                listener.Start();
-                string path = null, body = null;
-                var served = Task.Run(() =>
-                {
-                    var ctx = listener.GetContext();
-                    path = ctx.Request.Url.AbsolutePath;
-                    using (var reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
-                    {
-                        body = reader.ReadToEnd();
-                    }
-                    var reply = Encoding.UTF8.GetBytes("已接收");
-                    ctx.Response.OutputStream.Write(reply, 0, reply.Length);
-                    ctx.Response.Close();
-                });
+                File.WriteAllText(Path.Combine(dir, "settings.json"), "{\"SE\":\"Google\",\"Url\":\"http://127.0.0.1\",\"Port\":" + server.Port + "}");
+                var settings = StartSettings.Load(dir);
 
                 var answer = settings.HandOn(new ProcessCallArg { TypeCode = 1, TaskName = "报关单申报退税", CallJson = "[\"1\"]" });
 
-                Assert.True(served.Wait(5000));
+                Assert.True(server.WaitRequest(5000));
                 Assert.Equal("已接收", answer);
+                var (path, body) = server.Requests[0];
                 Assert.Equal("/Tax/ProcessCall", path);
                 var received = JsonConvert.DeserializeObject<ProcessCallArg>(body);
                 Assert.Equal("报关单申报退税", received.TaskName);
