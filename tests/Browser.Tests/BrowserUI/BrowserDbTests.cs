@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Dapper;
 using Browser.BrowserCore.Models;
 using Browser.BrowserUI.Controls.SettingsUI.PwdSetting.ViewModel;
 using Browser.BrowserUI.Downloads;
@@ -148,9 +149,19 @@ namespace Browser.Tests.BrowserUI
         public void SavedPasswords_EditAndDelete()
         {
             var host = Guid.NewGuid().ToString("N") + ".example";
-            BrowserDbBusiness.BrowserDb.Excute("insert into AutoAccounts (Host, Username, Password) values ('" + host + "', 'user1', 'pw1'); insert into AutoAccounts (Host, Username, Password) values ('" + host + "', 'user2', 'pw2');");
-            var sql = "select rowid as RowId, Host, Username, Password, Bz from AutoAccounts where Host = '" + host + "' order by rowid";
-            var nodes = BrowserDbBusiness.BrowserDb.QuerySqlString<PasswordNode>(sql);
+            using (var conn = BrowserDbBusiness.BrowserDb.SQLiteConn())
+            {
+                conn.Execute("insert into AutoAccounts (Host, Username, Password) values (@host, @Username, @Password)",
+                    new[] { new { host, Username = "user1", Password = "pw1" }, new { host, Username = "user2", Password = "pw2" } });
+            }
+            Func<List<PasswordNode>> list = () =>
+            {
+                using (var conn = BrowserDbBusiness.BrowserDb.SQLiteConn())
+                {
+                    return conn.Query<PasswordNode>("select rowid as RowId, Host, Username, Password, Bz from AutoAccounts where Host = @host order by rowid", new { host }).ToList();
+                }
+            };
+            var nodes = list();
             Assert.Equal(2, nodes.Count);
 
             // The edit dialog works on a copy; saving writes the copy's values (quotes included).
@@ -158,12 +169,12 @@ namespace Browser.Tests.BrowserUI
             copy.Username = "user'1";
             copy.Password = "new'pw";
             Assert.Equal(1, PasswordHelper.Unpdate(copy));
-            var saved = BrowserDbBusiness.BrowserDb.QuerySqlString<PasswordNode>(sql)[0];
+            var saved = list()[0];
             Assert.Equal("user'1", saved.Username);
             Assert.Equal("new'pw", saved.Password);
 
             Assert.Equal(2, PasswordHelper.Delete(nodes.Select(a => a.RowId).ToList()));
-            Assert.Empty(BrowserDbBusiness.BrowserDb.QuerySqlString<PasswordNode>(sql));
+            Assert.Empty(list());
         }
 
         [Fact]

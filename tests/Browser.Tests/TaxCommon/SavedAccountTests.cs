@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using Dapper;
 using Browser.BrowserCore.AllEventArgs;
 using Browser.BrowserUI.Helpers;
 using Browser.TaxCommon.Controls.AutoFill;
@@ -20,7 +22,15 @@ namespace Browser.Tests.TaxCommon
         private static AutoAccountsModel Find(string host, string username)
         {
             // As TabViewCommonEvents.RememberAccount looks the account up.
-            return BrowserDbBusiness.BrowserDb.QuerySqlString<AutoAccountsModel>("select * from AutoAccounts where Host = '" + (host ?? "").Replace("'", "''") + "' and Username = '" + (username ?? "").Replace("'", "''") + "'").SingleOrDefault();
+            return Query("select * from AutoAccounts where Host = @host and Username = @username", new { host, username }).SingleOrDefault();
+        }
+
+        private static List<AutoAccountsModel> Query(string sql, object param)
+        {
+            using (var conn = BrowserDbBusiness.BrowserDb.SQLiteConn())
+            {
+                return conn.Query<AutoAccountsModel>(sql, param).ToList();
+            }
         }
 
         [Fact]
@@ -44,17 +54,20 @@ namespace Browser.Tests.TaxCommon
                 Assert.Equal("pw-1", saved.Password);
                 Assert.Equal("", saved.Title);
                 // As TabViewCommonEvents.AutoFillAccount lists the accounts of the page's host.
-                var listed = BrowserDbBusiness.BrowserDb.QuerySqlString<AutoAccountsModel>("select * from AutoAccounts where Host = '" + host.Replace("'", "''") + "'");
+                var listed = Query("select * from AutoAccounts where Host = @host", new { host });
                 Assert.Equal("张三", Assert.Single(listed).Username);
 
                 helper.IsUpdate = true;
                 Assert.Equal(1, helper.SaveAccount(new AutoAccountsModel { Host = host, Username = "张三", Password = "pw-2" }));
                 Assert.Equal("pw-2", Find(host, "张三").Password);
-                Assert.Single(BrowserDbBusiness.BrowserDb.QuerySqlString<AutoAccountsModel>("select * from AutoAccounts where Host = '" + host.Replace("'", "''") + "'"));
+                Assert.Single(Query("select * from AutoAccounts where Host = @host", new { host }));
             }
             finally
             {
-                BrowserDbBusiness.BrowserDb.Excute("delete from AutoAccounts where Host = '" + host.Replace("'", "''") + "'");
+                using (var conn = BrowserDbBusiness.BrowserDb.SQLiteConn())
+                {
+                    conn.Execute("delete from AutoAccounts where Host = @host", new { host });
+                }
             }
         }
     }
