@@ -2,6 +2,7 @@ using Browser.ApiMedium;
 using Browser.BrowserUI;
 using Browser.BrowserUI.Helpers;
 using Browser.BrowserUI.Helpers.Http;
+using Browser.BrowserUI.Models;
 using Browser.HttpServer.NamePipes;
 using Browser.Utils.AssemblyEx;
 using Browser.Utils.Proc;
@@ -70,6 +71,7 @@ namespace Browser.TaxBrowser
                     BrowserData.AppSettings = StartSettings.ReadAppSettings(Environment.CurrentDirectory);
                 }
                 ApiForCall.InitUrl(BrowserData.AppSettings.ApiEnvironment, BrowserData.AppSettings.ShowUIType);
+                ApplyUISettings(BrowserData.AppSettings);
 
                 DispatcherUnhandledException += (s, e1) => RecordCrash(e1.Exception, "DispatcherUnhandledException");
                 AppDomain.CurrentDomain.UnhandledException += (s, e1) => RecordCrash(e1.ExceptionObject as Exception, "UnhandledException");
@@ -86,6 +88,27 @@ namespace Browser.TaxBrowser
                 LogManager.WriteLogEx(LOGLEVEL.ERROR, "浏览器启动异常：" + ex.Message + ex.StackTrace);
                 Shutdown();
             }
+        }
+
+        /// <summary>
+        /// settings.json 里界面元素的显示设置（Visible、Hidden、Collapsed）写入界面模型，未设置的保持原样
+        /// </summary>
+        private static void ApplyUISettings(AppSetting settings)
+        {
+            var ui = UIViewModel.UIModel;
+            ui.DownloadViewShow = ToVisibility(settings.DownloadViewShow, ui.DownloadViewShow);
+            ui.BrowseHistoryViewShow = ToVisibility(settings.BrowseHistoryViewShow, ui.BrowseHistoryViewShow);
+            ui.CollectBtnShow = ToVisibility(settings.CollectBtnShow, ui.CollectBtnShow);
+            ui.CBtnShow = ToVisibility(settings.CBtnShow, ui.CBtnShow);
+            ui.StatusBarShow = ToVisibility(settings.StatusBarShow, ui.StatusBarShow);
+            ui.CustListBoxShow = ToVisibility(settings.CustListBoxShow, ui.CustListBoxShow);
+            ui.TabMenuShow = UIViewModel._InitTabMenuShow = ToVisibility(settings.TabMenuShow, UIViewModel._InitTabMenuShow);
+            ui.TabNavToolShow = UIViewModel._InitTabNavToolShow = ToVisibility(settings.TabNavToolShow, UIViewModel._InitTabNavToolShow);
+        }
+
+        private static Visibility ToVisibility(string value, Visibility def)
+        {
+            return !value.IsEmpty() && Enum.IsDefined(typeof(Visibility), value) ? (Visibility)Enum.Parse(typeof(Visibility), value) : def;
         }
 
         /// <summary>
