@@ -68,25 +68,7 @@ namespace Browser.YCApi
         {
             try
             {
-                if (null == logs)
-                {
-                    logs = new List<LogRecord>()
-                    {
-                        new LogRecord{seq= Guid.NewGuid().ToString("N"), logTime=DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), logType=logType?.Code, content=content}
-                    };
-                }
-                if (isReSend)
-                {
-                    logs.ForEach(x =>
-                    {
-                        try
-                        {
-                            JObject json = JObject.Parse(x.content.Trim());
-                            x.content = "{\"IsReSend\":true," + x.content.Trim().Substring(1);
-                        }
-                        catch { }
-                    });
-                }
+                logs = LogRecord.ForUpload(logType, content, logs, isReSend);
                 var bean = new
                 {
                     device = new { Device.Instance.ClientIP, Device.Instance.mac, Device.Instance.BrowserVersion, Device.Instance.CszsVersion },
@@ -256,32 +238,11 @@ namespace Browser.YCApi
 
         private static JObject Send(SapUser user, string url, object body, int timeout)
         {
-            try
-            {
-                // 0 表示不单独设置超时：用 WebRequest 的默认 100 秒
-                var wc = new WebClientHeir(timeout);
-                wc.Encoding = Encoding.UTF8;
-                wc.Headers.Add("token", user.Token);
-                wc.Headers.Add("browserVersion", "v" + Device.Instance.BrowserVersion);
-                wc.Headers[HttpRequestHeader.ContentType] = "application/json";
-                var txt = body == null ? wc.DownloadString(url) : wc.UploadString(url, JsonConvert.SerializeObject(body));
-                return JObject.Parse(txt);
-            }
-            catch (WebException webEx)
-            {
-                if (webEx.Response is HttpWebResponse errRep)
-                {
-                    var retData = new StreamReader(errRep.GetResponseStream(), Encoding.UTF8).ReadToEnd();
-                    LogManager.WriteLogEx(LOGLEVEL.ERROR, "YC请求(" + url + ")异常：" + webEx.Message + retData);
-                    try
-                    {
-                        return JObject.Parse(retData);
-                    }
-                    catch { }
-                }
-                LogManager.WriteLogEx(LOGLEVEL.ERROR, "YC请求(" + url + ")异常：" + webEx.Message);
-                return null;
-            }
+            // 0 表示不单独设置超时：用 WebRequest 的默认 100 秒
+            var wc = new WebClientHeir(timeout);
+            wc.Headers.Add("token", user.Token);
+            wc.Headers.Add("browserVersion", "v" + Device.Instance.BrowserVersion);
+            return wc.RequestJson(url, body, "YC请求");
         }
 
         private static bool Success(JObject jo) => jo?["success"]?.Type == JTokenType.Boolean && jo["success"].ToObject<bool>();

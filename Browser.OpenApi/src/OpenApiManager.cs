@@ -96,31 +96,7 @@ namespace Browser.OpenApi
         /// </summary>
         private static JObject OpenCall(string path, object body = null)
         {
-            var url = OpenBaseUrl + path;
-            try
-            {
-                var wc = new WebClientHeir(30000);
-                wc.Encoding = Encoding.UTF8;
-                wc.Headers[HttpRequestHeader.ContentType] = "application/json";
-                return JObject.Parse(body == null ? wc.DownloadString(url) : wc.UploadString(url, JsonConvert.SerializeObject(body)));
-            }
-            catch (WebException webEx)
-            {
-                var retData = "";
-                if (webEx.Response is HttpWebResponse errRep)
-                {
-                    retData = new StreamReader(errRep.GetResponseStream(), Encoding.UTF8).ReadToEnd();
-                }
-                LogManager.WriteLogEx(LOGLEVEL.ERROR, "开放平台请求(" + url + ")异常：" + webEx.Message + retData);
-                try
-                {
-                    return retData.IsEmpty() ? null : JObject.Parse(retData);
-                }
-                catch
-                {
-                    return null;
-                }
-            }
+            return new WebClientHeir(30000).RequestJson(OpenBaseUrl + path, body, "开放平台请求");
         }
 
         private static bool Success(JObject jo) => jo?["success"]?.Type == JTokenType.Boolean && jo["success"].ToObject<bool>();

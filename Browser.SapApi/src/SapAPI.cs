@@ -61,26 +61,7 @@ namespace Browser.SapApi
         {
             try
             {
-                //如果没有值则自己组装
-                if (null == logs)
-                {
-                    logs = new List<LogRecord>()
-                    {
-                        new LogRecord{seq= Guid.NewGuid().ToString("N"), logTime=DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), logType=logType?.Code, content=content}
-                    };
-                }
-                if (isReSend)
-                {
-                    logs.ForEach(x =>
-                    {
-                        try
-                        {
-                            JObject json = JObject.Parse(x.content.Trim());
-                            x.content = "{\"IsReSend\":true," + x.content.Trim().Substring(1);
-                        }
-                        catch { }
-                    });
-                }
+                logs = LogRecord.ForUpload(logType, content, logs, isReSend);
                 var bean = new
                 {
                     device = new { Device.Instance.ClientIP, Device.Instance.mac, Device.Instance.BrowserVersion, Device.Instance.CszsVersion },

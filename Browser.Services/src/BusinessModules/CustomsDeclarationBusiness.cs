@@ -30,24 +30,10 @@ namespace Browser.Robot.BusinessModules
             {
                 return BaseResult.ErrorResult(CustomError.MissingParameter.Code, "nsrsbh、startDate、endDate不能为空");
             }
-            var url = ChinaPortBaseUrl + "/eport/declaration/query";
-            JObject jo;
-            try
+            var jo = new WebClientHeir(30000).RequestJson(ChinaPortBaseUrl + "/eport/declaration/query", model, "电子口岸请求");
+            if (jo?["success"]?.Type != JTokenType.Boolean || !jo["success"].ToObject<bool>())
             {
-                var wc = new WebClientHeir(30000);
-                wc.Encoding = Encoding.UTF8;
-                wc.Headers[HttpRequestHeader.ContentType] = "application/json";
-                jo = JObject.Parse(wc.UploadString(url, JsonConvert.SerializeObject(model)));
-            }
-            catch (WebException webEx)
-            {
-                var retData = "";
-                if (webEx.Response is HttpWebResponse errRep)
-                {
-                    retData = new StreamReader(errRep.GetResponseStream(), Encoding.UTF8).ReadToEnd();
-                }
-                LogManager.WriteLogEx(LOGLEVEL.ERROR, "电子口岸请求(" + url + ")异常：" + webEx.Message + retData);
-                return BaseResult.ErrorResult(CustomError.ThirdParty_ResultError.Code, retData.IsEmpty() ? webEx.Message : JObject.Parse(retData)["message"].ToStr());
+                return BaseResult.ErrorResult(CustomError.ThirdParty_ResultError.Code, jo?["message"]?.ToStr() ?? CustomError.ThirdParty_ResultError.Msg);
             }
             LogManager.WriteLogEx(LOGLEVEL.INFO, $"加载报关单：{model.nsrsbh}，{(jo["data"] as JArray)?.Count}份");
             return BaseResult.SuccessResult(jo["data"]);

@@ -115,35 +115,12 @@ namespace Browser.Services.Services
         /// </summary>
         internal static JObject Post(string path, object body, string token)
         {
-            var url = FpdkgxBaseUrl + path;
-            try
+            var wc = new WebClientHeir(30000);
+            if (!token.IsEmpty())
             {
-                var wc = new WebClientHeir(30000);
-                wc.Encoding = Encoding.UTF8;
-                wc.Headers[HttpRequestHeader.ContentType] = "application/json";
-                if (!token.IsEmpty())
-                {
-                    wc.Headers["token"] = token;
-                }
-                return JObject.Parse(wc.UploadString(url, JsonConvert.SerializeObject(body)));
+                wc.Headers["token"] = token;
             }
-            catch (WebException webEx)
-            {
-                var retData = "";
-                if (webEx.Response is HttpWebResponse errRep)
-                {
-                    retData = new StreamReader(errRep.GetResponseStream(), Encoding.UTF8).ReadToEnd();
-                }
-                LogManager.WriteLogEx(LOGLEVEL.ERROR, "勾选平台请求(" + url + ")异常：" + webEx.Message + retData);
-                try
-                {
-                    return retData.IsEmpty() ? null : JObject.Parse(retData);
-                }
-                catch
-                {
-                    return null;
-                }
-            }
+            return wc.RequestJson(FpdkgxBaseUrl + path, body, "勾选平台请求");
         }
 
         internal static bool Success(JObject jo) => jo?["success"]?.Type == JTokenType.Boolean && jo["success"].ToObject<bool>();
