@@ -57,6 +57,10 @@ namespace Browser.TaxBrowser
             {
                 SE = "Google",
                 Start = "",
+                Url = "http://127.0.0.1",
+                Port = 58243,
+                DefaultBrowser = "IE",
+                Show2Browser = "1",
             };
             File.WriteAllText(path, JsonConvert.SerializeObject(appSettings));
             return appSettings;

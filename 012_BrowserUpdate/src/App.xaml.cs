@@ -19,6 +19,7 @@ namespace Browser.Update
         internal const string RobotName = "Browser.Robot";
 
         internal static string[] Args;
+        internal static bool ShowWait;
 
         protected override void OnStartup(StartupEventArgs e)
         {
@@ -117,7 +118,7 @@ namespace Browser.Update
                 {
                     // 进程数(第一个启动情况下)
                     int processCount = 2;
-                    if (Args[0] == "ShowWait")
+                    if (Args.Length > 1 && Args[1] == "ShowWait")
                     {
                         // 相同进程数
                         int processLength = ProcessUtil.SameProcessSum("Browser.Update");
@@ -126,6 +127,7 @@ namespace Browser.Update
                         if (processLength == processCount)
                         {
                             LogManager.WriteLogEx(LOGLEVEL.INFO, "仅显示窗口...");
+                            ShowWait = true;
                             base.OnStartup(e);
                         }
                         else

@@ -20,7 +20,7 @@ namespace Browser.Update
 
         private void LoadWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            if (App.Args[0] == "ShowWait")
+            if (App.ShowWait)
             {
                 LogManager.WriteLogEx(LOGLEVEL.INFO, "等待更新完成...");
                 HintText.Text = "正在更新浏览器，请稍候...";

@@ -1,5 +1,6 @@
 using Browser.BrowserCore.AllEventArgs;
 using Browser.BrowserCore.Models;
+using Browser.Utils.Business;
 using Browser.Utils.SysCommon;
 using System;
 using System.Collections.Generic;
@@ -83,6 +84,40 @@ namespace Browser.BrowserCore
         protected bool OnBeforeNavigate(string url)
         {
             return BeforeNavigate?.Invoke(this, new BeforeNavigate_EventArgs(url)) ?? false;
+        }
+
+        /// <summary>
+        /// 请求是否带上浏览器自己的标记（UserAgent 中的 KG/1.0）
+        /// </summary>
+        protected bool OnRequestBringFlag(string url)
+        {
+            return RequestBringFlag?.Invoke(this, new StringEventArgs(url)) ?? false;
+        }
+
+        /// <summary>
+        /// 请求的 UserAgent：设置的或内核默认的 userAgent，需要时带上浏览器自己的标记；都不需要时为 null
+        /// </summary>
+        protected string RequestUserAgent(string url, string userAgent)
+        {
+            userAgent = StringEx.IsEmpty(BaseBrowser.UserAgent) ? userAgent : BaseBrowser.UserAgent;
+            if (OnRequestBringFlag(url))
+            {
+                return (userAgent + " " + CyroriaApiEnvironment.SELF_USER_AGENT).Trim();
+            }
+            return StringEx.IsEmpty(BaseBrowser.UserAgent) ? null : userAgent;
+        }
+
+        protected void OnCtrlKeyChanged(bool isKeyDown)
+        {
+            CtrlKeyChanged?.Invoke(this, isKeyDown);
+        }
+
+        /// <summary>
+        /// Ctrl+滚轮：返回 true 时缩放已处理
+        /// </summary>
+        protected bool OnPageZoomLevel(int direction)
+        {
+            return PageZoomLevelHandler?.Invoke(this, new PageZoomLevel_EventArgs(direction)) ?? false;
         }
 
         protected void OnAddressChange(string url)

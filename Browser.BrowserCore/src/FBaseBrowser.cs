@@ -1,5 +1,7 @@
 using Browser.Utils.SysCommon;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -20,7 +22,22 @@ namespace Browser.BrowserCore
         /// </summary>
         protected const int NavigateTimeout = 30 * 1000;
 
+        /// <summary>
+        /// 缩放的各级百分比
+        /// </summary>
+        private static readonly int[] ZoomPercents = { 25, 33, 50, 67, 75, 80, 90, 100, 110, 125, 150, 175, 200, 250, 300, 400, 500 };
+
         private readonly ManualResetEvent documentCompleted = new ManualResetEvent(false);
+
+        /// <summary>
+        /// 收集器：地址包含的文字 → 收集到的响应内容
+        /// </summary>
+        private readonly Dictionary<string, List<string>> requestFilters = new Dictionary<string, List<string>>();
+
+        /// <summary>
+        /// 页面开始加载时执行的脚本：地址包含的文字 → 脚本
+        /// </summary>
+        private readonly Dictionary<string, string> loadStartScripts = new Dictionary<string, string>();
 
         /// <summary>
         /// 承载内核的控件
@@ -46,6 +63,16 @@ namespace Browser.BrowserCore
         /// 页面是否已请求关闭（终止页面）
         /// </summary>
         public bool IsClosedBrowser { get; protected set; }
+
+        /// <summary>
+        /// 自动化接口设置的 UserAgent，为空时用内核默认的
+        /// </summary>
+        public string UserAgent { get; set; }
+
+        /// <summary>
+        /// 页面缩放百分比
+        /// </summary>
+        public int ZoomPercent { get; private set; } = 100;
 
         /// <summary>
         /// 内核类型
@@ -99,6 +126,121 @@ namespace Browser.BrowserCore
 
         public void ShowDevTools() => OnUI(OpenDevTools);
 
+        /// <summary>
+        /// 缩放一级，direction 为 1 放大、-1 缩小，返回缩放后的百分比
+        /// </summary>
+        public int Zoom(int direction)
+        {
+            var index = Array.IndexOf(ZoomPercents, ZoomPercent) + Math.Sign(direction);
+            ZoomPercent = ZoomPercents[Math.Max(0, Math.Min(ZoomPercents.Length - 1, index))];
+            OnUI(() => SetZoom(ZoomPercent));
+            return ZoomPercent;
+        }
+
+        /// <summary>
+        /// 把当前页面打印为 PDF，返回是否生成
+        /// </summary>
+        public virtual bool PrintToPdf(string path, int scaleFactor, bool landscape, bool backgroundsEnabled)
+        {
+            throw new NotSupportedException(BrowserType + "内核不能打印PDF");
+        }
+
+        /// <summary>
+        /// 添加收集器：收集地址包含 url 的响应内容
+        /// </summary>
+        public virtual void AddRequestFilter(string url)
+        {
+            lock (requestFilters)
+            {
+                if (!requestFilters.ContainsKey(url))
+                {
+                    requestFilters[url] = new List<string>();
+                }
+            }
+        }
+
+        /// <summary>
+        /// 收集器收集到的响应内容，autoRemove 时取后移除收集器；没有该收集器时为 null
+        /// </summary>
+        public List<string> GetRequestFilter(string url, bool autoRemove)
+        {
+            lock (requestFilters)
+            {
+                if (!requestFilters.TryGetValue(url ?? "", out var bodies))
+                {
+                    return null;
+                }
+                if (autoRemove)
+                {
+                    requestFilters.Remove(url);
+                }
+                return bodies.ToList();
+            }
+        }
+
+        public bool RemoveRequestFilter(string url)
+        {
+            lock (requestFilters)
+            {
+                return requestFilters.Remove(url ?? "");
+            }
+        }
+
+        /// <summary>
+        /// 是否有收集器收集该地址的响应
+        /// </summary>
+        internal bool IsFiltered(string url)
+        {
+            lock (requestFilters)
+            {
+                return requestFilters.Keys.Any(url.Contains);
+            }
+        }
+
+        /// <summary>
+        /// 把该地址的响应内容交给收集它的收集器
+        /// </summary>
+        internal void Collect(string url, string body)
+        {
+            lock (requestFilters)
+            {
+                foreach (var filter in requestFilters.Where(a => url.Contains(a.Key)))
+                {
+                    filter.Value.Add(body);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 地址包含 url 的页面开始加载时执行脚本 js
+        /// </summary>
+        public void AddLoadStartExecJs(string url, string js)
+        {
+            lock (loadStartScripts)
+            {
+                loadStartScripts[url ?? ""] = js;
+            }
+        }
+
+        public bool RemoveLoadStartExecJs(string url)
+        {
+            lock (loadStartScripts)
+            {
+                return loadStartScripts.Remove(url ?? "");
+            }
+        }
+
+        /// <summary>
+        /// 该地址的页面开始加载时要执行的脚本
+        /// </summary>
+        internal List<string> LoadStartScripts(string url)
+        {
+            lock (loadStartScripts)
+            {
+                return loadStartScripts.Where(a => (url ?? "").Contains(a.Key)).Select(a => a.Value).ToList();
+            }
+        }
+
         protected abstract void Load(string url);
         protected abstract object Eval(string name, string code);
         protected abstract void GoBack();
@@ -106,6 +248,7 @@ namespace Browser.BrowserCore
         protected abstract void Reload(bool force);
         protected abstract void Stop();
         protected abstract void OpenDevTools();
+        protected abstract void SetZoom(int percent);
 
         /// <summary>
         /// 页面加载完成时由内核调用

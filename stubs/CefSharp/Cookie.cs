@@ -10,5 +10,7 @@ namespace CefSharp
         public string Domain { get; set; }
         public string Path { get; set; }
         public DateTime? Expires { get; set; }
+        public bool HttpOnly { get; set; }
+        public bool Secure { get; set; }
     }
 }

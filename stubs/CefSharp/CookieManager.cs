@@ -12,6 +12,8 @@ namespace CefSharp
         Task<bool> SetCookieAsync(string url, Cookie cookie);
 
         Task<List<Cookie>> VisitUrlCookiesAsync(string url, bool includeHttpOnly);
+
+        Task<int> DeleteCookiesAsync(string url = null, string name = null);
     }
 
     internal class CookieManager : ICookieManager
@@ -28,7 +30,7 @@ namespace CefSharp
             lock (cookies)
             {
                 cookies.RemoveAll(c => c.Name == cookie.Name && c.Domain == domain);
-                cookies.Add(new Cookie { Name = cookie.Name, Value = cookie.Value, Domain = domain, Path = cookie.Path ?? "/", Expires = cookie.Expires });
+                cookies.Add(new Cookie { Name = cookie.Name, Value = cookie.Value, Domain = domain, Path = cookie.Path ?? "/", Expires = cookie.Expires, HttpOnly = cookie.HttpOnly, Secure = cookie.Secure });
             }
             return Task.FromResult(true);
         }
@@ -42,10 +44,29 @@ namespace CefSharp
             lock (cookies)
             {
                 cookies.RemoveAll(c => c.Expires != null && c.Expires < DateTime.Now);
-                var host = uri.Host;
-                var list = cookies.Where(c => host == c.Domain.TrimStart('.') || host.EndsWith("." + c.Domain.TrimStart('.'))).ToList();
+                var list = cookies.Where(c => OnHost(c, uri.Host) && (includeHttpOnly || !c.HttpOnly)).ToList();
                 return Task.FromResult(list);
             }
+        }
+
+        /// <summary>Deletes the cookies of the URL's host (all of them without a URL), those named name only when it is given.</summary>
+        public Task<int> DeleteCookiesAsync(string url = null, string name = null)
+        {
+            Uri uri = null;
+            if (url != null && !Uri.TryCreate(url, UriKind.Absolute, out uri))
+            {
+                return Task.FromResult(0);
+            }
+            lock (cookies)
+            {
+                return Task.FromResult(cookies.RemoveAll(c => (uri == null || OnHost(c, uri.Host)) && (name == null || c.Name == name)));
+            }
+        }
+
+        private static bool OnHost(Cookie cookie, string host)
+        {
+            var domain = cookie.Domain.TrimStart('.');
+            return host == domain || host.EndsWith("." + domain);
         }
     }
 }

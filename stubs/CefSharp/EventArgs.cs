@@ -28,10 +28,18 @@ namespace CefSharp
         public bool IsLoading { get; }
     }
 
+    public class FrameLoadStartEventArgs : EventArgs
+    {
+        public FrameLoadStartEventArgs(IFrame frame) { Frame = frame; }
+        public IFrame Frame { get; }
+        public string Url => Frame.Url;
+    }
+
     public class FrameLoadEndEventArgs : EventArgs
     {
-        public FrameLoadEndEventArgs(string url) { Url = url; }
-        public string Url { get; }
+        public FrameLoadEndEventArgs(IFrame frame) { Frame = frame; }
+        public IFrame Frame { get; }
+        public string Url => Frame.Url;
     }
 
     public class StatusMessageEventArgs : EventArgs

@@ -32,6 +32,14 @@ namespace Browser.BrowserUI.Helpers {
         }
 
         /// <summary>
+        /// 市场地址：Browser.ini [Base] MarketUrl（与更新程序相同），未配置时为运行环境对应的市场地址
+        /// </summary>
+        private static string MarketUrl(string subPath = "") {
+            string marketUrl = IniManager.GetStringValue(BrowserData.ExeConfigPath, "Base", "MarketUrl", "");
+            return marketUrl.IsEmpty() ? BrowserData.AppSettings.ApiEnvironment.ToMarketAPIUrl(subPath) : marketUrl + subPath;
+        }
+
+        /// <summary>
         /// 浏览器更新程序升级，旧版本在升级时会更新掉
         /// </summary>
         public static int UpdateExeUpgrade() {
@@ -40,7 +48,7 @@ namespace Browser.BrowserUI.Helpers {
                 string curUpdateExePath = Path.Combine(curPath, "Update", "Browser.Update.exe");
                 if (File.Exists(curUpdateExePath)) {
                     string currentVersion = FileVersionInfo.GetVersionInfo(curUpdateExePath).ProductVersion;
-                    string serverUrl = BrowserData.AppSettings.ApiEnvironment.ToMarketAPIUrl();
+                    string serverUrl = MarketUrl();
                     string upgradeFlag = "BrowserUpdate";
                     if (BrowserData.AppSettings.ShowUIType == "2") {
                         upgradeFlag = "JC_" + upgradeFlag;
@@ -130,7 +138,7 @@ namespace Browser.BrowserUI.Helpers {
         public static void CheckAndUpdateDaemon() {
             string curPath = ProcessUtil.GetCurExePath();
             string daemonExe = Path.Combine(curPath, "Daemon", "Browser.Daemon.exe");
-            string serverUrl = BrowserData.AppSettings.ApiEnvironment.ToMarketAPIUrl("cszs/");
+            string serverUrl = MarketUrl("cszs/");
             if (!File.Exists(daemonExe)) {
                 LogManager.WriteLogEx(LOGLEVEL.S_INFO, "守护进程不存在，将安装守护进程...");
                 string parentDir = Path.GetDirectoryName(daemonExe);
@@ -197,7 +205,7 @@ namespace Browser.BrowserUI.Helpers {
             string result = "检查升级失败";
             try {
                 string curPath = ProcessUtil.GetCurExePath();
-                string serverUrl = BrowserData.AppSettings.ApiEnvironment.ToMarketAPIUrl() + UpgradeFlag + ".json";
+                string serverUrl = MarketUrl() + UpgradeFlag + ".json";
                 string jsonPath = Path.Combine(curPath, UpgradeFlag + ".json");
                 //下载升级配置文件
                 if (FileUtil.DownloadFile(serverUrl, jsonPath)) {

@@ -31,7 +31,8 @@ namespace Browser.BrowserUI.Helpers
                 return;
             }
             BrowserAction = browserAction;
-            server = new HttpServer(url, port, false);
+            // Robot 的接口（/FstpRPA/* 等）由 Robot 提供
+            server = new HttpServer(url, port, false, new[] { "Browser.Robot.Controllers" });
             server.Start("启动本地服务");
         }
 

@@ -359,10 +359,10 @@ namespace Browser.BrowserUI.Tabs
         /// <returns></returns>
         private bool WebViewContainer_PageZoomLevelHandler(BrowserContainer container, int direction)
         {
-            // With no zoom subscriber, the container is told to go ahead with its own zoom
-            // handling.
+            // With no zoom subscriber, the page is zoomed one step here and its percent shown.
             if (PageZoomLevelHandler == null)
             {
+                SetCurPagePercent(WebViewContainer.BaseBrowser.Zoom(direction) + "%");
                 return true;
             }
             else
@@ -1081,7 +1081,7 @@ namespace Browser.BrowserUI.Tabs
             if(this.WebViewContainer.BaseBrowser.BrowserType==CysaliaBrowserType.Chrome)
             {
                 int flag = e.Delta > 0 ? 1 : -1;
-                this.PageZoomLevelHandler?.Invoke(this, flag);
+                WebViewContainer_PageZoomLevelHandler(WebViewContainer, flag);
             }
         }
     }

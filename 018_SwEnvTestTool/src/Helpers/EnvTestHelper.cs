@@ -980,7 +980,7 @@ namespace SwEnvTestTool.Helpers
                         if (find != null)
                         {
                             var array = find.Split(':');
-                            if (array.Length == 2) serverVersion = array[1].Replace("\"", "").Replace(" ", "");
+                            if (array.Length == 2) serverVersion = array[1].Trim('"', '}', ' ', '\t', '\r', '\n');
                         }
                     }
                 }

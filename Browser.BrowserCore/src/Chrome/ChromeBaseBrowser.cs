@@ -1,4 +1,5 @@
 using Browser.Utils.SysCommon;
+using CefSharp;
 using CefSharp.WinForms;
 using System;
 
@@ -14,12 +15,10 @@ namespace Browser.BrowserCore.Chrome
         /// </summary>
         private static readonly TimeSpan EvalTimeout = TimeSpan.FromSeconds(10);
 
-        private readonly ChromeBrowserUserControl owner;
         private readonly ChromiumWebBrowser browser;
 
         public ChromeBaseBrowser(ChromeBrowserUserControl owner, ChromiumWebBrowser browser) : base(owner)
         {
-            this.owner = owner;
             this.browser = browser;
         }
 
@@ -27,11 +26,18 @@ namespace Browser.BrowserCore.Chrome
 
         protected override void Load(string url)
         {
-            if (owner.CancelNavigate(url))
-            {
-                return;
-            }
             browser.Load(url);
+        }
+
+        public override bool PrintToPdf(string path, int scaleFactor, bool landscape, bool backgroundsEnabled)
+        {
+            return browser.PrintToPdfAsync(path, new PdfPrintSettings { ScaleFactor = scaleFactor, Landscape = landscape, BackgroundsEnabled = backgroundsEnabled }).Result;
+        }
+
+        protected override void SetZoom(int percent)
+        {
+            // Chromium 每级缩放为 1.2 倍
+            browser.SetZoomLevel(Math.Log(percent / 100.0, 1.2));
         }
 
         protected override object Eval(string name, string code)

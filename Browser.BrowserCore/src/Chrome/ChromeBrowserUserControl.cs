@@ -1,5 +1,7 @@
 using Browser.BrowserCore.Models;
+using CefSharp;
 using CefSharp.WinForms;
+using System;
 using System.Windows.Forms;
 
 namespace Browser.BrowserCore.Chrome
@@ -7,7 +9,7 @@ namespace Browser.BrowserCore.Chrome
     /// <summary>
     /// Chrome 内核浏览器控件（CefSharp）
     /// </summary>
-    public class ChromeBrowserUserControl : BrowserUserControl
+    public class ChromeBrowserUserControl : BrowserUserControl, IKeyboardHandler
     {
         private readonly ChromiumWebBrowser browser;
         private readonly ChromeDownloadHandler downloadHandler;
@@ -16,6 +18,11 @@ namespace Browser.BrowserCore.Chrome
         /// F5 是否刷新
         /// </summary>
         private readonly bool canF5;
+
+        /// <summary>
+        /// 当前页面有登录框：离开前读取填写的账号，到新页面后提示保存
+        /// </summary>
+        private bool hasLoginForm;
 
         /// <param name="url">初始地址</param>
         /// <param name="canF5">F5 是否刷新</param>
@@ -43,16 +50,76 @@ namespace Browser.BrowserCore.Chrome
             {
                 ChromeSettings.SyncCookies(e.Url);
                 OnDocumentComplete(e.Url);
+                //记住密码、自动填充：页面脚本经绑定对象报告登录框
+                if (e.Frame.IsMain)
+                {
+                    if (hasLoginForm)
+                    {
+                        OnRememberAccount();
+                    }
+                    hasLoginForm = false;
+                    browser.ExecuteScriptAsync(ChromeLoginForm.Script);
+                }
             };
+            browser.FrameLoadStart += (s, e) =>
+            {
+                if (e.Frame.IsMain)
+                {
+                    BaseBrowser.LoadStartScripts(e.Url).ForEach(js => e.Frame.ExecuteJavaScriptAsync(js));
+                }
+            };
+            browser.MouseWheel += (s, e) =>
+            {
+                if ((ModifierKeys & Keys.Control) != 0 && e.Delta != 0 && OnPageZoomLevel(Math.Sign(e.Delta)) && e is HandledMouseEventArgs handled)
+                {
+                    handled.Handled = true;
+                }
+            };
+            browser.JavascriptObjectRepository.Register(ChromeLoginForm.Name, new ChromeLoginForm(found => hasLoginForm = found, OnAutoFillAccount, () => BaseBrowser.LocationURL), true);
             browser.DownloadHandler = downloadHandler;
+            browser.RequestHandler = new ChromeRequestHandler(this);
+            browser.KeyboardHandler = this;
         }
 
         /// <summary>
-        /// 导航前事件，返回 true 取消导航
+        /// 页面导航前（程序的与页面自己的），返回 true 取消导航
         /// </summary>
-        internal bool CancelNavigate(string url)
+        internal bool BeforeBrowse(string url)
         {
-            return OnBeforeNavigate(url);
+            if (OnBeforeNavigate(url))
+            {
+                return true;
+            }
+            if (hasLoginForm)
+            {
+                OnPreRememberAccount(url);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// 请求的 UserAgent，不需改动时为 null
+        /// </summary>
+        internal string UserAgentFor(string url, string userAgent)
+        {
+            return RequestUserAgent(url, userAgent);
+        }
+
+        /// <summary>
+        /// 按下、松开 Ctrl 时报告（Ctrl+滚轮缩放）
+        /// </summary>
+        public bool OnPreKeyEvent(IWebBrowser chromiumWebBrowser, IBrowser browser, KeyType type, int windowsKeyCode, int nativeKeyCode, CefEventFlags modifiers, bool isSystemKey, ref bool isKeyboardShortcut)
+        {
+            if (windowsKeyCode == (int)Keys.ControlKey && (type == KeyType.RawKeyDown || type == KeyType.KeyUp))
+            {
+                OnCtrlKeyChanged(type == KeyType.RawKeyDown);
+            }
+            return false;
+        }
+
+        public bool OnKeyEvent(IWebBrowser chromiumWebBrowser, IBrowser browser, KeyType type, int windowsKeyCode, int nativeKeyCode, CefEventFlags modifiers, bool isSystemKey)
+        {
+            return false;
         }
 
         public override void OnCanceledDownload(DownloadModel model)

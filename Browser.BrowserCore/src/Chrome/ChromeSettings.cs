@@ -1,7 +1,9 @@
+using Browser.BrowserCore.Models;
 using Browser.Utils.SysCommon;
 using CefSharp;
 using CefSharp.WinForms;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
@@ -54,6 +56,48 @@ namespace Browser.BrowserCore.Chrome
         public static void SetCookie(string url, string name, string value, DateTime expires)
         {
             Cef.GetGlobalCookieManager().SetCookieAsync(url, new Cookie { Name = name, Value = value, Expires = expires });
+        }
+
+        /// <summary>
+        /// 设置 Chrome Cookie（含域名、路径、有效期、Secure、HttpOnly），返回是否设置
+        /// </summary>
+        public static bool SetCookie(string url, CookieModel cookie)
+        {
+            return Cef.GetGlobalCookieManager().SetCookieAsync(url, new Cookie
+            {
+                Name = cookie.Name,
+                Value = cookie.Value,
+                Domain = cookie.Domain,
+                Path = cookie.Path,
+                Expires = cookie.Expires,
+                HttpOnly = cookie.HttpOnly,
+                Secure = cookie.Secure
+            }).Result;
+        }
+
+        /// <summary>
+        /// Chrome 中该地址的 Cookie（含 HttpOnly）
+        /// </summary>
+        public static List<CookieModel> GetCookies(string url)
+        {
+            return Cef.GetGlobalCookieManager().VisitUrlCookiesAsync(url, true).Result.Select(c => new CookieModel
+            {
+                Name = c.Name,
+                Value = c.Value,
+                Domain = c.Domain,
+                Path = c.Path,
+                Expires = c.Expires,
+                HttpOnly = c.HttpOnly,
+                Secure = c.Secure
+            }).ToList();
+        }
+
+        /// <summary>
+        /// 删除 Chrome 中该地址的 Cookie，返回删除的个数
+        /// </summary>
+        public static int DeleteCookies(string url)
+        {
+            return Cef.GetGlobalCookieManager().DeleteCookiesAsync(url).Result;
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using Browser.Utils.SysCommon;
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace Browser.BrowserCore.IE
@@ -69,6 +70,18 @@ namespace Browser.BrowserCore.IE
         protected override void Stop()
         {
             webBrowser.Stop();
+        }
+
+        public override void AddRequestFilter(string url)
+        {
+            throw new NotSupportedException("IE内核不能读取响应内容");
+        }
+
+        protected override void SetZoom(int percent)
+        {
+            // IWebBrowser2.ExecWB(OLECMDID_OPTICAL_ZOOM, OLECMDEXECOPT_DONTPROMPTUSER, percent)
+            var browser = webBrowser.ActiveXInstance;
+            browser?.GetType().InvokeMember("ExecWB", BindingFlags.InvokeMethod, null, browser, new object[] { 63, 2, percent, null });
         }
 
         protected override void OpenDevTools()

@@ -1,6 +1,10 @@
 using Browser.BrowserCore.AllEventArgs;
+using Browser.BrowserCore.Models;
+using Browser.Utils.SysCommon;
 using System;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Windows.Forms;
 
 namespace Browser.BrowserCore.IE
@@ -11,6 +15,12 @@ namespace Browser.BrowserCore.IE
     public class IEBrowserUserControl : BrowserUserControl
     {
         private readonly WebBrowser webBrowser;
+        private readonly IEDownloadHandler downloadHandler;
+
+        /// <summary>
+        /// 为带上 UserAgent 重新发起的导航地址
+        /// </summary>
+        private Uri userAgentNavigation;
 
         /// <summary>
         /// 当前页面有登录框：离开前读取填写的账号，到新页面后提示保存
@@ -28,7 +38,8 @@ namespace Browser.BrowserCore.IE
 
         public IEBrowserUserControl()
         {
-            webBrowser = new WebBrowser { Dock = DockStyle.Fill };
+            downloadHandler = new IEDownloadHandler(OnBeforeDownload, OnDownloading);
+            webBrowser = new IEWebBrowser(downloadHandler) { Dock = DockStyle.Fill };
             Controls.Add(webBrowser);
             BaseBrowser = new IEBaseBrowser(this, webBrowser);
         }
@@ -52,6 +63,13 @@ namespace Browser.BrowserCore.IE
             {
                 return;
             }
+            // 为带上 UserAgent 重新发起的导航已处理过
+            if (e.Url == userAgentNavigation)
+            {
+                userAgentNavigation = null;
+                OnIconChange(null, true);
+                return;
+            }
             if (OnBeforeNavigate(e.Url.ToString()))
             {
                 e.Cancel = true;
@@ -61,7 +79,52 @@ namespace Browser.BrowserCore.IE
             {
                 OnPreRememberAccount(e.Url.ToString());
             }
+            // 设置了 UserAgent 或请求带浏览器标记时，取消后带上 UserAgent 请求头重新导航
+            var userAgent = e.Url.Scheme.StartsWith("http") ? RequestUserAgent(e.Url.ToString(), DefaultUserAgent()) : null;
+            if (userAgent != null)
+            {
+                e.Cancel = true;
+                userAgentNavigation = e.Url;
+                webBrowser.Navigate(e.Url, "", null, "User-Agent: " + userAgent + "\r\n");
+                return;
+            }
             OnIconChange(null, true);
+        }
+
+        /// <summary>
+        /// IE 默认的 UserAgent；读取失败时为空
+        /// </summary>
+        private static string DefaultUserAgent()
+        {
+            try
+            {
+                var userAgent = new StringBuilder(512);
+                var size = userAgent.Capacity;
+                return ObtainUserAgentString(0, userAgent, ref size) == 0 ? userAgent.ToString() : "";
+            }
+            catch (Exception ex)
+            {
+                LogManager.WriteLogEx(LOGLEVEL.WARN, "读取IE UserAgent失败：" + ex.Message);
+                return "";
+            }
+        }
+
+        [DllImport("urlmon.dll", CharSet = CharSet.Ansi)]
+        private static extern int ObtainUserAgentString(int dwOption, StringBuilder pcszUAOut, ref int cbSize);
+
+        public override void OnCanceledDownload(DownloadModel model)
+        {
+            downloadHandler.Cancel(model.Id);
+        }
+
+        public override void OnPausedDownload(DownloadModel model)
+        {
+            downloadHandler.Pause(model.Id);
+        }
+
+        public override void OnResumeDownload(DownloadModel model)
+        {
+            downloadHandler.Resume(model.Id);
         }
 
         private void WebBrowser_Navigated(object sender, WebBrowserNavigatedEventArgs e)
@@ -71,6 +134,11 @@ namespace Browser.BrowserCore.IE
                 return;
             }
             OnAddressChange(e.Url.ToString());
+            // 页面开始加载时执行的脚本
+            foreach (var js in BaseBrowser.LoadStartScripts(e.Url.ToString()))
+            {
+                webBrowser.Document?.InvokeScript("eval", new object[] { js });
+            }
         }
 
         private void WebBrowser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)

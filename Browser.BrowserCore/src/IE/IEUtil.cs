@@ -1,9 +1,13 @@
+using Browser.BrowserCore.Models;
 using Browser.Utils.SysCommon;
 using Microsoft.Win32;
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace Browser.BrowserCore.IE
 {
@@ -123,6 +127,52 @@ namespace Browser.BrowserCore.IE
         }
 
         /// <summary>
+        /// 设置 IE Cookie（含域名、路径、有效期、Secure、HttpOnly），返回是否设置
+        /// </summary>
+        public static bool SetCookie(string url, CookieModel cookie)
+        {
+            var data = new StringBuilder(cookie.Value);
+            if (!StringEx.IsEmpty(cookie.Domain)) data.Append("; domain=" + cookie.Domain);
+            if (!StringEx.IsEmpty(cookie.Path)) data.Append("; path=" + cookie.Path);
+            if (cookie.Expires != null) data.Append("; expires=" + cookie.Expires.Value.ToUniversalTime().ToString("R"));
+            if (cookie.Secure) data.Append("; secure");
+            if (cookie.HttpOnly) data.Append("; httponly");
+            return InternetSetCookieEx(url, cookie.Name, data.ToString(), cookie.HttpOnly ? INTERNET_COOKIE_HTTPONLY : 0, IntPtr.Zero) != 0;
+        }
+
+        /// <summary>
+        /// IE 中该地址的 Cookie（含 HttpOnly）；IE 只给出名称和值
+        /// </summary>
+        public static List<CookieModel> GetCookies(string url)
+        {
+            int size = 0;
+            InternetGetCookieEx(url, null, null, ref size, INTERNET_COOKIE_HTTPONLY, IntPtr.Zero);
+            var data = new StringBuilder(size + 1);
+            if (size == 0 || !InternetGetCookieEx(url, null, data, ref size, INTERNET_COOKIE_HTTPONLY, IntPtr.Zero))
+            {
+                return new List<CookieModel>();
+            }
+            return ParseCookies(new Uri(url).Host, data.ToString());
+        }
+
+        /// <summary>
+        /// 把 Cookie 串（name=value; name2=value2）转为 CookieModel
+        /// </summary>
+        internal static List<CookieModel> ParseCookies(string domain, string cookies)
+        {
+            return cookies.Split(';').Select(a => a.Split(new[] { '=' }, 2)).Where(a => a[0].Trim() != "")
+                .Select(a => new CookieModel { Name = a[0].Trim(), Value = a.Length > 1 ? a[1].Trim() : "", Domain = domain, Path = "/" }).ToList();
+        }
+
+        /// <summary>
+        /// 删除 IE 中该地址的 Cookie，返回删除的个数
+        /// </summary>
+        public static int DeleteCookies(string url)
+        {
+            return GetCookies(url).Count(c => InternetSetCookieEx(url, c.Name, "; expires=Thu, 01 Jan 1970 00:00:00 GMT", INTERNET_COOKIE_HTTPONLY, IntPtr.Zero) != 0);
+        }
+
+        /// <summary>
         /// 打开 Internet 选项
         /// </summary>
         public static void IneternetOption()
@@ -136,6 +186,14 @@ namespace Browser.BrowserCore.IE
                 LogManager.WriteException(LOGLEVEL.ERROR, "打开Internet选项异常：", ex);
             }
         }
+
+        private const int INTERNET_COOKIE_HTTPONLY = 0x2000;
+
+        [DllImport("wininet.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+        private static extern int InternetSetCookieEx(string lpszUrl, string lpszCookieName, string lpszCookieData, int dwFlags, IntPtr dwReserved);
+
+        [DllImport("wininet.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+        private static extern bool InternetGetCookieEx(string lpszUrl, string lpszCookieName, StringBuilder lpszCookieData, ref int lpdwSize, int dwFlags, IntPtr lpReserved);
 
         [DllImport("wininet.dll", CharSet = CharSet.Unicode, SetLastError = true)]
         private static extern bool InternetSetCookie(string lpszUrlName, string lbszCookieName, string lpszCookieData);

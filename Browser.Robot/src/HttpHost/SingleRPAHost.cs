@@ -17,7 +17,8 @@ namespace Browser.Robot.HttpHost
         /// </summary>
         public static void Run(string url, int port)
         {
-            httpServer = new HttpServer(url, port);
+            // 浏览器的接口（/Web/Browser/*、/Tax/*）由浏览器的本地服务提供
+            httpServer = new HttpServer(url, port, true, new[] { "Browser.HttpServer.Core", "Browser.TaxBrowserUI" });
             httpServer.Start("启动Robot服务");
         }
 

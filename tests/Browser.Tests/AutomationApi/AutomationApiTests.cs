@@ -222,6 +222,12 @@ namespace Browser.Tests.AutomationApi
         }
 
         [Fact]
+        public void RobotRoutes_AreNotServedOnTheBrowsersPort()
+        {
+            Assert.Equal(404, Loopback.Send("GET", $"{AutomationApiFixture.Url}:{fixture.Port}/FstpRPA/Ping").Status);
+        }
+
+        [Fact]
         public void WebBrowserRoute_ForASessionWithNoBrowser_AnswersEmpty_AndReachesNoOtherBrowser()
         {
             var reply = Send("POST", "/Web/Browser/NavigateTo", "{\"Session\":\"closed-browser\",\"Url\":\"http://127.0.0.1/\"}");

@@ -72,7 +72,7 @@ namespace Browser.Tests.CA
         [Fact]
         public void IAErrorMessage_ComesFromTheEmbeddedTable()
         {
-            Assert.Equal("证书密码错误", IA.GetErrorMessage(168));
+            Assert.Equal("打开设备失败-未插USBKEY", IA.GetErrorMessage(167));
             Assert.Equal("", IA.GetErrorMessage(-5));
         }
     }

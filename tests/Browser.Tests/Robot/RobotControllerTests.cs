@@ -78,6 +78,8 @@ namespace Browser.Tests.Robot
                 try { ping = RobotFixture.Send(url + "/FstpRPA/Ping"); } catch (WebException) { Thread.Sleep(100); }
             }
             Assert.Equal("Pong", (string)ping?["Data"]);
+            // The browser's automation routes are the browser's own service's.
+            Assert.Equal(404, Loopback.Send("POST", url + "/Web/Browser/status", "{}").Status);
 
             try { RobotFixture.Send(url + "/FstpRPA/Stop", ""); } catch (Exception) { }
 

@@ -121,6 +121,20 @@ namespace Browser.Tests.SwEnvTestTool
             Assert.Equal(new[] { expectedRequest }, server.Requests.Select(r => r.Path));
         }
 
+        [Fact]
+        public void CheckFilesNeedUpdate_EqualVersionAsTheLastKeyNeedsNoUpdate()
+        {
+            var json = "{\r\n  \"Version\": \"1.0.0\",\r\n  \"IncrementVersion\": \"1.2.3\"\r\n}\r\n";
+            foreach (var exe in new[] { "Browser.TaxBrowser.exe", "Browser.Robot.exe" })
+            {
+                TestCompiler.Compile("[assembly: System.Reflection.AssemblyVersion(\"1.2.3\")] class P { static void Main() { } }", Path.Combine(main, exe), true);
+            }
+            Write("Browser.ini", "[Base]\r\nMarketUrl=" + Serve(path => json) + "download/\r\n");
+            Write("UpgradeFlag.ini", "BrowserUpgrade\r\n");
+
+            Assert.False(EnvTestHelper.CheckFilesNeedUpdate());
+        }
+
         [Theory]
         [InlineData("110000", "", "110000")]
         // "00" (not located) falls back to the second service's cityCode.

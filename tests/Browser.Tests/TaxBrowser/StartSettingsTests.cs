@@ -33,6 +33,8 @@ namespace Browser.Tests.TaxBrowser
             var first = StartSettings.Load(dir);
 
             Assert.Equal("Google", first.AppSettings.SE);
+            Assert.Equal(58243, first.ProviderInfo.Port);
+            Assert.Equal("http://127.0.0.1", first.ProviderInfo.Url);
             Assert.Null(first.AppSettings.ShowUIType);
             // The platform chooser rewrites ShowUIType by text, so the key must be in the file.
             var written = JObject.Parse(File.ReadAllText(Path.Combine(dir, "settings.json")));
@@ -40,15 +42,13 @@ namespace Browser.Tests.TaxBrowser
             Assert.True(Directory.Exists(first.UserDataBaseDir));
             Assert.Equal(Process.GetCurrentProcess().Id.ToString(), first.Session);
 
-            written["Url"] = "http://127.0.0.1";
-            written["Port"] = 58243;
+            written["Port"] = 58244;
             written["ShowUIType"] = "3";
             File.WriteAllText(Path.Combine(dir, "settings.json"), written.ToString());
             var second = StartSettings.Load(dir);
 
             Assert.Equal("3", second.AppSettings.ShowUIType);
-            Assert.Equal("http://127.0.0.1", second.ProviderInfo.Url);
-            Assert.Equal(58243, second.ProviderInfo.Port);
+            Assert.Equal(58244, second.ProviderInfo.Port);
             Assert.Equal(second.Session, second.ProviderInfo.ID);
         }
 

@@ -192,7 +192,7 @@ namespace Browser.BrowserUI.Helpers.Browser
         public BaseResult SetCookies(SetCookieCmd cmd)
         {
             var expires = cmd.ExpiresDate == DateTime.MinValue ? DateTime.Now.AddDays(1) : cmd.ExpiresDate;
-            if ((FindTab(cmd)?.BrowserType ?? DefaultBrowserType) == CysaliaBrowserType.Chrome)
+            if (IsChrome(cmd))
             {
                 ChromeSettings.SetCookie(cmd.Url, cmd.CookieName, cmd.CookieData, expires);
             }
@@ -203,23 +203,41 @@ namespace Browser.BrowserUI.Helpers.Browser
             return CustomError.Success;
         }
 
+        /// <summary>
+        /// 设置到内核的 Cookie 存储；地址取 Cookie 的域名和路径，没有域名时为目标标签页的地址
+        /// </summary>
         public BaseResult SetCookieModel(SetCookieModelCmd cmd)
         {
-            return NotDone("SetCookieModel：CookieModel没有定义字段，未设置Cookie，请用SetCookies");
+            var cookie = cmd.Model;
+            var url = cookie.Domain.IsEmpty() ? FindTab(cmd)?.BaseBrowser.LocationURL : (cookie.Secure ? "https://" : "http://") + cookie.Domain.TrimStart('.') + (cookie.Path ?? "/");
+            if (url.IsEmpty()) return NoTab;
+            var set = IsChrome(cmd) ? ChromeSettings.SetCookie(url, cookie) : IEUtil.SetCookie(url, cookie);
+            return set ? CustomError.Success : BaseResult.ErrorResult(CustomError.Sys_Exception.Code, "设置Cookie失败：" + cookie.Name);
         }
 
+        /// <summary>
+        /// Url 为空时读取目标标签页的 document.cookie，否则读取内核中该地址的 Cookie
+        /// </summary>
         public BaseResult GetCookies(CookieCmd cmd)
         {
-            return RunScript(FindTab(cmd), "return document.cookie;");
+            if (cmd.Url.IsEmpty()) return RunScript(FindTab(cmd), "return document.cookie;");
+            return BaseResult.SuccessResult(string.Join("; ", Cookies(cmd).Select(c => c.Name + "=" + c.Value)));
         }
 
         public BaseResult GetCookieModels(CookieCmd cmd)
         {
-            return NotDone("GetCookieModels：CookieModel没有定义字段，未读取Cookie，请用GetCookies");
+            return BaseResult.SuccessResult(Cookies(cmd));
         }
 
+        /// <summary>
+        /// Url 为空时清除目标标签页的 Cookie（脚本），否则删除内核中该地址的 Cookie
+        /// </summary>
         public BaseResult ClearCookies(CookieCmd cmd)
         {
+            if (!cmd.Url.IsEmpty())
+            {
+                return BaseResult.SuccessResult(IsChrome(cmd) ? ChromeSettings.DeleteCookies(cmd.Url) : IEUtil.DeleteCookies(cmd.Url));
+            }
             return RunScript(FindTab(cmd), "var cs=document.cookie.split(';');for(var i=0;i<cs.length;i++){var n=cs[i].split('=')[0].replace(/^\\s+|\\s+$/g,'');if(n)document.cookie=n+'=;expires=Thu, 01 Jan 1970 00:00:00 GMT;path=/';}return '1';");
         }
 
@@ -412,9 +430,15 @@ namespace Browser.BrowserUI.Helpers.Browser
 
         #region 扩展功能
 
+        /// <summary>
+        /// 目标标签页此后的请求使用 UserAgent，为空时恢复内核默认的
+        /// </summary>
         public BaseResult SetUserAgent(SetUserAgentCmd cmd)
         {
-            return NotDone("SetUserAgent：内核封装没有设置UserAgent的接口，未设置");
+            var tab = FindTab(cmd);
+            if (tab == null) return NoTab;
+            tab.BaseBrowser.UserAgent = cmd.UserAgent;
+            return CustomError.Success;
         }
 
         /// <summary>
@@ -433,14 +457,48 @@ namespace Browser.BrowserUI.Helpers.Browser
             }
         }
 
+        /// <summary>
+        /// 整页截图：逐屏滚动页面，截取网页区域拼接
+        /// </summary>
         public BaseResult ScrollCaptureWebPage(BrowserActionCmd cmd)
         {
-            return NotDone("ScrollCaptureWebPage：内核封装没有整页截图的接口，未截图，可用CaptureDom截取元素");
+            var tab = FindTab(cmd);
+            if (tab == null) return NoTab;
+            var size = Eval(tab, "var h=document.documentElement;return Math.max(h.scrollHeight,document.body?document.body.scrollHeight:0)+','+h.clientHeight;");
+            var view = ScreenRect(tab, "var d=document,e={getBoundingClientRect:function(){var h=d.documentElement;return {left:0,top:0,right:h.clientWidth,bottom:h.clientHeight};}};");
+            if (size == null || view == null) return ScriptFailed;
+            var heights = size.Split(',').Select(int.Parse).ToArray();
+            // 页面高度（CSS像素）换算为屏幕像素
+            double scale = view.Value.Height / (double)Math.Max(1, heights[1]);
+            var info = new ImageInfo { Width = view.Value.Width, Height = Math.Max(1, (int)(heights[0] * scale)), ImgFile = Path.Combine(Path.GetTempPath(), "ScrollCapture_" + Guid.NewGuid().ToString("N") + ".png") };
+            using (var bitmap = new Bitmap(info.Width, info.Height))
+            {
+                using (var graphics = Graphics.FromImage(bitmap))
+                {
+                    for (int y = 0; y < heights[0]; y += Math.Max(1, heights[1]))
+                    {
+                        // 最后一屏滚不到 y 时按实际滚动位置放置
+                        var top = Eval(tab, "window.scrollTo(0," + y + ");return ''+(window.pageYOffset||document.documentElement.scrollTop);");
+                        Thread.Sleep(200);
+                        graphics.CopyFromScreen(view.Value.X, view.Value.Y, 0, (int)(double.Parse(top ?? "0", CultureInfo.InvariantCulture) * scale), view.Value.Size);
+                    }
+                }
+                bitmap.Save(info.ImgFile, ImageFormat.Png);
+            }
+            info.ImgBase64 = Convert.ToBase64String(File.ReadAllBytes(info.ImgFile));
+            return BaseResult.SuccessResult(info);
         }
 
+        /// <summary>
+        /// 把目标标签页打印为 PDF（Chrome 内核）
+        /// </summary>
         public BaseResult PrintToPdf(PrintToPdfCmd cmd)
         {
-            return NotDone("PrintToPdf：内核封装没有打印PDF的接口，未生成：" + cmd.Path);
+            var tab = FindTab(cmd);
+            if (tab == null) return NoTab;
+            return tab.BaseBrowser.PrintToPdf(cmd.Path, cmd.ScaleFactor, cmd.Landscape, cmd.BackgroundsEnabled)
+                ? BaseResult.SuccessResult(cmd.Path)
+                : BaseResult.ErrorResult(CustomError.Sys_Exception.Code, "打印PDF失败：" + cmd.Path);
         }
 
         /// <summary>
@@ -515,29 +573,49 @@ namespace Browser.BrowserUI.Helpers.Browser
 
         #region 收集器配置
 
+        /// <summary>
+        /// 目标标签页收集地址包含 Url 的响应内容（Chrome 内核）
+        /// </summary>
         public BaseResult AddRequestFilter(BaseRequestFilterCmd cmd)
         {
-            return NotDone("AddRequestFilter：内核封装没有请求拦截的接口，未监控：" + cmd.Url);
+            var tab = FindTab(cmd);
+            if (tab == null) return NoTab;
+            tab.BaseBrowser.AddRequestFilter(cmd.Url);
+            return CustomError.Success;
         }
 
+        /// <summary>
+        /// 收集到的响应内容，AutoRemove 时取后移除收集器
+        /// </summary>
         public BaseResult GetRequestFilter(GetRequestFilterCmd cmd)
         {
-            return NotDone("GetRequestFilter：内核封装没有请求拦截的接口，没有收集的数据：" + cmd.Url);
+            var bodies = FindTab(cmd)?.BaseBrowser.GetRequestFilter(cmd.Url, cmd.AutoRemove);
+            return bodies == null ? BaseResult.ErrorResult(CustomError.Sys_Exception.Code, "没有此收集器：" + cmd.Url) : BaseResult.SuccessResult(bodies);
         }
 
         public BaseResult RemoveRequestFilter(BaseRequestFilterCmd cmd)
         {
-            return NotDone("RemoveRequestFilter：内核封装没有请求拦截的接口：" + cmd.Url);
+            var tab = FindTab(cmd);
+            if (tab == null) return NoTab;
+            return BaseResult.SuccessResult(tab.BaseBrowser.RemoveRequestFilter(cmd.Url));
         }
 
+        /// <summary>
+        /// 目标标签页中地址包含 Url 的页面开始加载时执行脚本
+        /// </summary>
         public BaseResult AddLoadStartExecJs(LoadStartExecJsCmd cmd)
         {
-            return NotDone("AddLoadStartExecJs：内核封装没有页面加载开始的事件，未添加：" + cmd.Url);
+            var tab = FindTab(cmd);
+            if (tab == null) return NoTab;
+            tab.BaseBrowser.AddLoadStartExecJs(cmd.Url, cmd.JScriptCode);
+            return CustomError.Success;
         }
 
         public BaseResult RemoveLoadStartExecJs(LoadStartExecJsCmd cmd)
         {
-            return NotDone("RemoveLoadStartExecJs：内核封装没有页面加载开始的事件：" + cmd.Url);
+            var tab = FindTab(cmd);
+            if (tab == null) return NoTab;
+            return BaseResult.SuccessResult(tab.BaseBrowser.RemoveLoadStartExecJs(cmd.Url));
         }
 
         #endregion
@@ -571,6 +649,13 @@ namespace Browser.BrowserUI.Helpers.Browser
         private static MainWindow Window => BrowserData.ActiveMainWindow ?? BrowserData.MainWindows.FirstOrDefault();
 
         private static CysaliaBrowserType DefaultBrowserType => BrowserData.AppSettings?.DefaultBrowser == "Chrome" ? CysaliaBrowserType.Chrome : CysaliaBrowserType.IE;
+
+        private static bool IsChrome(BrowserActionCmd cmd) => (FindTab(cmd)?.BrowserType ?? DefaultBrowserType) == CysaliaBrowserType.Chrome;
+
+        /// <summary>
+        /// 内核中 CookieCmd.Url 的 Cookie
+        /// </summary>
+        private static List<CookieModel> Cookies(CookieCmd cmd) => IsChrome(cmd) ? ChromeSettings.GetCookies(cmd.Url) : IEUtil.GetCookies(cmd.Url);
 
         private static BaseResult NoTab => BaseResult.ErrorResult(CustomError.Sys_Exception.Code, "未找到浏览器窗口或目标标签页");
 

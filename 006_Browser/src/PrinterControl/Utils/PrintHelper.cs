@@ -152,6 +152,8 @@ namespace Browser.PrinterControl.Utils
             {
                 frm.page = 0;
                 frm._printDocument.PrinterSettings.PrinterName = frm.cmbPrintNameText;
+                frm._printDocument.DefaultPageSettings.PaperSize = new PaperSize(frm.pagesizeName, frm.width_p, frm.height_p);
+                frm._printDocument.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
                 frm._printDocument.Print();
                 LogManager.WriteLogEx(LOGLEVEL.INFO, "打印完成：" + frm.cmbPrintNameText + "，共" + frm.page_printInfo.Count + "页");
                 return true;
