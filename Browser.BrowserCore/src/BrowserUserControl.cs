@@ -97,7 +97,7 @@ namespace Browser.BrowserCore
         /// <summary>
         /// 请求的 UserAgent：设置的或内核默认的 userAgent，需要时带上浏览器自己的标记；都不需要时为 null
         /// </summary>
-        protected string RequestUserAgent(string url, string userAgent)
+        protected internal string RequestUserAgent(string url, string userAgent)
         {
             userAgent = StringEx.IsEmpty(BaseBrowser.UserAgent) ? userAgent : BaseBrowser.UserAgent;
             if (OnRequestBringFlag(url))

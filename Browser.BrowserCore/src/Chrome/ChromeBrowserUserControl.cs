@@ -98,14 +98,6 @@ namespace Browser.BrowserCore.Chrome
         }
 
         /// <summary>
-        /// 请求的 UserAgent，不需改动时为 null
-        /// </summary>
-        internal string UserAgentFor(string url, string userAgent)
-        {
-            return RequestUserAgent(url, userAgent);
-        }
-
-        /// <summary>
         /// 按下、松开 Ctrl 时报告（Ctrl+滚轮缩放）
         /// </summary>
         public bool OnPreKeyEvent(IWebBrowser chromiumWebBrowser, IBrowser browser, KeyType type, int windowsKeyCode, int nativeKeyCode, CefEventFlags modifiers, bool isSystemKey, ref bool isKeyboardShortcut)

@@ -43,7 +43,7 @@ namespace Browser.BrowserCore.Chrome
 
             protected override CefReturnValue OnBeforeResourceLoad(IWebBrowser chromiumWebBrowser, IBrowser browser, IFrame frame, IRequest request, IRequestCallback callback)
             {
-                var userAgent = owner.UserAgentFor(request.Url, request.GetHeaderByName("User-Agent"));
+                var userAgent = owner.RequestUserAgent(request.Url, request.GetHeaderByName("User-Agent"));
                 if (userAgent != null)
                 {
                     request.SetHeaderByName("User-Agent", userAgent, true);

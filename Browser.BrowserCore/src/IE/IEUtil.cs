@@ -115,7 +115,7 @@ namespace Browser.BrowserCore.IE
                 {
                     url = "http://" + url;
                 }
-                if (!InternetSetCookie(url, name, value + "; expires=" + expires.ToUniversalTime().ToString("R")))
+                if (!SetCookie(url, new CookieModel { Name = name, Value = value, Expires = expires }))
                 {
                     LogManager.WriteLogEx(LOGLEVEL.WARN, $"设置IE Cookie失败：{url} {name}");
                 }
@@ -195,7 +195,5 @@ namespace Browser.BrowserCore.IE
         [DllImport("wininet.dll", CharSet = CharSet.Unicode, SetLastError = true)]
         private static extern bool InternetGetCookieEx(string lpszUrl, string lpszCookieName, StringBuilder lpszCookieData, ref int lpdwSize, int dwFlags, IntPtr lpReserved);
 
-        [DllImport("wininet.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-        private static extern bool InternetSetCookie(string lpszUrlName, string lbszCookieName, string lpszCookieData);
     }
 }
