@@ -213,9 +213,9 @@ namespace Browser.ApiMedium
             {
                 return YCApiUtil.QueryObnelixInfraCustomerByUserId(userId);
             }
-            // khMc, zzsnslx and nsrsbh are not forwarded. Empty filters are sent instead, and the
+            // khMc, zzsnslx and nsrsbh are forwarded as filters, and the
             // large default pageSize effectively fetches all records in one page.
-            return SapAPI.QueryObnelixInfraCustomerByUserId(userId, "", "", "", hasZh, hasPwd, pageIndex, pageSize);
+            return SapAPI.QueryObnelixInfraCustomerByUserId(userId, khMc, zzsnslx, nsrsbh, hasZh, hasPwd, pageIndex, pageSize);
         }
 
         public static List<YcOrganization> GetOrganizations(this ApiForCall api, SapUser sapuser)

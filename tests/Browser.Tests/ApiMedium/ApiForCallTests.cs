@@ -54,6 +54,14 @@ namespace Browser.Tests.ApiMedium
             Assert.DoesNotContain(customers, c => c.khKhxxId == "KH004");
         }
 
+        [Fact]
+        public void QueryObnelixInfraCustomerByUserId_SendsTheFilters()
+        {
+            var user = LoginAs("zhangsan", "Zs@123456", ServerType.CYRORIA);
+
+            Assert.Equal(new[] { "KH002", "KH003" }, api.QueryObnelixInfraCustomerByUserId(null, "2", null, userId: user.UserId).Select(c => c.khKhxxId));
+        }
+
         [Theory]
         [InlineData(ServerType.CYRORIA)]
         [InlineData(ServerType.BFIP)]
