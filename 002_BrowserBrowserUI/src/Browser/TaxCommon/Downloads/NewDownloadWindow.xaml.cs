@@ -161,6 +161,7 @@ namespace Browser.TaxCommon.Downloads
         {
             StaticFunctions.WriteClickLogToServer?.Invoke(3, "下载确认：" + this.vm.DownloadLink);
             var savePath = this.comboBox.SelectedValue as string;
+            if (string.IsNullOrEmpty(savePath)) { return; }
             // This avoids a doubled separator. For example, "C:\" + "a.txt" gives "C:\a.txt", and
             // "D:\dl" gives "D:\dl\a.txt".
             savePath = savePath.EndsWith("\\") ? savePath + vm.FileName : savePath + "\\" + vm.FileName;
