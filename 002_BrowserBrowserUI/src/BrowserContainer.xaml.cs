@@ -294,8 +294,11 @@ namespace Browser.BrowserUI
             // Set on every engine build, not only the first.
             BrowserData.BrowserInited = true;
 
-            // These subscribe to the shared download tool on every call, so switching engines adds
-            // another set of handlers each time.
+            // These subscribe to the shared download tool on every call; any earlier set is removed
+            // first so only one set stays attached.
+            DownloadTool.GetInstance().DownloadCancelledHandler -= BrowserControl_DownloadCancelledHandler;
+            DownloadTool.GetInstance().DownloadPausedHandler -= BrowserControl_DownloadPausedHandler;
+            DownloadTool.GetInstance().DownloadResumedHandler -= BrowserControl_DownloadResumedHandler;
             DownloadTool.GetInstance().DownloadCancelledHandler += BrowserControl_DownloadCancelledHandler;
             DownloadTool.GetInstance().DownloadPausedHandler += BrowserControl_DownloadPausedHandler;
             DownloadTool.GetInstance().DownloadResumedHandler += BrowserControl_DownloadResumedHandler;
@@ -541,6 +544,9 @@ namespace Browser.BrowserUI
             try
             {
                 // Every error is swallowed so disposal never throws from a closing tab.
+                DownloadTool.GetInstance().DownloadCancelledHandler -= BrowserControl_DownloadCancelledHandler;
+                DownloadTool.GetInstance().DownloadPausedHandler -= BrowserControl_DownloadPausedHandler;
+                DownloadTool.GetInstance().DownloadResumedHandler -= BrowserControl_DownloadResumedHandler;
                 if (BrowserControl != null)
                 {
                     if (!BrowserControl.IsDisposed)
