@@ -754,9 +754,9 @@ namespace Browser.BrowserUI.Controls
                         MaskHelper.ShowMaskDialog(customNoticeControl, maskOpactity: 0.5);
                         if (isNeedDeleted)
                         {
-                            // With the header box checked every loaded row goes, and isALL tells
-                            // DeletedRecord to clear the whole time range, not just the listed
-                            // ids.
+                            // With the header box checked every loaded row goes; when no search
+                            // is active, isALL tells DeletedRecord to clear the whole time range,
+                            // not just the listed ids.
                             if (parentcb.IsChecked.HasValue && parentcb.IsChecked.Value)
                             {
                                 {
@@ -764,7 +764,7 @@ namespace Browser.BrowserUI.Controls
                                     //隐藏数据
                                     historyListBox.Visibility = Visibility.Collapsed;
                                     noSearchImage.Visibility = Visibility.Collapsed;
-                                    isALL = true;
+                                    isALL = string.IsNullOrWhiteSpace(searchTxb.Text);
                                 }
                             }
                             else
