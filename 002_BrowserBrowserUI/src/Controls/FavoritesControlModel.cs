@@ -209,11 +209,11 @@ namespace Browser.BrowserUI.Controls
             else if (File.Exists(imagePath + ".png"))
             {
                 var imageBytes = File.ReadAllBytes(imagePath + ".png");
-                tileImage = imagePath + ".ico";
+                tileImage = imagePath + ".png";
             }
             else if (File.Exists(imagePath + ".jpg"))
             {
-                tileImage = imagePath + ".ico";
+                tileImage = imagePath + ".jpg";
             }
 
             return tileImage;
