@@ -22,8 +22,8 @@ namespace Browser.BrowserUI.Controls.HintUI
         public double Interval { get; private set; }
 
         /// <summary>
-        /// With Interval still 0 from the exception constructor, Window_Loaded assigns an interval
-        /// of 0, which System.Timers.Timer rejects with an exception.
+        /// When Interval is still 0, Window_Loaded falls back to the default of 3000 ms, because
+        /// System.Timers.Timer rejects an interval of 0.
         /// </summary>
         System.Timers.Timer myTimer = new System.Timers.Timer();
 
@@ -67,7 +67,7 @@ namespace Browser.BrowserUI.Controls.HintUI
         void Window_Loaded(object sender, RoutedEventArgs e)
         {
             myTimer.Elapsed += new ElapsedEventHandler(TimerEventProcessor);
-            myTimer.Interval = Interval;
+            myTimer.Interval = Interval > 0 ? Interval : 3000;
             myTimer.Start();
         }
 
