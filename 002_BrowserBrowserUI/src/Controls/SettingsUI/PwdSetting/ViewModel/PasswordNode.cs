@@ -102,7 +102,7 @@ namespace Browser.BrowserUI.Controls.SettingsUI.PwdSetting.ViewModel
                                         // When this removal emptied the group, the detail view
                                         // closes and the group leaves the list; the current group
                                         // is cleared last because the removal still needs it.
-                                        if (PasswordSettingViewModel.Instance.CurrenPasswordGroup.PasswordNodes.Count == 0)
+                                        if (PasswordSettingViewModel.Instance.CurrenPasswordGroup != null && PasswordSettingViewModel.Instance.CurrenPasswordGroup.PasswordNodes.Count == 0)
                                         {
                                             PasswordSettingViewModel.Instance.DetailShow = "Collapsed";
                                             PasswordSettingViewModel.Instance.PasswordGroups.Remove(PasswordSettingViewModel.Instance.CurrenPasswordGroup);
