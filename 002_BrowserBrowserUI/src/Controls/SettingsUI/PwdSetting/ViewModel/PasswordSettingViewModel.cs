@@ -290,6 +290,7 @@ namespace Browser.BrowserUI.Controls.SettingsUI.PwdSetting.ViewModel
             {
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                 {
+                    PasswordGroups.Clear();
                     s.Result.ForEach(a =>
                     {
                         PasswordGroups.Add(a);
@@ -346,7 +347,7 @@ namespace Browser.BrowserUI.Controls.SettingsUI.PwdSetting.ViewModel
                             // count string gives 28.
                             int titleMaxLen = 20;
                             int letterWidth = 14;
-                            int titleMax = grouplist.Max(a => a.Title.Length);
+                            int titleMax = grouplist.Max(a => a.Title?.Length ?? 0);
                             int pwdNumMax = grouplist.Max(a => a.CountStr.Length);
                             titleMax = titleMax > titleMaxLen ? titleMaxLen : titleMax;
 
