@@ -117,7 +117,7 @@ namespace Browser.BrowserUI.Downloads
             else if (!downloadModel.IsInProgress && !downloadModel.IsCancelled && !downloadModel.IsComplete && downloadModel.CurrentSpeed == 0)
             {
                 downloadModel1.IsCanCancelled = false;
-                downloadModel1.Status = DownloadStatus.下载完成;
+                downloadModel1.Status = DownloadStatus.下载失败;
                 Helpers.BrowserDbBusiness.InsertDownloadCompleteModel(downloadModel1.FullPath, downloadModel1.Url, downloadModel1.OriginalUrl, downloadModel1.MimeType, downloadModel1.TotalBytes, downloadModel1.EndTime.GetValueOrDefault(), downloadModel1.StartTime.GetValueOrDefault(), downloadModel1.Status);
                 DownloadFailedHandler?.Invoke(downloadModel);
                 DownloadDict.Remove(downloadModel.Id);

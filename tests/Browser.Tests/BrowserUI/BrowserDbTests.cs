@@ -146,6 +146,27 @@ namespace Browser.Tests.BrowserUI
         }
 
         [Fact]
+        public void Downloads_FailedDownloadIsRecordedAsFailed()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "dl_" + Guid.NewGuid().ToString("N") + ".pdf");
+            var download = new DownloadModel { Id = Guid.NewGuid().ToString("N"), FullPath = path, Url = "http://127.0.0.1/b.pdf", OriginalUrl = "http://127.0.0.1/b.pdf", StartTime = DateTime.Now, EndTime = DateTime.Now };
+            var tool = DownloadTool.GetInstance();
+            try
+            {
+                tool.BeginDownloadFile(download);
+                // Neither in progress, cancelled nor complete, and no speed: the download failed.
+                Assert.True(tool.DownloadFile(new DownloadModel { Id = download.Id }));
+
+                Assert.Equal(DownloadStatus.下载失败, download.Status);
+                Assert.Equal((int)DownloadStatus.下载失败, BrowserDbBusiness.BrowserDb.QuerySqlString<DownloadDataBaseModel>("select * from DownloadDataBaseModels").Single(a => a.FullPath == path).Status);
+            }
+            finally
+            {
+                Assert.Equal(1, BrowserDbBusiness.DeleteDownloadCompleteModelsTable(path));
+            }
+        }
+
+        [Fact]
         public void SavedPasswords_EditAndDelete()
         {
             var host = Guid.NewGuid().ToString("N") + ".example";
