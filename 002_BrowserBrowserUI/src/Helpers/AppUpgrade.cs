@@ -40,6 +40,19 @@ namespace Browser.BrowserUI.Helpers {
         }
 
         /// <summary>
+        /// 按段比较版本号
+        /// </summary>
+        private static int CompareVersion(string a, string b) {
+            string[] x = a.Split('.'), y = b.Split('.');
+            for (int i = 0; i < Math.Max(x.Length, y.Length); i++) {
+                long p = i < x.Length ? long.Parse(x[i]) : 0;
+                long q = i < y.Length ? long.Parse(y[i]) : 0;
+                if (p != q) return p.CompareTo(q);
+            }
+            return 0;
+        }
+
+        /// <summary>
         /// 浏览器更新程序升级，旧版本在升级时会更新掉
         /// </summary>
         public static int UpdateExeUpgrade() {
@@ -59,9 +72,7 @@ namespace Browser.BrowserUI.Helpers {
                     if (FileUtil.DownloadFile(serverUrl + upgradeFlag + ".json", localJsonPath)) {
                         if (File.Exists(localJsonPath)) {
                             JObject localJson = JObject.Parse(File.ReadAllText(localJsonPath));
-                            long cur = long.Parse(string.Join("", currentVersion.Split('.')));
-                            long server = long.Parse(string.Join("", localJson["Version"].ToString().Split('.')));
-                            if (cur >= server) {
+                            if (CompareVersion(currentVersion, localJson["Version"].ToString()) >= 0) {
                                 //如果本地版本大于等于服务器版本
                                 LogManager.Info("当前更新程序版本已是最新版本：" + currentVersion);
                             }
@@ -153,9 +164,7 @@ namespace Browser.BrowserUI.Helpers {
                 if (FileUtil.DownloadFile(serverUrl + "BrowserDaemonUpdate.json", jsonPath) && File.Exists(jsonPath)) { //下载守护进程升级配置文件
                     JObject daemonServerJson = JObject.Parse(File.ReadAllText(jsonPath));
                     string localVersion = FileVersionInfo.GetVersionInfo(daemonExe).ProductVersion;
-                    long cur = long.Parse(string.Join("", localVersion.Split('.')));
-                    long server = long.Parse(string.Join("", daemonServerJson["IncrementVersion"].ToString().Split('.')));
-                    if (cur >= server) {
+                    if (CompareVersion(localVersion, daemonServerJson["IncrementVersion"].ToString()) >= 0) {
                         LogManager.WriteLogEx(LOGLEVEL.S_INFO, "当前守护进程已是最新版本：" + localVersion);
                     }
                     else {
@@ -211,9 +220,7 @@ namespace Browser.BrowserUI.Helpers {
                 if (FileUtil.DownloadFile(serverUrl, jsonPath)) {
                     if (File.Exists(jsonPath)) {
                         JObject file = JObject.Parse(File.ReadAllText(jsonPath));
-                        long cur = long.Parse(string.Join("", appVersion.Split('.')));
-                        long server = long.Parse(string.Join("", file["IncrementVersion"].ToString().Split('.')));
-                        if (cur >= server) {    //如果本地版本大于等于服务器版本
+                        if (CompareVersion(appVersion, file["IncrementVersion"].ToString()) >= 0) {    //如果本地版本大于等于服务器版本
                             result = "当前版本已是最新版本：" + appVersion;
                             LogManager.WriteLogEx(LOGLEVEL.S_INFO, result);
                         }
