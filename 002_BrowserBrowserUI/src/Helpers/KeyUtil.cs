@@ -11,9 +11,9 @@ namespace Browser.BrowserUI.Helpers
         /// </summary>
         public static void KeyToChar(Key key, ref KeyProp keyProp, bool downCap = false, bool downShift = false)
         {
-            // up is never set to true, so caps reduces to isShift unless downCap is passed. Caps
-            // Lock state is not read.
-            bool up = false;
+            // up follows the Caps Lock toggle state, so caps is Caps Lock xor isShift unless
+            // downCap is passed.
+            bool up = Keyboard.IsKeyToggled(Key.CapsLock);
             bool caps;
 
             keyProp.key = key;
