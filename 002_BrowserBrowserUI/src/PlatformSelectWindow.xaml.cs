@@ -60,9 +60,8 @@ namespace Browser.BrowserUI
         private void hszPlatform_PreviewMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             var curPath = ProcessUtil.GetCurExePath();
-            // The file is read relative to the current working directory but written under the
-            // executable's folder; the two match only when they are the same directory.
-            string curSetting = File.ReadAllText("settings.json");
+            // The file is read and written under the executable's folder.
+            string curSetting = File.ReadAllText(Path.Combine(curPath,"settings.json"));
             ChangeShowUIType(curSetting,Path.Combine(curPath,"settings.json"),"1");
             // The helper process is stopped after the settings are saved.
             ProcessUtil.Kill("Browser.Robot.exe");
@@ -72,7 +71,7 @@ namespace Browser.BrowserUI
         private void hyPlatform_PreviewMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             var curPath = ProcessUtil.GetCurExePath();
-            string curSetting = File.ReadAllText("settings.json");
+            string curSetting = File.ReadAllText(Path.Combine(curPath, "settings.json"));
             ChangeShowUIType(curSetting, Path.Combine(curPath, "settings.json"), "3");
             ProcessUtil.Kill("Browser.Robot.exe");
             Hide();
