@@ -275,11 +275,11 @@ namespace Browser.PrintControl.Frm
             try
             {
                 int index = -1;
-                // Invoice lookups match on printer name only, so an entry of any type with that
-                // name counts; other types also need the type to match.
+                // Invoice lookups match on printer name with an invoice or empty type, so untyped
+                // entries count; other types also need the type to match.
                 if (type == FrmPrintType.Invoice)
                 {
-                    index = _printerConfig.FindIndex(x => x.Name == cmbPrintNameText);
+                    index = _printerConfig.FindIndex(x => x.Name == cmbPrintNameText && (string.IsNullOrEmpty(x.type) || x.type == ConvertUtil.ConvertInvoiceType(type)));
                 }
                 else
                 {
@@ -326,7 +326,7 @@ namespace Browser.PrintControl.Frm
                     _printerConfig.FindAll(x => string.IsNullOrEmpty(x.type) || !string.IsNullOrEmpty(x.type) && x.type == ConvertUtil.ConvertInvoiceType(type)).ToList().ForEach(x => { x.isPreUse = false; });
                     // Every other entry of this type is unmarked first so only the chosen printer
                     // stays marked as last used for this type.
-                    index = _printerConfig.FindIndex(x => x.Name == cmbPrintNameText);
+                    index = _printerConfig.FindIndex(x => x.Name == cmbPrintNameText && (string.IsNullOrEmpty(x.type) || x.type == ConvertUtil.ConvertInvoiceType(type)));
                 }
                 else
                 {
@@ -339,8 +339,8 @@ namespace Browser.PrintControl.Frm
                     printer.leftMargin = left;
                     printer.TopMargin = top;
                     printer.isPreUse = true;
-                    // An invoice match found by name alone is retyped here, so a name match from
-                    // another type is taken over as invoice.
+                    // An invoice match may be untyped, so the type is set here and an untyped
+                    // entry is taken over as invoice.
                     printer.type = ConvertUtil.ConvertInvoiceType(type);
                 }
                 else
