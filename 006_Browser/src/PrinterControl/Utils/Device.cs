@@ -207,7 +207,7 @@ namespace Browser.PrinterControl.Utils
                 if (string.IsNullOrEmpty(robotVersion))
                 {
                     var executePath = ProcessUtil.GetCurExePath();
-                    var robotFilePath = Path.Combine(executePath, "Browser.Robot.exe");
+                    var robotFilePath = Path.Combine(Directory.GetParent(executePath).FullName, "Browser.Robot.exe");
 
                     if (File.Exists(robotFilePath))
                     {
