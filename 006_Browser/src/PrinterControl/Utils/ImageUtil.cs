@@ -34,14 +34,12 @@ namespace Browser.PrinterControl.Utils
             try
             {
                 byte[] bytes = Convert.FromBase64String(base64String);
-                using (MemoryStream ms = new MemoryStream(bytes, 0, bytes.Length))
-                {
-                    ms.Write(bytes, 0, bytes.Length);
-                    // The stream stays open only inside the using block. GDI+ images loaded from a
-                    // stream generally need that stream to stay alive while the image is used.
-                    Image img = Image.FromStream(ms, true);
-                    return img;
-                }
+                MemoryStream ms = new MemoryStream(bytes, 0, bytes.Length);
+                ms.Write(bytes, 0, bytes.Length);
+                // The stream is left open. GDI+ images loaded from a stream generally need that
+                // stream to stay alive while the image is used.
+                Image img = Image.FromStream(ms, true);
+                return img;
             }
             catch (Exception)
             {
