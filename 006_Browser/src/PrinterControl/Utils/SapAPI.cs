@@ -504,7 +504,7 @@ namespace Browser.PrinterControl.Utils
             {
                 if (File.Exists(filepath))
                 {
-                    environmentString = File.ReadAllText(filepath);
+                    environmentString = File.ReadAllText(filepath).Trim();
                 }
             }
             catch (Exception e)
