@@ -216,7 +216,7 @@ namespace Browser.Robot.Controllers
                 string exeName = "Browser.PrinterControl";
                 System.Threading.Thread.Sleep(10);
 
-                string exePath = Path.Combine(Directory.GetCurrentDirectory(), "Printer", exeName + ".exe");
+                string exePath = Path.Combine(ProcessUtil.GetCurExePath(), "Printer", exeName + ".exe");
                 if (!File.Exists(exePath))
                 {
                     LogManager.WriteLogEx(LOGLEVEL.ERROR, $"OpenPrinter =>{exePath}不存在");

@@ -191,14 +191,21 @@ namespace Browser.Tests.Robot
         {
             InTempFolder(dir =>
             {
-                var printer = Directory.CreateDirectory(Path.Combine(dir, "Printer")).FullName;
-                TestCompiler.Compile(RecordArgs, Path.Combine(printer, "Browser.PrinterControl.exe"), true);
+                var printer = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Printer")).FullName;
+                try
+                {
+                    TestCompiler.Compile(RecordArgs, Path.Combine(printer, "Browser.PrinterControl.exe"), true);
 
-                Assert.Equal(0, Code(path, body));
+                    Assert.Equal(0, Code(path, body));
 
-                var call = JObject.Parse(WaitArgs(printer));
-                Assert.Equal(typeCode, (int)call["TypeCode"]);
-                Assert.True(JToken.DeepEquals(JObject.Parse(body), JObject.Parse((string)call["CallJson"])));
+                    var call = JObject.Parse(WaitArgs(printer));
+                    Assert.Equal(typeCode, (int)call["TypeCode"]);
+                    Assert.True(JToken.DeepEquals(JObject.Parse(body), JObject.Parse((string)call["CallJson"])));
+                }
+                finally
+                {
+                    Directory.Delete(printer, true);
+                }
             });
         }
 
