@@ -370,7 +370,7 @@ namespace Browser.CA.ShangHai
             /// <param name="totalDevNum"></param>
             /// <param name="devType"></param>
             /// <returns></returns>
-            [DllImport("SafeEngine.dll", EntryPoint = "SEH_GetCertDetail", ExactSpelling = true,
+            [DllImport("SafeEngine.dll", ExactSpelling = true,
             CallingConvention = CallingConvention.Cdecl)]
             public static extern CAErr SEH_GetDeviceList(
             UInt32 hSE,
@@ -1340,7 +1340,7 @@ namespace Browser.CA.ShangHai
                 byte[] srcData = ascii.GetBytes(src);
                 byte[] tmpData = new byte[(srcData.Length) * 2];
                 UInt32 inlen = (UInt32)(srcData.Length);
-                UInt32 outlen = (UInt32)(tmpData.Length) * 2;
+                UInt32 outlen = (UInt32)(tmpData.Length);
                 caRet = CA.SEH_EncryptData(hSE, srcData, inlen, tmpData, ref outlen, sdbiKey);
 
                 if (caRet == CAErr.SE_SUCCESS)
