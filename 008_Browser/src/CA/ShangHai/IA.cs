@@ -314,7 +314,7 @@ namespace Browser.CA.ShangHai
               /* OUT */ cert, ref certLen);
         }
         /// <summary>
-        /// Reads certificate 1 and certificate 2 into the same buffer. All detail fields are then
+        /// Reads certificate 1 and certificate 2 into separate buffers. All detail fields are then
         /// decoded from certificate 1 using its length, len.
         /// </summary>
         public static AllCertInfo GetIAInfos()
@@ -345,10 +345,12 @@ namespace Browser.CA.ShangHai
             inf.YongHu_Der=Convert.FromBase64String(Marshal.PtrToStringAnsi(hOutB64Cert, (int)b64Len));
             Marshal.FreeHGlobal(hOutB64Cert);
             uint qLen = 2000;
-            // This read overwrites the buffer, so certificate 1's detail fields are decoded from
-            // these bytes while still using len.
+            // Certificate 2 is read into its own buffer, so certificate 1's detail fields are
+            // still decoded from hCert using len.
+            IntPtr hQCert = Marshal.AllocHGlobal((int)qLen);
             ret = ReadCert(
-              hCert, 2, ref qLen);
+              hQCert, 2, ref qLen);
+            Marshal.FreeHGlobal(hQCert);
             if (ret != 0)
             {
                 Marshal.FreeHGlobal(hCert);
