@@ -24,7 +24,7 @@ namespace Browser.CYRERIO
                 // Both settings are process-wide and stay in force after this call. They affect
                 // every later HTTPS request the process makes, not just this one.
                 ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(CheckValidationResult);
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 WebClient webClient = new WebClient
                 {
                     Encoding = Encoding.UTF8
