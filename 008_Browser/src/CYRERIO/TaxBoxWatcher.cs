@@ -83,6 +83,7 @@ namespace Browser.CYRERIO
         public void StartWatch()
         {
             deviceNotifier.OnDeviceNotify += OnDeviceNotify;
+            deviceNotifier.Enabled = true;
         }
 
         /// <summary>
