@@ -84,9 +84,11 @@ public class WMI_USB
                             {
                                 foreach (ManagementObject DevObject in DevCollection)
                                 {
-                                    // Throws if the entity has no ClassGuid, which aborts the
-                                    // whole enumeration rather than skipping that device.
-                                    Guid tmpGuid = new Guid(DevObject["ClassGuid"] as string);
+                                    // An entity without a ClassGuid is skipped.
+                                    string tmpGuidStr = DevObject["ClassGuid"] as string;
+                                    if (tmpGuidStr == null)
+                                        continue;
+                                    Guid tmpGuid = new Guid(tmpGuidStr);
 
                                     // Guid.Empty turns the class filter off.
                                     if (ClassGuid != Guid.Empty && ClassGuid != tmpGuid)
@@ -151,7 +153,10 @@ public class WMI_USB
                     {
                         foreach (ManagementObject DevObject in DevCollection)
                         {
-                            Guid tmpGuid = new Guid(DevObject["ClassGuid"] as string);
+                            string tmpGuidStr = DevObject["ClassGuid"] as string;
+                            if (tmpGuidStr == null)
+                                continue;
+                            Guid tmpGuid = new Guid(tmpGuidStr);
 
                             DevInfoEntity devInfo = new DevInfoEntity();
                             devInfo.PNPDeviceID = DevObject["PNPDeviceID"] as string;
