@@ -53,11 +53,15 @@ namespace Browser.TaxControl.Automation
             LogManager.WriteLogEx(LOGLEVEL.INFO, "启动开票软件" + softName + "完成...");
 
             // Searched twice at 15 seconds each; if both attempts fail, loginWindow is null and
-            // the XPath lookups below throw.
+            // an error result is returned.
             AutomationElement loginWindow = RPAWait.WaitWindow(WinAutomation.automation.GetDesktop(), "LoginForm", "税控发票开票软件", 15, 100);
             if (loginWindow == null)
             {
                 loginWindow = RPAWait.WaitWindow(WinAutomation.automation.GetDesktop(), "LoginForm", "税控发票开票软件", 15, 100);
+            }
+            if (loginWindow == null)
+            {
+                return CustomError.SK_ProcessStartTimeout;
             }
 
             // The XPath indexes depend on the exact control layout of the login form: Edit[2]
@@ -89,6 +93,10 @@ namespace Browser.TaxControl.Automation
             }
 
             var window = RPAWait.WaitWindow(WinAutomation.automation.GetDesktop(), "MDIMainForm", "增值税发票税控开票软件（金税盘版）", 15, 100);
+            if (window == null)
+            {
+                return CustomError.SK_ProcessStartTimeout;
+            }
             // 选择发票卷
             window.FindFirstByXPath("/ToolBar/Button[2]").AsMenuItem().Invoke();
             Wait.UntilInputIsProcessed();
@@ -104,6 +112,10 @@ namespace Browser.TaxControl.Automation
             LogManager.WriteLogEx(LOGLEVEL.INFO, "菜单栏选择【普通发票填开】");
 
             var window2 = RPAWait.WaitWindow(window, "JSFPJSelect", "发票卷选择", 15, 100);
+            if (window2 == null)
+            {
+                return CustomError.SK_ProcessStartTimeout;
+            }
 
             //查询票种列表中的数量，为1则可以选择，大于1则不选中
             var dgv = window2.FindFirstByXPath("/Pane/Pane/Table").AsDataGridView();
@@ -131,6 +143,10 @@ namespace Browser.TaxControl.Automation
 
             //然后再选择票种确认
             var window3 = RPAWait.WaitWindow(window, "StartConfirmForm", "发票号码确认", 15, 100);
+            if (window3 == null)
+            {
+                return CustomError.SK_ProcessStartTimeout;
+            }
             var btnkpqr = window3.FindFirstDescendant("but_ok").AsButton();
             btnkpqr.Invoke();
             LogManager.WriteLogEx(LOGLEVEL.INFO, "发票号码确认完成，结束登录...");
