@@ -61,6 +61,10 @@ namespace Browser.Update
                         var arr = Args[1].Split('|');
                         const string dllName = "Browser.BrowserCore.dll";//chrome内核替换文件名
                         var chromeVer = arr[1];
+                        if (!Directory.Exists(Path.Combine(path, "ceflib" + chromeVer)))
+                        {
+                            throw new DirectoryNotFoundException("谷歌内核包不存在：ceflib" + chromeVer);
+                        }
 
                         LogManager.WriteLogEx(LOGLEVEL.INFO, "切换谷歌内核到 " + chromeVer + " 版本");
                         using (var fs = new FileStream(Path.Combine(path, chromeVer, dllName), FileMode.Open, FileAccess.Read))
@@ -81,8 +85,8 @@ namespace Browser.Update
 
                         // Order matters here. The current ceflib is renamed away first, so the
                         // name is free when the target copy moves in. For example, "old|new" turns
-                        // ceflib into ceflibold and ceflibnew into ceflib. If ceflibnew is absent,
-                        // no ceflib folder remains.
+                        // ceflib into ceflibold and ceflibnew into ceflib. ceflibnew was confirmed
+                        // to exist before the library was replaced.
                         if (Directory.Exists(targetPackPath))
                         {
                             LogManager.WriteLogEx(LOGLEVEL.INFO, "备份谷歌内核包：" + arr[0]);
