@@ -126,7 +126,7 @@ namespace Browser.Utils.Business
             try
             {
                 string value = xfmc;
-                if (digest.Contains("代开"))
+                if (digest.Contains("代开") && (digest.Contains("姓名:") || digest.Contains("姓名：")))
                 {
                     string str = digest.Contains("姓名:") ? "姓名:" : "姓名：";
                     value = digest.Substring(digest.IndexOf(str) + str.Length);
@@ -146,9 +146,13 @@ namespace Browser.Utils.Business
                             {
                                 str = value.Contains("电话") ? "电话" : " ";
                             }
+                            else
+                            {
+                                str = Environment.NewLine;
+                            }
 
                             // The value is cut at the first marker found: a carrier ID, an issuer
-                            // ID, or a phone number. Punctuation is then stripped from what
+                            // ID, a phone number, or a newline. Punctuation is then stripped from what
                             // remains.
                             value = value.Substring(0, value.IndexOf(str));
                             value = new string((from c in value

@@ -1,3 +1,4 @@
+using System;
 using Browser.Utils.Business;
 using Xunit;
 
@@ -41,6 +42,7 @@ namespace Browser.Tests.BrowserUtils
         public void PersonalAgentInvoice_ReadsNameAndId()
         {
             Assert.Equal("张三", DkFpUtil.GetGrDKXfmc("税务局", "代开 姓名：张三电话123"));
+            Assert.Equal("李四", DkFpUtil.GetGrDKXfmc("税务局", "代开 姓名：李四" + Environment.NewLine + "备注"));
             Assert.Equal("11010119900101123X", DkFpUtil.GetGrDKXfzh("x", "身份证号：11010119900101123X 电话"));
             Assert.Equal("x", DkFpUtil.GetGrDKXfzh("x", "身份证号：123"));
         }
