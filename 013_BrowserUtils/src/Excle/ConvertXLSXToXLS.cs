@@ -71,12 +71,13 @@ namespace Browser.Utils.Excle
         private static void CopyRow(XSSFSheet srcSheet, HSSFSheet destSheet, XSSFRow srcRow, HSSFRow destRow, Dictionary<int, XSSFCellStyle> styleMap, HSSFWorkbook retVal)
         {
             // This list is rebuilt for every row, so it only stops repeats within one row. A
-            // region spanning several rows is found again on each of its rows.
+            // region spanning several rows is found again on each of its rows, and is added only
+            // if the destination sheet does not hold it yet.
             List<CellRangeAddress> mergedRegions = new List<CellRangeAddress>();
             destRow.Height = srcRow.Height;
             // LastCellNum is one past the last cell, so the final j finds no source cell and is
             // skipped by the null check.
-            for (int j = srcRow.FirstCellNum; j <= srcRow.LastCellNum; j++)
+            for (int j = Math.Max(0, (int)srcRow.FirstCellNum); j <= srcRow.LastCellNum; j++)
             {
                 XSSFCell oldCell = (XSSFCell)srcRow.GetCell(j);
                 HSSFCell newCell = (HSSFCell)destRow.GetCell(j);
@@ -95,7 +96,7 @@ namespace Browser.Utils.Excle
                     if (mergedRegion != null)
                     {
                         CellRangeAddress newMergedRegion = new CellRangeAddress(mergedRegion.FirstRow, mergedRegion.LastRow, mergedRegion.FirstColumn, mergedRegion.LastColumn);
-                        if (IsNewMergedRegion(newMergedRegion, mergedRegions))
+                        if (IsNewMergedRegion(newMergedRegion, mergedRegions) && !IsMergedInSheet(destSheet, newMergedRegion))
                         {
                             mergedRegions.Add(newMergedRegion);
                             destSheet.AddMergedRegion(newMergedRegion);
@@ -223,6 +224,20 @@ namespace Browser.Utils.Excle
             // Contains relies on how CellRangeAddress compares for equality; if that is reference
             // equality, this is always true for a freshly built region.
             return !mergedRegions.Contains(newMergedRegion);
+        }
+
+        private static bool IsMergedInSheet(HSSFSheet sheet, CellRangeAddress region)
+        {
+            for (int i = 0; i < sheet.NumMergedRegions; i++)
+            {
+                CellRangeAddress merged = sheet.GetMergedRegion(i);
+                if (merged.FirstRow == region.FirstRow && merged.LastRow == region.LastRow
+                    && merged.FirstColumn == region.FirstColumn && merged.LastColumn == region.LastColumn)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using Browser.CoreModels.Entities;
 using Browser.Utils.Excle;
 using NPOI.SS.UserModel;
+using NPOI.SS.Util;
 using NPOI.XSSF.UserModel;
 using Xunit;
 
@@ -87,6 +88,7 @@ namespace Browser.Tests.BrowserUtils
             {
                 source = new XSSFWorkbook(fs);
             }
+            source.GetSheetAt(0).AddMergedRegion(new CellRangeAddress(0, 1, 2, 2));
             var xls = ConvertXLSXToXLS.ConvertWorkbookXSSFToHSSF(source);
             var xlsPath = Path.Combine(dir, "dst.xls");
             using (var fs = File.Create(xlsPath))
@@ -96,6 +98,7 @@ namespace Browser.Tests.BrowserUtils
 
             Assert.Equal("发票", xls.GetSheetAt(0).SheetName);
             Assert.Equal("号码", xls.GetSheetAt(0).GetRow(0).GetCell(0).StringCellValue);
+            Assert.Equal(1, xls.GetSheetAt(0).NumMergedRegions);
             var read = ExcleUtil.GetList<Invoice>(xlsPath, 1).Single();
             Assert.Equal("9|d|1", read.Fphm + "|" + read.Kprq + "|" + read.Je);
         }
