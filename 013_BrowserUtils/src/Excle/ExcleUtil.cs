@@ -88,9 +88,9 @@ namespace Browser.Utils.Excle
                         }
                     }
                 }
-                // OpenWrite does not truncate, so writing over a longer existing file leaves its
-                // old trailing bytes after the new workbook.
-                using (var fs = File.OpenWrite(exportPath))
+                // File.Create truncates any existing file, so no old bytes remain after the new
+                // workbook.
+                using (var fs = File.Create(exportPath))
                 {
                     xssfworkbook.Write((Stream)fs);
                 }
@@ -148,10 +148,10 @@ namespace Browser.Utils.Excle
 
                 if (sheet != null)
                 {
-                    // The width of the row at startIndex caps every later row, so cells to the
-                    // right of that row's last cell are never read. That row is usually the header
-                    // or the first data row.
-                    int maxCellIndex = sheet.GetRow(startIndex).LastCellNum;//有数据行的最大单元格个数
+                    // The width of the first existing row at or after startIndex caps every later
+                    // row, so cells to the right of that row's last cell are never read. That row is
+                    // usually the header or the first data row.
+                    int maxCellIndex = (sheet.GetRow(startIndex) ?? Enumerable.Range(startIndex, sheet.LastRowNum - startIndex + 1).Select(r => sheet.GetRow(r)).FirstOrDefault(r => r != null))?.LastCellNum ?? 0;//有数据行的最大单元格个数
 
                     int maxRowNum = sheet.LastRowNum;
                     for (int rowI = startIndex; rowI <= maxRowNum; rowI++)
@@ -275,7 +275,7 @@ namespace Browser.Utils.Excle
 
                 if (sheet != null)
                 {
-                    int maxCellIndex = sheet.GetRow(startIndex).LastCellNum;//有数据行的最大单元格个数
+                    int maxCellIndex = (sheet.GetRow(startIndex) ?? Enumerable.Range(startIndex, sheet.LastRowNum - startIndex + 1).Select(r => sheet.GetRow(r)).FirstOrDefault(r => r != null))?.LastCellNum ?? 0;//有数据行的最大单元格个数
 
                     int maxRowNum = sheet.LastRowNum;
                     for (int rowI = startIndex; rowI <= maxRowNum; rowI++)

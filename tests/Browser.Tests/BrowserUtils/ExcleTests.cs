@@ -46,8 +46,11 @@ namespace Browser.Tests.BrowserUtils
                 new Invoice { Fphm = "0001", Kprq = "2024-01-02", Je = "10.5" },
                 new Invoice { Fphm = "0002", Kprq = "2024-03-04", Je = "20" },
             };
+            // A longer file already at the path is replaced whole.
+            File.WriteAllBytes(path, new byte[200000]);
             ExcleUtil.Export(path, rows, new List<string> { "发票号码", "开票日期", "金额" });
 
+            Assert.True(new FileInfo(path).Length < 200000);
             var read = ExcleUtil.GetList<Invoice>(path, 1);
             Assert.Equal(new[] { "0001|2024-01-02|10.5", "0002|2024-03-04|20" }, read.Select(x => x.Fphm + "|" + x.Kprq + "|" + x.Je));
             Assert.Equal("0002", ExcleUtil.GetListWithFile<Invoice>(path, 1).Last().Fphm);
