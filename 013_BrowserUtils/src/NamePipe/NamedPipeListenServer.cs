@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
 using System.Linq;
@@ -45,14 +46,22 @@ namespace Browser.Utils.NamePipe
         }
 
         /// <summary>
-        /// ConcurrentBag.TryTake removes an arbitrary item, not necessarily npss, and it overwrites
-        /// npss with the removed item. That item is the one that gets closed.
+        /// ConcurrentBag.TryTake removes an arbitrary item, so items are taken until npss comes
+        /// out and the others are put back; npss is then closed.
         /// </summary>
         protected void DistroyObject(NamedPipeServerStream npss)
         {
             if(_serverPool.Contains(npss))
             {
-                _serverPool.TryTake(out npss);
+                var kept = new List<NamedPipeServerStream>();
+                while (_serverPool.TryTake(out var item) && !ReferenceEquals(item, npss))
+                {
+                    kept.Add(item);
+                }
+                foreach (var item in kept)
+                {
+                    _serverPool.Add(item);
+                }
             }
             npss.Close();
         }
@@ -84,6 +93,7 @@ namespace Browser.Utils.NamePipe
                             break;
                         }
                     }
+                    if (temp == null) break;
                     // Short pause before building a new reader when the inner loop ends without a
                     // disconnect.
                     System.Threading.Thread.Sleep(50);
@@ -117,6 +127,7 @@ namespace Browser.Utils.NamePipe
                 catch (Exception ex)
                 {
                     LogManager.WriteLogEx(LOGLEVEL.ERROR, "管道ProcessMessage ：" + ex.ToString());
+                    pipeServer.Close();
                 }
             }
             else
@@ -127,7 +138,7 @@ namespace Browser.Utils.NamePipe
 
         /// <summary>
         /// Stop calls DistroyObject while enumerating _serverPool, and DistroyObject takes items
-        /// out of it. Each call closes whatever item TryTake returns.
+        /// out of it. The enumeration is a snapshot, so each pooled stream is closed once.
         /// </summary>
         public void Stop()
         {

@@ -32,6 +32,27 @@ namespace Browser.Tests.BrowserUtils
         }
 
         [Fact]
+        public void Client_GetsAnEmptyReply_WhenTheHandlerThrows()
+        {
+            var pipe = "BrowserTests_" + Guid.NewGuid().ToString("N");
+            var server = new NamedPipeListenServer(pipe, req => throw new InvalidOperationException(req));
+            Task.Run(() => server.Run());
+            try
+            {
+                using (var client = new NamedPipeClient(".", pipe))
+                {
+                    var query = Task.Run(() => client.Query("x"));
+                    Assert.True(query.Wait(10000));
+                    Assert.Equal("", query.Result);
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void Client_ReturnsEmpty_WhenNoListener()
         {
             using (var client = new NamedPipeClient(".", "BrowserTests_none_" + Guid.NewGuid().ToString("N")))
