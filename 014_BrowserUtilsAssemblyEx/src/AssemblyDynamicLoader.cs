@@ -94,13 +94,29 @@ namespace Browser.Utils.AssemblyEx
         public DomainExtensionHost(string friendlyName, string assemblyFullName)
             : this(friendlyName)
         {
-            LoadAssemblies(new string[] { assemblyFullName });
+            try
+            {
+                LoadAssemblies(new string[] { assemblyFullName });
+            }
+            catch
+            {
+                UnloadAppDomain();
+                throw;
+            }
         }
 
         public DomainExtensionHost(string friendlyName, string[] assemblyFullNames)
             : this(friendlyName)
         {
-            LoadAssemblies(assemblyFullNames);
+            try
+            {
+                LoadAssemblies(assemblyFullNames);
+            }
+            catch
+            {
+                UnloadAppDomain();
+                throw;
+            }
         }
 
         public void UnloadAppDomain()
