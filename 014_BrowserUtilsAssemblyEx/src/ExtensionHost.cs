@@ -74,8 +74,8 @@ namespace Browser.Utils.AssemblyEx
         public static ActionResult InvokeAction(string actionName, object argument)
         {
             ActionExtensionAttribute attr;
-            // Matching is by route suffix, so the first registered action whose class name ends
-            // the route wins; the list is ordered by full type name.
+            // Matching is by route suffix, so the action with the longest class name ending the
+            // route wins; ties go to the earliest by full type name.
             IActionExtension action = ExtensionHost.ActionInstance.QueryAction<IActionExtension>(actionName, out attr);
             if (action == null)
             {
@@ -327,15 +327,21 @@ namespace Browser.Utils.AssemblyEx
         /// <returns></returns>
         public T QueryAction<T>(string route, out ActionExtensionAttribute actionExtensionAttribute) where T : class
         {
+            ActionExtensionAttribute match = null;
             foreach (ActionExtensionAttribute attr in ActionExtensions)
             {
-                // Case-insensitive suffix test: a route "x/Print" matches a class named Print, but
-                // also one named "nt" if it comes first in the list.
-                if (route.EndsWith(attr.ActionName, StringComparison.OrdinalIgnoreCase))
+                // Case-insensitive suffix test: a route "x/Print" matches a class named Print, and
+                // the longest matching class name is preferred over shorter ones such as "nt".
+                if (route.EndsWith(attr.ActionName, StringComparison.OrdinalIgnoreCase)
+                    && (match == null || attr.ActionName.Length > match.ActionName.Length))
                 {
-                    actionExtensionAttribute = attr;
-                    return CreateAction<T>(attr.ActionId);
+                    match = attr;
                 }
+            }
+            if (match != null)
+            {
+                actionExtensionAttribute = match;
+                return CreateAction<T>(match.ActionId);
             }
             // Null signals no match; InvokeAction turns that into an exception.
             actionExtensionAttribute = null;
