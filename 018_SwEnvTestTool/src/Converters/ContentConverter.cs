@@ -21,9 +21,9 @@ namespace SwEnvTestTool.Converters
                 try
                 {
                     var maxWidth = 358;
-                    // Row count assumes 14 px per character plus a 16 px first-row indent, e.g. 50
-                    // chars gives ceil(716/358) = 2 rows.
-                    var rows = (int)Math.Ceiling(((_value.Length * 14 + 16) / (double)maxWidth));
+                    // Row count follows the per-row capacity used below (first row indented 16 px),
+                    // e.g. 50 chars gives 1 + ceil(26/25) = 3 rows.
+                    var rows = 1 + Math.Max(0, (int)Math.Ceiling((_value.Length - Math.Floor((maxWidth - 16) / 14.0)) / Math.Floor(maxWidth / 14.0)));
                     int seek = 0;
                     for (int i = 0; i < rows; i++)
                     {
