@@ -544,7 +544,7 @@ namespace SwEnvTestTool.Helpers
                 if (protocol != null)
                 {
                     var val = protocol.GetValue("SecureProtocols", "无此项");
-                    if (val.ToString() != "无此项" && int.Parse(val.ToString()) < 2840)
+                    if (val.ToString() != "无此项" && (int.Parse(val.ToString()) & 0xA80) != 0xA80)
                         // SSL 3.0 IE8之后取消
                         return IEEnvError.TLS设置异常;
                 }
@@ -671,8 +671,8 @@ namespace SwEnvTestTool.Helpers
                 if (protocol != null)
                 {
                     var val = protocol.GetValue("SecureProtocols", "无此项");
-                    if (val.ToString() != "无此项" && int.Parse(val.ToString()) < 2840)
-                        protocol.SetValue("SecureProtocols", 2968);
+                    if (val.ToString() != "无此项" && (int.Parse(val.ToString()) & 0xA80) != 0xA80)
+                        protocol.SetValue("SecureProtocols", 2968 & ~0x8);
                 }
 
                 var trustRegKey = RCU.OpenSubKey(TrustEnv, true);
@@ -794,7 +794,7 @@ namespace SwEnvTestTool.Helpers
                 Registry.LocalMachine.OpenSubKey(
                     @"SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Uninstall", false))
             {
-                var subkeys = subkey.GetSubKeyNames();
+                var subkeys = subkey?.GetSubKeyNames() ?? new string[0];
                 foreach (var item in subkeys)
                 {
                     var sub = subkey.OpenSubKey(item);
@@ -815,7 +815,7 @@ namespace SwEnvTestTool.Helpers
             using (var hklm = Registry.CurrentUser.OpenSubKey(
                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths", false))
             {
-                var keys = hklm.GetSubKeyNames();
+                var keys = hklm?.GetSubKeyNames() ?? new string[0];
                 foreach (var key in keys)
                 {
                     var subKey = hklm.OpenSubKey(key);
@@ -1014,7 +1014,9 @@ namespace SwEnvTestTool.Helpers
                             .ProductVersion;
 
                     //本地版本比线上版本低的话，就置为true
-                    if (serverVersion.CompareTo(serverVersionManager) > 0)
+                    if (Version.TryParse(serverVersion, out var sv) && Version.TryParse(serverVersionManager, out var lv)
+                            ? sv.CompareTo(lv) > 0
+                            : serverVersion.CompareTo(serverVersionManager) > 0)
                         ret = true;
                 });
 
@@ -1220,23 +1222,25 @@ namespace SwEnvTestTool.Helpers
                         if (RepairFiles.Any(a => a.StartsWith(cefPartPath)))
                         {
                             var downCefZipFile = Path.Combine(currPartPath, CefLibZipName);
-                            //删除文件夹
-                            if (!Directory.Exists(cefPartPath))
-                            {
-                                Directory.CreateDirectory(cefPartPath);
-                            }
-                            else
-                            {
-                                Directory.Delete(cefPartPath, true);
-                                Directory.CreateDirectory(cefPartPath);
-                            }
-
                             //下载文件
                             if (DownloadFile(CefLibDownLoadUrl, downCefZipFile))
+                            {
+                                //删除文件夹
+                                if (!Directory.Exists(cefPartPath))
+                                {
+                                    Directory.CreateDirectory(cefPartPath);
+                                }
+                                else
+                                {
+                                    Directory.Delete(cefPartPath, true);
+                                    Directory.CreateDirectory(cefPartPath);
+                                }
+
                                 if (ZipUtil.UnZipWithFailRollback(downCefZipFile, currPartPath))
                                     //删除cef压缩包
                                     if (File.Exists(downCefZipFile))
                                         File.Delete(downCefZipFile);
+                            }
                         }
 
 
@@ -1245,10 +1249,11 @@ namespace SwEnvTestTool.Helpers
 
                         ProcessUtil.StartProcess(taxBrowser, "", false, true, true);
                         ProcessUtil.StartProcess(robot, "", false, false, true);
+                        return true;
                     }
                 }
 
-                return true;
+                return false;
             }
             catch (Exception ex)
             {

@@ -101,6 +101,7 @@ namespace Browser.Tests.SwEnvTestTool
         [Theory]
         [InlineData("1.2.4", "", "/download/BrowserUpgrade.json", true)]
         [InlineData("1.2.3", "", "/download/BrowserUpgrade.json", false)]
+        [InlineData("1.2.10", "", "/download/BrowserUpgrade.json", true)]
         [InlineData("1.2.4", "TEST", "/download/BrowserUpgrade_TEST.json", true)]
         [InlineData(null, "", "/download/BrowserUpgrade.json", false)]
         public void CheckFilesNeedUpdate_ComparesMarketVersionWithTheInstalledPrograms(string serverVersion, string env, string expectedRequest, bool expected)
@@ -152,7 +153,8 @@ namespace Browser.Tests.SwEnvTestTool
         [Theory]
         [InlineData(3, 1, 10880, true, IEEnvError.安全等级异常)]
         [InlineData(0, 0, 10880, true, IEEnvError.启用弹出窗口阻止程序设置异常)]
-        [InlineData(0, 1, 2720, true, IEEnvError.TLS设置异常)]
+        [InlineData(0, 1, 672, true, IEEnvError.TLS设置异常)]
+        [InlineData(0, 1, 2688, true, IEEnvError.正常)]
         [InlineData(0, 1, 10880, false, IEEnvError.信任站点设置异常)]
         [InlineData(0, 1, 10880, true, IEEnvError.正常)]
         public void CheckEnvIE_ReportsTheFirstSettingOutOfOrder(int activeX, int popupMgr, int secureProtocols, bool trusted, IEEnvError expected)
