@@ -1085,7 +1085,7 @@ namespace SwEnvTestTool.Helpers
             {
                 if (File.Exists(iniFile))
                 {
-                    value = File.ReadAllText(iniFile);
+                    value = File.ReadAllText(iniFile).Trim();
                 }
             }
             catch (Exception e)
