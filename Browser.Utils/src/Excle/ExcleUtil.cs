@@ -92,7 +92,7 @@ namespace Browser.Utils.Excle
                 // workbook.
                 using (var fs = File.Create(exportPath))
                 {
-                    xssfworkbook.Write((Stream)fs);
+                    xssfworkbook.Write(fs);
                 }
             }
             catch (Exception ex)
