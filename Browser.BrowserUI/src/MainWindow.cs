@@ -1030,7 +1030,7 @@ namespace Browser.BrowserUI
                 {
                     TabablzControl tc = WinContent.tabcontainer;
                     var outerList = tc.ItemsSource as System.Collections.ObjectModel.ObservableCollection<HeaderedItemViewModel>;
-                    var items = tc.SelectedItem as HeaderedItemViewModel;
+                    var selectedItem = tc.SelectedItem as HeaderedItemViewModel;
                     if (outerList != null && outerList.Count == 1)
                     {
                         var theTabView = outerList[0].Content as TabView;
@@ -1050,21 +1050,21 @@ namespace Browser.BrowserUI
                         // When the selected tab is not the first, this walks from the selected
                         // index towards the front and closes the first tab it reaches whose page
                         // has closed its own browser. It stops after removing at most one tab.
-                        for (int i = outerList.IndexOf(items); i > 0; i--)
+                        for (int i = outerList.IndexOf(selectedItem); i > 0; i--)
                         {
                             var tabV = outerList[i].Content as TabView;
-                            if (tabV != null && (items.Content as TabView).IsClosedBrowser)
+                            if (tabV != null && (selectedItem.Content as TabView).IsClosedBrowser)
                             {
                                 LogManager.WriteLogEx(LOGLEVEL.INFO, "网页退出进程，将关闭对应页签");
-                                var tabV1 = items.Content as TabView;
-                                tc.RemoveFromSource(items);
+                                var tabV1 = selectedItem.Content as TabView;
+                                tc.RemoveFromSource(selectedItem);
                                 if (tabV1 != null)
                                 {
                                     tabV1.Dispose();
                                 }
                                 break;
                             }
-                            items = outerList[i - 1];
+                            selectedItem = outerList[i - 1];
                         }
                     }
                 }

@@ -382,8 +382,8 @@ namespace Browser.TaxBrowser
                 LogManager.WriteLogEx(LOGLEVEL.ERROR, "检查Chrome依赖环境...");
                 // 0 means Chrome is usable and 2 means a version mismatch; any other value is
                 // treated as not installed.
-                int isUseChrome = BrowserData.CheckUseChrome();
-                if (isUseChrome == 0)
+                int chromeEnvStatus = BrowserData.CheckUseChrome();
+                if (chromeEnvStatus == 0)
                 {
                     //增量包检测
                     if (IniManager.GetStringValue(ProcessUtil.GetCurExePath() + @"\RpaConfig.ini", "Chrome", "HasUpdateDiff", "") != "1")
@@ -413,7 +413,7 @@ namespace Browser.TaxBrowser
                     // on; result 1 is returned only when Chrome is the default engine.
                     if (BrowserData.AppSettings.DefaultBrowser == "Chrome")
                     {
-                        if (isUseChrome == 2)
+                        if (chromeEnvStatus == 2)
                         {
                             initWindow.InitViewModel.InitHint = "Chrome版本不符合要求，无法默认启动为Chrome内核";
                             initWindow.InitViewModel.InitHintNew = "Chrome版本不符合要求，无法默认启动为Chrome内核";

@@ -795,7 +795,7 @@ namespace Browser.BrowserUI.Controls
                             parentcb.IsChecked = false;
 
                             //判断是否需要刷新下一页数据
-                            var cc = BrowseHistorys == null || BrowseHistorys.Count == 0 || BrowseHistorys.SelectMany(a => a.Childrens).ToList().Count < MaxdisplayCount;
+                            var needsReload = BrowseHistorys == null || BrowseHistorys.Count == 0 || BrowseHistorys.SelectMany(a => a.Childrens).ToList().Count < MaxdisplayCount;
                             //执行数据库操作
                             await Task.Run(() =>
                             {
@@ -805,7 +805,7 @@ namespace Browser.BrowserUI.Controls
                             });
 
                             //刷新数据
-                            if (cc)
+                            if (needsReload)
                             {
                                 if (string.IsNullOrEmpty(searchTxb.Text))
                                 {

@@ -29,9 +29,9 @@ namespace Browser.BrowserUI.Controls
         {
             // Only "1" unchecks the box. A missing key reads as "0", which keeps the XAML default
             // of checked.
-            var closeType1 = IniManager.GetStringValue(BrowserData.ExeConfigPath, "Base", "CloseType", "0");
+            var closeType = IniManager.GetStringValue(BrowserData.ExeConfigPath, "Base", "CloseType", "0");
 
-            if (closeType1 == "1") {
+            if (closeType == "1") {
                 Close2Hide.IsChecked = false;
             }
             isFirst = false;

@@ -189,7 +189,7 @@ namespace Browser.BrowserUI.Downloads
             Helpers.BrowserDbBusiness.UpdateDownloadData(model);
         }
 
-        public void CheckIsDeleteHandler1(IList<DownloadModel> list)
+        public void CheckIsDeleted(IList<DownloadModel> list)
         {
             foreach (var item in list)
             {

@@ -11,9 +11,9 @@ namespace Browser.BrowserUI.Helpers
         /// </summary>
         public static void KeyToChar(Key key, ref KeyProp keyProp, bool downCap = false, bool downShift = false)
         {
-            // up follows the Caps Lock toggle state, so caps is Caps Lock xor isShift unless
+            // capsLockOn follows the Caps Lock toggle state, so caps is Caps Lock xor isShift unless
             // downCap is passed.
-            bool up = Keyboard.IsKeyToggled(Key.CapsLock);
+            bool capsLockOn = Keyboard.IsKeyToggled(Key.CapsLock);
             bool caps;
 
             keyProp.key = key;
@@ -39,7 +39,7 @@ namespace Browser.BrowserUI.Helpers
             // downShift and downCap can only force Shift or upper case on. Passing false falls
             // back to the live Shift state.
             bool isShift = (downShift ? downShift : keyProp.shift);
-            caps = (downCap ? downCap : ((up && !isShift) || (!up && isShift)));
+            caps = (downCap ? downCap : ((capsLockOn && !isShift) || (!capsLockOn && isShift)));
 
             switch (key)
             {

@@ -108,6 +108,6 @@ namespace Browser.BrowserUI.Helpers
             // the click.
             return Win32Helper.CallNextHookEx(_hMouseHook, nCode, wParam, lParam);
         }
-        public delegate void MouseLeftDown(Win32Helper.MouseHookStruct delta);
+        public delegate void MouseLeftDown(Win32Helper.MouseHookStruct hookData);
     }
 }

@@ -19,7 +19,7 @@ namespace Browser.BrowserUI.Helpers
             {
                 radius = new CornerRadius(4);
             }
-            HintControl control3 = new HintControl(HintType.DataLoading, width, height, new HintViewModel()
+            HintControl loadingHint = new HintControl(HintType.DataLoading, width, height, new HintViewModel()
             {
                 NewOpacity = NewOpacity,
                 HintText = HintMsg,
@@ -27,9 +27,9 @@ namespace Browser.BrowserUI.Helpers
                 CornerRadius = radius,
             }, isCanCancel: true, isShowCancel: false);
             // btnCallBackHandled may be null. Adding null leaves the event unchanged.
-            control3.BtnCallBackHandled += btnCallBackHandled;
+            loadingHint.BtnCallBackHandled += btnCallBackHandled;
 
-            MaskHelper.ShowMaskAndChildDialog(control, control3, shadowWidth, null, 0.5);
+            MaskHelper.ShowMaskAndChildDialog(control, loadingHint, shadowWidth, null, 0.5);
         }
 
         public static void CloseRotateLoadingMask()

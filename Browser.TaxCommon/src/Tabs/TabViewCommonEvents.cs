@@ -254,10 +254,10 @@ namespace Browser.TaxCommon.Tabs
                     // example, a field at left 30 in a frame at left 200 gives 230.
                     if (!string.IsNullOrWhiteSpace(e.FrameName)) //iframe frameName
                     {
-                        string hachartStrLeft = @"function getFrameleft(){ return document.querySelector('iframe[name="+JsText(e.FrameName)+@"]').getBoundingClientRect().left; }";
-                        string hachartStrBottom = @"function getFrametop(){ return document.querySelector('iframe[name=" + JsText(e.FrameName) + @"]').getBoundingClientRect().top; }";
-                        nodeleft = nodeleft + double.Parse(realTabView.WebViewContainer.BaseBrowser.EavaJScript("getFrameleft", hachartStrLeft).ToString());
-                        nodebottom = nodebottom + double.Parse(realTabView.WebViewContainer.BaseBrowser.EavaJScript("getFrametop", hachartStrBottom).ToString());
+                        string frameLeftJs = @"function getFrameleft(){ return document.querySelector('iframe[name="+JsText(e.FrameName)+@"]').getBoundingClientRect().left; }";
+                        string frameTopJs = @"function getFrametop(){ return document.querySelector('iframe[name=" + JsText(e.FrameName) + @"]').getBoundingClientRect().top; }";
+                        nodeleft = nodeleft + double.Parse(realTabView.WebViewContainer.BaseBrowser.EavaJScript("getFrameleft", frameLeftJs).ToString());
+                        nodebottom = nodebottom + double.Parse(realTabView.WebViewContainer.BaseBrowser.EavaJScript("getFrametop", frameTopJs).ToString());
                     }
 
                     // Single quotes are doubled to keep the host as one SQL string literal. An
@@ -290,7 +290,7 @@ namespace Browser.TaxCommon.Tabs
                             {
                                 CommonManager.RememberContent.AutoFillPopup.VerticalOffset -= 4;
                             }
-                            SelectionChangedEventHandler foo = (s, arg) =>
+                            SelectionChangedEventHandler onAccountSelected = (s, arg) =>
                             {
                                 try
                                 {
@@ -318,12 +318,12 @@ namespace Browser.TaxCommon.Tabs
                             // this, handlers would pile up and each new selection would fill
                             // credentials for every earlier popup. The Closed handler itself is
                             // never removed, so those accumulate.
-                            EventHandler popclosefoo = (s, arg) =>
+                            EventHandler onAutoFillPopupClosed = (s, arg) =>
                             {
-                                CommonManager.RememberContent.AutoFillpp.AutoFilllv.SelectionChanged -= foo;
+                                CommonManager.RememberContent.AutoFillpp.AutoFilllv.SelectionChanged -= onAccountSelected;
                             };
-                            CommonManager.RememberContent.AutoFillPopup.Closed += popclosefoo;
-                            CommonManager.RememberContent.AutoFillpp.AutoFilllv.SelectionChanged += foo;
+                            CommonManager.RememberContent.AutoFillPopup.Closed += onAutoFillPopupClosed;
+                            CommonManager.RememberContent.AutoFillpp.AutoFilllv.SelectionChanged += onAccountSelected;
                             CommonManager.RememberContent.AutoFillPopup.IsOpen = true;
                             // The first page scroll posts TypeCode 1 to the local ProcessCall
                             // endpoint, which closes the popup. The listener then removes itself,

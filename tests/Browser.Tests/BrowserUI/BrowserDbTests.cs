@@ -133,7 +133,7 @@ namespace Browser.Tests.BrowserUI
                 Assert.False(page.IsShowPlaceHolder);
 
                 // The file is gone, so the record is marked missing.
-                tool.CheckIsDeleteHandler1(new List<DownloadModel> { record });
+                tool.CheckIsDeleted(new List<DownloadModel> { record });
                 Assert.Equal(DownloadStatus.文件不存在, record.Status);
                 Assert.Equal((int)DownloadStatus.文件不存在, BrowserDbBusiness.BrowserDb.QuerySqlString<DownloadDataBaseModel>("select * from DownloadDataBaseModels").Single(a => a.FullPath == path).Status);
             }

@@ -111,7 +111,7 @@ namespace Browser.BrowserUI.Controls.DownloadsUI
         {
             // Runs whenever the window is activated, so that items whose files were removed
             // outside the application are handled against the current list.
-            DownloadTool.GetInstance().CheckIsDeleteHandler1(VM.DownloadList);
+            DownloadTool.GetInstance().CheckIsDeleted(VM.DownloadList);
         }
 
         public void ClosedAllPopup()

@@ -64,7 +64,7 @@ namespace Browser.BrowserUI.Controls.DownloadsUI
 
 		private void DownloadTool_WindowActivatedHandler()
 		{
-			DownloadTool.GetInstance().CheckIsDeleteHandler1(this.ViewModel.OriginalDataList);
+			DownloadTool.GetInstance().CheckIsDeleted(this.ViewModel.OriginalDataList);
 		}
 
 		private void SearchTextBox_TextChanged(object sender, TextChangedEventArgs e)

@@ -159,16 +159,16 @@ namespace Browser.BrowserUI.Controls.HintUI
             // parent's top-left.
             if (BrowserData.ActiveMainWindow != null)
             {
-                // The main window's Content must be a WindowContent, because wint is used without
+                // The main window's Content must be a WindowContent, because windowContent is used without
                 // a check.
-                WindowContent wint = BrowserData.ActiveMainWindow.Content as WindowContent;
-                Point startPoint = wint.PointToScreen(new Point(0, 0));
+                WindowContent windowContent = BrowserData.ActiveMainWindow.Content as WindowContent;
+                Point startPoint = windowContent.PointToScreen(new Point(0, 0));
                 Point position = new Point(0, 0);
                 if (siteFrameworkElement == null)
                 {
                     // With no anchor element, the first Image found depth-first in the window
                     // content is used. If there is none, the anchor is screen point (0,0).
-                    position = wint.VisualTreeDepthFirstTraversal().OfType<Image>().FirstOrDefault()?.PointToScreen(new Point(0, 0)) ?? position;
+                    position = windowContent.VisualTreeDepthFirstTraversal().OfType<Image>().FirstOrDefault()?.PointToScreen(new Point(0, 0)) ?? position;
                 }
                 else
                     position = siteFrameworkElement.PointToScreen(new Point(0, 0));

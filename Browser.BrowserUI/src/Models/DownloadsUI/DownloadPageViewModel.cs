@@ -134,18 +134,18 @@ namespace Browser.BrowserUI.Models.DownloadsUI
 
             try
             {
-                var MockOriginalData = Helpers.BrowserDbBusiness.BrowserDb.QuerySqlString<DownloadDataBaseModel>($"select * from DownloadDataBaseModels");
-                if (MockOriginalData != null && MockOriginalData.Count > 0)
+                var storedDownloads = Helpers.BrowserDbBusiness.BrowserDb.QuerySqlString<DownloadDataBaseModel>($"select * from DownloadDataBaseModels");
+                if (storedDownloads != null && storedDownloads.Count > 0)
                 {
                     // Rows are read from last to first, so OriginalDataList holds them in the
                     // reverse of the order the query returned them.
-                    for (int i = MockOriginalData.Count(); i > 0; i--)
+                    for (int i = storedDownloads.Count(); i > 0; i--)
                     {
                         // A row that throws, for example when EndTime or StartTime fails
                         // DateTime.Parse, is skipped and the remaining rows still load.
                         try
                         {
-                            DownloadDataBaseModel model = MockOriginalData[i - 1];
+                            DownloadDataBaseModel model = storedDownloads[i - 1];
                             OriginalDataList.Add(new DownloadModel()
                             {
                                 FullPath = model.FullPath,

@@ -291,9 +291,9 @@ namespace Browser.BrowserUI.Models.SettingsUI
             // stored value throws.
             _CurIEVersion = string.IsNullOrEmpty(val) ? Device.Instance.LocalIEVersion : int.Parse(val);
 
-            var ddd = new List<int>() { 11, 10, 9, 8, 7 };
+            var ieVersions = new List<int>() { 11, 10, 9, 8, 7 };
             // Lazy query listing 11 to 7 down to the local version; e.g. local 9 gives 9, 8, 7.
-            IEVersionList = ddd.Where(x => x <= Device.Instance.LocalIEVersion);
+            IEVersionList = ieVersions.Where(x => x <= Device.Instance.LocalIEVersion);
 
             //开机启动后最大化
             st = IniManager.GetStringValue(BrowserData.ExeConfigPath, "Base", "IsMaximizeWhenPowerOn", "true");
