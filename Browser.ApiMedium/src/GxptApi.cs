@@ -58,9 +58,7 @@ namespace Browser.ApiMedium
                     var pageCount = Math.Ceiling(total / (double)pageSize);
                     for (int i = 0; i < pageCount; i++)
                     {
-                        var skipData = arrayData.Skip(i * pageSize).Take(pageSize);
-                        var wouldData = skipData.ToList();
-                        rPAFPTBResult.invoices = wouldData;
+                        rPAFPTBResult.invoices = arrayData.Skip(i * pageSize).Take(pageSize).ToList();
                         var res1 = api.SaveCszsApiLog(request, rPAFPTBResult);
                         uuids.Add(res1.Data as string != null ? res1.Data as string : "");
                     }

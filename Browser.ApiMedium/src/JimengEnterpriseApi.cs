@@ -150,7 +150,7 @@ namespace Browser.ApiMedium
         {
             try
             {
-                var webClient = (WebClient)new WebClientHeir(30000);
+                var webClient = new WebClientHeir(30000);
                 webClient.Encoding = Encoding.UTF8;
                 webClient.Headers.Add("Content-Type", "application/json");
                 var result = JObject.Parse(webClient.UploadString(BaseUrl + url, Newtonsoft.Json.JsonConvert.SerializeObject(data)));

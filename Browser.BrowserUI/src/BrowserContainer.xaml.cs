@@ -410,8 +410,7 @@ namespace Browser.BrowserUI
         private bool BrowserControl_BeforeNavigate(object sender, BeforeNavigate_EventArgs e)
         {
             // With no subscriber navigation is not cancelled.
-            var result = this.BeforeNavigate?.Invoke(this, e.newUrl)??false;
-            return result;
+            return this.BeforeNavigate?.Invoke(this, e.newUrl)??false;
         }
 
         private void BrowserControl_TitleChange(object sender, TitleChange_EventArgs e)

@@ -81,7 +81,7 @@ namespace Browser.BrowserUI
                 {
                     // Cookies are split on ';' then '='; any part after a second '=' in a value is
                     // dropped, and no leading spaces are trimmed from names.
-                    var cookiesArr = cookies.ToString().Split(';');
+                    var cookiesArr = cookies.Split(';');
                     foreach (var item in cookiesArr)
                     {
                         string[] cookieInfo = item.Split('=');
@@ -99,7 +99,7 @@ namespace Browser.BrowserUI
                 };
                 ChromeSettings.SyncCookiesHandle = (string url, string cookies) =>
                 {
-                    var cookiesArr = cookies.ToString().Split(';');
+                    var cookiesArr = cookies.Split(';');
                     foreach (var item in cookiesArr)
                     {
                         string[] cookieInfo = item.Split('=');

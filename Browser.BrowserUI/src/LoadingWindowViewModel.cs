@@ -134,8 +134,7 @@ namespace Browser.BrowserUI
             double strokelen = Math.PI * 2 * pRds / thickness;
             double pValue = progress / 100 * strokelen;
 
-            DoubleCollection pathdata = new DoubleCollection() { Math.Ceiling(pValue), 1000 };
-            return pathdata;
+            return new DoubleCollection() { Math.Ceiling(pValue), 1000 };
         }
     }
 }

@@ -280,9 +280,7 @@ namespace Browser.BrowserUI.Tabs
         {
             try
             {
-                var dat = from a in BrowserDbBusiness.QueryFavorites()
-                          select a;
-                foreach (var d in dat)
+                foreach (var d in BrowserDbBusiness.QueryFavorites())
                 {
                     var adrr = d.address ?? "";
                     var ar = (adrr)?.Split();
@@ -308,9 +306,8 @@ namespace Browser.BrowserUI.Tabs
                 foreach (var tmp in DefaultFavoriteLink.Where(a => !string.IsNullOrWhiteSpace(a)))
                 {
 
-                    var b = tmp;
-                    var ar = b?.Split();
-                    if ((b != null && b.Contains(".") && !b.Contains(" ") && !b.Contains(" .") && !b.Contains(". ") || (ar[0].Contains(":/") || ar[0].Contains(@":\"))))
+                    var ar = tmp?.Split();
+                    if ((tmp != null && tmp.Contains(".") && !tmp.Contains(" ") && !tmp.Contains(" .") && !tmp.Contains(". ") || (ar[0].Contains(":/") || ar[0].Contains(@":\"))))
                     {
                         var hst = new Uri(tmp).Host;
                         // Substring match on hosts: "mail.example.com" counts as saved when a

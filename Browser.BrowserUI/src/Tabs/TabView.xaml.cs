@@ -395,7 +395,7 @@ namespace Browser.BrowserUI.Tabs
 
             // The new container is handed to the shared New command as a ready-made tab. The
             // status popup is closed first so it does not stay over the old page.
-            ApplicationCommands.New.Execute(new OpenTabCommandParameters((UserControl)newContainer, "正在加载...", "#FFF9F9F9"), this);
+            ApplicationCommands.New.Execute(new OpenTabCommandParameters(newContainer, "正在加载...", "#FFF9F9F9"), this);
             NewWindowEnd?.Invoke(this,newUrl);
         }
 
@@ -481,9 +481,8 @@ namespace Browser.BrowserUI.Tabs
                 // bookmark".
                 string host = new Uri(baseurl).Host;
                
-                foreach (string x in parent.TabMenu.DefaultFavoriteLink.Where(a => !string.IsNullOrWhiteSpace(a)))
+                foreach (string link in parent.TabMenu.DefaultFavoriteLink.Where(a => !string.IsNullOrWhiteSpace(a)))
                 {
-                    string link = x;
                     string[] strs = link?.Split();
                     // A default link counts only if it looks like a host (has a dot and no spaces)
                     // or like a path or URL with ":/" or ":\". Its host is then matched as a
@@ -491,7 +490,7 @@ namespace Browser.BrowserUI.Tabs
                     // "xa.com".
                     if ((link != null && link.Contains(".") && !link.Contains(" ") && !link.Contains(" .") && !link.Contains(". ")) || (strs[0].Contains(":/") || strs[0].Contains(":\\")))
                     {
-                        if (host.Contains(new Uri(x).Host))
+                        if (host.Contains(new Uri(link).Host))
                         {
                             return true;
                         }

@@ -103,8 +103,7 @@ namespace Browser.TaxCommon.Controls
 		{
 			get
 			{
-				int? obj = ListViewKmxx?.Items?.Count;
-				return obj.Value;
+				return (ListViewKmxx?.Items?.Count).Value;
 			}
 		}
 
@@ -112,8 +111,7 @@ namespace Browser.TaxCommon.Controls
 		{
 			get
 			{
-				bool? obj = Popup?.IsOpen;
-				return obj.Value;
+				return (Popup?.IsOpen).Value;
 			}
 			set
 			{

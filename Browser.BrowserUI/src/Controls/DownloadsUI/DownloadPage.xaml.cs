@@ -53,8 +53,7 @@ namespace Browser.BrowserUI.Controls.DownloadsUI
 				IEnumerable<DownloadModel> enumerable = from i in this.ViewModel.OriginalDataList
 				where i.Id == model.Id
 				select i;
-				bool flag = enumerable.FirstOrDefault<DownloadModel>() == null;
-				if (flag)
+				if (enumerable.FirstOrDefault<DownloadModel>() == null)
 				{
 					this.ViewModel.OriginalDataList.Insert(0, model);
 					this.ViewModel.DownloadSectionList = this.ViewModel.OriginalDataListToDataList();
@@ -70,8 +69,7 @@ namespace Browser.BrowserUI.Controls.DownloadsUI
 		private void SearchTextBox_TextChanged(object sender, TextChangedEventArgs e)
 		{
 			string text = this.SearchTextBox.Text;
-			bool flag = text.Length > 0;
-			if (flag)
+			if (text.Length > 0)
 			{
 				string lowerText = text.ToLower();
 				this.SearchCancelButton.Visibility = Visibility.Visible;
@@ -196,8 +194,7 @@ namespace Browser.BrowserUI.Controls.DownloadsUI
 
 		private void DownloadListItem_LeftButtonClick(object sender, RoutedEventArgs e)
 		{
-			bool flag = sender is DownloadListItem;
-			if (flag)
+			if (sender is DownloadListItem)
 			{
 				DownloadModel model = (sender as DownloadListItem).DataContext as DownloadModel;
 				switch (model.Status)
@@ -219,12 +216,10 @@ namespace Browser.BrowserUI.Controls.DownloadsUI
 
 		private void DownloadListItem_DeleteClick(object sender, RoutedEventArgs e)
 		{
-			bool flag = sender is DownloadListItem;
-			if (flag)
+			if (sender is DownloadListItem)
 			{
 				DownloadModel downloadModel = (sender as DownloadListItem).DataContext as DownloadModel;
-				bool flag2 = downloadModel.Status == DownloadStatus.Downloading;
-				if (flag2)
+				if (downloadModel.Status == DownloadStatus.Downloading)
 				{
 					DownloadTool.GetInstance().CancelledDownload(downloadModel);
 				}
@@ -236,8 +231,7 @@ namespace Browser.BrowserUI.Controls.DownloadsUI
 
 		private void DownloadAgain(DownloadModel model)
 		{
-			bool flag = File.Exists(model.FullPath);
-			if (flag)
+			if (File.Exists(model.FullPath))
 			{
 				File.Delete(model.FullPath);
 			}
