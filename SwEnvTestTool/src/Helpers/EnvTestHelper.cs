@@ -742,7 +742,7 @@ namespace SwEnvTestTool.Helpers
             using (var hklm = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall",
                 false))
             {
-                var keys = hklm.GetSubKeyNames();
+                var keys = hklm?.GetSubKeyNames() ?? new string[0];
                 foreach (var key in keys)
                 {
                     var subKey = hklm.OpenSubKey(key);
