@@ -62,7 +62,7 @@ namespace Browser.Robot.Controllers
                 // AreaCode is required but is not otherwise used in this method.
                 if (String.IsNullOrWhiteSpace(request.AreaCode))
                 {
-                    return new BaseResult { Code = -1003, Msg = "AreaCode不能为空！" };
+                    return new BaseResult { Code = CustomError.MissingParameter.Code, Msg = "AreaCode不能为空！" };
                 }
                 //检测CA助手是否有安装
                 if (RegistryHelper.CheckInstalled("协卡助手", null))
@@ -127,7 +127,7 @@ namespace Browser.Robot.Controllers
                 // values are optional.
                 if (String.IsNullOrWhiteSpace(request.UserId) || String.IsNullOrWhiteSpace(request.KhId) || String.IsNullOrWhiteSpace(request.Sbjq) || String.IsNullOrWhiteSpace(request.BbCode) || String.IsNullOrWhiteSpace(request.SbzqCode))
                 {
-                    return new BaseResult { Code = -1003, Msg = "UserId、KhId、Sbjq、BbCode、SbzqCode不能为空！" };
+                    return new BaseResult { Code = CustomError.MissingParameter.Code, Msg = "UserId、KhId、Sbjq、BbCode、SbzqCode不能为空！" };
                 }
 
                 // These four query values are read from the query string even on POST, and are

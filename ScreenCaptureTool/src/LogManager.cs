@@ -307,12 +307,11 @@ namespace ScreenCaptureTool
         {
             // Both times are cut to their date before subtracting, so 23:59 one day and 00:01 the
             // next count as 1 day.
-            DateTime FinishTime = Convert.ToDateTime(StartTime.ToShortDateString());
-            DateTime ThisTime = Convert.ToDateTime(EndTime.ToShortDateString());
-            TimeSpan ts = ThisTime.Subtract(FinishTime);
+            DateTime start = Convert.ToDateTime(StartTime.ToShortDateString());
+            DateTime end = Convert.ToDateTime(EndTime.ToShortDateString());
+            TimeSpan ts = end.Subtract(start);
 
-            int days = ts.Days;
-            return days;
+            return ts.Days;
         }
 
         public static DateTime? DateTimeParseExact(string stime, string format = "yyyy-MM-dd")

@@ -45,11 +45,11 @@ namespace ScreenCaptureTool
 
             var hDC = Win32.GetDC(Win32.GetDesktopWindow());
 
-            int LOGPIXELSX = 118;
+            int DESKTOPHORZRES = 118;
 
-            int dpi = Win32.GetDeviceCaps(hDC.ToInt32(), LOGPIXELSX);
+            int physicalWidth = Win32.GetDeviceCaps(hDC.ToInt32(), DESKTOPHORZRES);
 
-            f_Scale = (float)dpi / System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
+            f_Scale = (float)physicalWidth / System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
 
             this.Loaded += LongCutControl_Loaded;
 
@@ -163,11 +163,11 @@ namespace ScreenCaptureTool
 
             SetHintText("", 1500);
 
-            var hWAFont = Win32.WindowFromPoint(selectRect.X+1,selectRect.Y+1);
-            if (hWAFont!=IntPtr.Zero)
+            var hwndAtPoint = Win32.WindowFromPoint(selectRect.X+1,selectRect.Y+1);
+            if (hwndAtPoint!=IntPtr.Zero)
             {
-                Console.WriteLine(hWAFont);
-                Win32.SetForegroundWindow(hWAFont);
+                Console.WriteLine(hwndAtPoint);
+                Win32.SetForegroundWindow(hwndAtPoint);
             }
         }
 

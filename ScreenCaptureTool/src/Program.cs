@@ -58,13 +58,13 @@ namespace ScreenCaptureTool
                         // Names are matched case-sensitively against public properties. An
                         // unknown name or a missing value throws, and the catch stops all
                         // remaining pairs.
-                        System.Reflection.PropertyInfo p = oCallParms.GetType().GetProperty((string)sx[0]);
+                        System.Reflection.PropertyInfo p = oCallParms.GetType().GetProperty(sx[0]);
                         // Enums parse by member name and booleans parse "true"/"false".
                         // Anything else is assigned as a string.
                         if (p.PropertyType.BaseType == typeof(System.Enum))
                             p.SetValue(oCallParms, Enum.Parse(p.PropertyType, sx[1]), null);
                         else if(p.PropertyType == typeof(Boolean))
-                            p.SetValue(oCallParms, Boolean.Parse((string)sx[1]), null);
+                            p.SetValue(oCallParms, Boolean.Parse(sx[1]), null);
                         else
                             p.SetValue(oCallParms, sx[1], null);
                     }

@@ -57,16 +57,15 @@ namespace Browser.TaxControl.Automation
 
                 Wait.UntilInputIsProcessed(TimeSpan.FromSeconds(1));
 
-                // Note that PostClick takes wParam before lParam, so these two values arrive
-                // swapped in the call below.
-                int wParam = 0x00100053;
-                int lParam = 0;
+                // The click point is packed into lParam: y in the high word, x in the low word.
+                int wParam = 0;
+                int lParam = 0x00100053;
 
                 var wf = WindowFinder.Find(hwnd);
                 // The target is reached by position: the first grandchild, then six siblings after
                 // it. Any change to the dialog's control order changes which control is clicked.
                 IntPtr hChild = wf.Child().Child().Next().Next().Next().Next().Next().Next().Result;
-                SystemAPIUtil.PostClick(hChild, lParam, wParam);
+                SystemAPIUtil.PostClick(hChild, wParam, lParam);
             }
             else
             {

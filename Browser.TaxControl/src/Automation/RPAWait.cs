@@ -107,8 +107,7 @@ namespace Browser.TaxControl.Automation
             RetryResult<bool> retryResult = Retry.WhileTrue(() =>
             {
                 hwnd = SystemAPIUtil.FindDesktopWidows(title);
-                var flag = hwnd == IntPtr.Zero;
-                return flag;
+                return hwnd == IntPtr.Zero;
             }, timeout: TimeSpan.FromSeconds(timeoutSeconds), interval: TimeSpan.FromMilliseconds(intervalMilliseconds));
             return hwnd;
         }

@@ -42,7 +42,7 @@ namespace Browser.TaxControl.Automation
 
         public static IntPtr EnumChildWindows(IntPtr hParent, string hChildTile)
         {
-            IntPtr hChild = (IntPtr)0;
+            IntPtr hChild = IntPtr.Zero;
             var res = Win32API.EnumChildWindows(hParent, (hwnd, lParam) =>
             {
                 // Each callback allocates its own buffer and frees it on both exit paths;
@@ -70,7 +70,7 @@ namespace Browser.TaxControl.Automation
 
         public static IntPtr EnumWindows(string title, string className)
         {
-            IntPtr hChild = (IntPtr)0;
+            IntPtr hChild = IntPtr.Zero;
             var res1 = Win32API.EnumWindows((hwnd, lParam) =>
             {
                 IntPtr temVarEx1 = Marshal.AllocHGlobal(256);
@@ -109,11 +109,11 @@ namespace Browser.TaxControl.Automation
         /// <returns></returns>   
         public static IntPtr WaitForChildWindowShow(IntPtr hParent, string title, int timeout = 3600)
         {
-            IntPtr hChild = (IntPtr)0;
+            IntPtr hChild = IntPtr.Zero;
             while (true)
             {
                 hChild = SystemAPIUtil.EnumChildWindows(hParent, title);
-                if ((IntPtr)0 != hChild)
+                if (IntPtr.Zero != hChild)
                     break;
                 Thread.Sleep(2000);
             }
@@ -129,11 +129,11 @@ namespace Browser.TaxControl.Automation
         /// <returns></returns>   
         public static IntPtr WaitForWindowShow(string title,string className, int timeout = 3600)
         {
-            IntPtr hChild = (IntPtr)0;
+            IntPtr hChild = IntPtr.Zero;
             while (true)
             {
                 hChild = SystemAPIUtil.EnumWindows(title, className);
-                if ((IntPtr)0 != hChild)
+                if (IntPtr.Zero != hChild)
                     break;
                 Thread.Sleep(2000);
             }

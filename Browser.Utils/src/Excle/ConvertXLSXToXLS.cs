@@ -143,9 +143,9 @@ namespace Browser.Utils.Excle
             {
                 // The key is the source style index, not a hash; the map is filled but its value
                 // is never applied to the new cell.
-                int stHashCode = oldCell.CellStyle.Index;
+                int styleIndex = oldCell.CellStyle.Index;
                 XSSFCellStyle newCellStyle = null;
-                styleMap.TryGetValue(stHashCode, out newCellStyle);
+                styleMap.TryGetValue(styleIndex, out newCellStyle);
                 // The style taken from the new cell is changed in place. For cells that still
                 // share the default style, this changes that shared style for all of them.
                 HSSFCellStyle hssfcellStyle = (HSSFCellStyle)newCell.CellStyle;
@@ -157,9 +157,9 @@ namespace Browser.Utils.Excle
                 }
 
               
-                if (!styleMap.Any(p => p.Key == stHashCode))
+                if (!styleMap.Any(p => p.Key == styleIndex))
                 {
-                    styleMap.Add(stHashCode, newCellStyle);
+                    styleMap.Add(styleIndex, newCellStyle);
                 }
 
                 //居上

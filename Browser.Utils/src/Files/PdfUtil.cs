@@ -48,7 +48,7 @@ namespace Browser.Utils.Files
                 PdfStamper stamp = new PdfStamper(reader, newStream);
 
                 //pdf中的某一页
-                PdfContentByte under = stamp.GetOverContent(1);
+                PdfContentByte overContent = stamp.GetOverContent(1);
 
                 //循环添加图片
                 foreach (var item in imgs)
@@ -82,7 +82,7 @@ namespace Browser.Utils.Files
 
                     img1.ScaleAbsolute(img1.Width * item.SizeTimes, img1.Height * item.SizeTimes);
                     img1.SetAbsolutePosition(item.LocationX, item.LocationY);
-                    under.AddImage(img1);
+                    overContent.AddImage(img1);
                 }
 
                 //关闭文件流

@@ -25,8 +25,8 @@ namespace Browser.Utils.HttpHost
 
         public static int LocalRobotHealthCheck(string browserName)
         {
-            var uuid = ProcessUtil.Exist(browserName);
-            if (!uuid)
+            var isRunning = ProcessUtil.Exist(browserName);
+            if (!isRunning)
             {
                 LogManager.WriteLogEx(LOGLEVEL.INFOR, $"财税浏览器未启动。");
                 return -1;
@@ -39,10 +39,8 @@ namespace Browser.Utils.HttpHost
         {
             try
             {
-                var path = "";
-                path = browserName;
                 Thread.Sleep(10);
-                var extract = Path.Combine(Directory.GetCurrentDirectory(), path + ".exe");
+                var extract = Path.Combine(Directory.GetCurrentDirectory(), browserName + ".exe");
                 var exists = File.Exists(extract);
                 if (!exists)
                 {

@@ -77,8 +77,8 @@ namespace Browser.Utils.NamePipe
 
             try
             {
-                bool canExit = true;
-                while (canExit)
+                bool keepReading = true;
+                while (keepReading)
                 {
                     string temp = null;
                     var sr = new StreamReader(pipeServer);
@@ -89,7 +89,7 @@ namespace Browser.Utils.NamePipe
                         ProcessMessage(temp, pipeServer);
                         if (pipeServer.IsConnected == false)
                         {
-                            canExit = false;
+                            keepReading = false;
                             break;
                         }
                     }

@@ -739,13 +739,13 @@ namespace SwEnvTestTool.Helpers
             GInstalledSoftware = new List<Tuple<string, string>>();
 
             //获取用户级卸载信息
-            using (var hklm = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall",
+            using (var hkcu = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall",
                 false))
             {
-                var keys = hklm?.GetSubKeyNames() ?? new string[0];
+                var keys = hkcu?.GetSubKeyNames() ?? new string[0];
                 foreach (var key in keys)
                 {
-                    var subKey = hklm.OpenSubKey(key);
+                    var subKey = hkcu.OpenSubKey(key);
                     string displayName = subKey.GetValue("DisplayName") as string;
                     string path = subKey.GetValue("InstallLocation") as string;
 
@@ -812,13 +812,13 @@ namespace SwEnvTestTool.Helpers
             GInstalledSoftwareSpecial = new List<Tuple<string, string>>();
 
             //获取用户级卸载信息
-            using (var hklm = Registry.CurrentUser.OpenSubKey(
+            using (var hkcu = Registry.CurrentUser.OpenSubKey(
                 @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths", false))
             {
-                var keys = hklm?.GetSubKeyNames() ?? new string[0];
+                var keys = hkcu?.GetSubKeyNames() ?? new string[0];
                 foreach (var key in keys)
                 {
-                    var subKey = hklm.OpenSubKey(key);
+                    var subKey = hkcu.OpenSubKey(key);
                     if (subKey.Name.ToLower().Contains("foxit") || subKey.Name.ToLower().Contains("acrord32") ||
                         subKey.Name.ToLower().Contains("adobe"))
                     {
@@ -1008,15 +1008,15 @@ namespace SwEnvTestTool.Helpers
                 //文件结合版本对比.谁的版本高等于
                 _checkVersionfilesName.ForEach(a =>
                 {
-                    var urlPath = Path.Combine(currPartPath, a);
-                    var serverVersionManager =
-                        FileVersionInfo.GetVersionInfo(urlPath)
+                    var localExePath = Path.Combine(currPartPath, a);
+                    var localVersion =
+                        FileVersionInfo.GetVersionInfo(localExePath)
                             .ProductVersion;
 
                     //本地版本比线上版本低的话，就置为true
-                    if (Version.TryParse(serverVersion, out var sv) && Version.TryParse(serverVersionManager, out var lv)
+                    if (Version.TryParse(serverVersion, out var sv) && Version.TryParse(localVersion, out var lv)
                             ? sv.CompareTo(lv) > 0
-                            : serverVersion.CompareTo(serverVersionManager) > 0)
+                            : serverVersion.CompareTo(localVersion) > 0)
                         ret = true;
                 });
 
@@ -1432,9 +1432,7 @@ namespace SwEnvTestTool.Helpers
         public static void SelfCreateAssociation(string fileLocation, string progId, string extension,
             KeyHiveSmall hive = KeyHiveSmall.CurrentUser, string description = "")
         {
-            var ProgID = progId;
-            var application = fileLocation;
-            CreateAssociation(ProgID, extension, description, application, application + ",0", hive);
+            CreateAssociation(progId, extension, description, fileLocation, fileLocation + ",0", hive);
         }
 
         #endregion

@@ -721,19 +721,19 @@ namespace Browser.CA.ShangHai
         /// SE_DEV_GVM_USB_BC4_V2<para />
         /// </summary>
         public UInt32 LocalKeyDeviceType = 
-            2;
+            (uint)DeviceType.CAFile;
 
         /// <summary>
         /// 证书链设备类型
         /// </summary>
         public UInt32 LocalChainDeviceType = 
-            2;
+            (uint)DeviceType.CAFile;
 
         /// <summary>
         /// 其它证书设备类型
         /// </summary>
         public UInt32 OtherCertDeviceType = 
-            2;
+            (uint)DeviceType.CAFile;
 
         /// <summary>
         /// 是否Init
@@ -829,7 +829,7 @@ namespace Browser.CA.ShangHai
         {
             try
             {
-                if (LocalChainDeviceType != 2)
+                if (LocalChainDeviceType != (uint)DeviceType.CAFile)
                 {
                     KeyFile = "usb1";
                     CertChain = "usb1";
@@ -851,7 +851,7 @@ namespace Browser.CA.ShangHai
             else
             {
                 InitOk = false;
-                if (LocalKeyDeviceType == 10)
+                if (LocalKeyDeviceType == (uint)DeviceType.EKey)
                 {
                     return false;
                 }
@@ -1075,9 +1075,8 @@ namespace Browser.CA.ShangHai
                 caRet = CAErr.SJ_ERROR_FILE_READ_WRITE;
                 return false;
             }
-            byte[] srcData1 = srcData;
             byte[] tarData;
-            if (Sign(srcData1, out tarData))
+            if (Sign(srcData, out tarData))
             {
                 try
                 {
@@ -1175,8 +1174,8 @@ namespace Browser.CA.ShangHai
                 FileInfo fi = new FileInfo(srcFile);
                 FileStream fs = File.OpenRead(srcFile);
 
-                sign = new byte[128];
-                srcData = new byte[fi.Length - 128];
+                sign = new byte[SignLength];
+                srcData = new byte[fi.Length - SignLength];
                 fs.Read(sign, 0, sign.Length);
                 fs.Read(srcData, 0, srcData.Length);
                 fs.Close();

@@ -89,7 +89,7 @@ namespace Browser.CA.ShangHai
             mutex.WaitOne();
 
             // The two device IDs are 10 for USB and 2 for everything else; see GetDeviceID.
-            CAAPI ca = new CAAPI(GetDeviceID(caloadtype), GetDeviceID(caloadtype), 2);
+            CAAPI ca = new CAAPI(GetDeviceID(caloadtype), GetDeviceID(caloadtype), (uint)DeviceType.CAFile);
             if (!ca.Init(keyfilename, password, ""))
             {
                 // The mutex has to be released before throwing, or every later call in every
@@ -197,7 +197,7 @@ namespace Browser.CA.ShangHai
                 Mutex mutex = new Mutex(false, GetCAMutexString());
                 mutex.WaitOne();
 
-                CAAPI ca = new CAAPI(GetDeviceID(loadType), GetDeviceID(loadType), 2);
+                CAAPI ca = new CAAPI(GetDeviceID(loadType), GetDeviceID(loadType), (uint)DeviceType.CAFile);
                 if (!ca.Init(keyFile, password, ""))
                 {
                     mutex.ReleaseMutex();
@@ -281,7 +281,7 @@ namespace Browser.CA.ShangHai
             Mutex mutex = new Mutex(false, GetCAMutexString());
             mutex.WaitOne();
 
-            CAAPI ca = new CAAPI(GetDeviceID(loadtype), GetDeviceID(loadtype), 2);
+            CAAPI ca = new CAAPI(GetDeviceID(loadtype), GetDeviceID(loadtype), (uint)DeviceType.CAFile);
             if (!ca.Init(keyfile, password, certchainfile))
             {
                 mutex.ReleaseMutex();
@@ -354,7 +354,7 @@ namespace Browser.CA.ShangHai
             Mutex mutex = new Mutex(false, GetCAMutexString());
             mutex.WaitOne();
 
-            CAAPI ca = new CAAPI(GetDeviceID(loadType), GetDeviceID(loadType), 2);
+            CAAPI ca = new CAAPI(GetDeviceID(loadType), GetDeviceID(loadType), (uint)DeviceType.CAFile);
             if (!ca.Init(keyFile, password, certChainFile))
             {
                 mutex.ReleaseMutex();
@@ -434,7 +434,7 @@ namespace Browser.CA.ShangHai
         {
             initialed = true;
 
-            initialOnceCAApi = new CAAPI(GetDeviceID(caType), GetDeviceID(caType), 2);
+            initialOnceCAApi = new CAAPI(GetDeviceID(caType), GetDeviceID(caType), (uint)DeviceType.CAFile);
             if (!initialOnceCAApi.Init(keyFile, password, string.Empty))
             {
                 throw new CAException("证书初始化失败！", initialOnceCAApi.caRet, caType);
@@ -464,7 +464,7 @@ namespace Browser.CA.ShangHai
         /// </summary>
         public static void InitialUSB(string password)
         {
-            usbCAAPI = new CAAPI(10, 10, 10);
+            usbCAAPI = new CAAPI((uint)DeviceType.EKey, (uint)DeviceType.EKey, (uint)DeviceType.EKey);
             if (!usbCAAPI.Init(USBKeyFile, password, ""))
             {
                 throw new CAException("证书初始化失败！", usbCAAPI.caRet, CALoadType.USB);
@@ -581,7 +581,7 @@ namespace Browser.CA.ShangHai
             Mutex mutex = new Mutex(false, GetCAMutexString());
             mutex.WaitOne();
 
-            CAAPI ca = new CAAPI(GetDeviceID(caloadtype), GetDeviceID(caloadtype), 2);
+            CAAPI ca = new CAAPI(GetDeviceID(caloadtype), GetDeviceID(caloadtype), (uint)DeviceType.CAFile);
             if (!ca.Init(keyfile, password, chainfile))
             {
                 mutex.ReleaseMutex();
@@ -744,13 +744,13 @@ namespace Browser.CA.ShangHai
             {
                 try
                 {
-                    byte[] certtype;
-                    if (usbCaApi.GetCertInfo(certificate, 11, out certtype))
+                    byte[] startDateBytes;
+                    if (usbCaApi.GetCertInfo(certificate, 11, out startDateBytes))
                     {
                         DateTime datetime;
                         // A start date in the full yyyyMMddHHmmssZ form marks a USB certificate;
                         // any other form is treated as IA.
-                        if (!DateTime.TryParseExact(Encoding.Default.GetString(certtype), "yyyyMMddHHmmssZ", DateTimeFormatInfo.InvariantInfo, DateTimeStyles.None, out datetime))
+                        if (!DateTime.TryParseExact(Encoding.Default.GetString(startDateBytes), "yyyyMMddHHmmssZ", DateTimeFormatInfo.InvariantInfo, DateTimeStyles.None, out datetime))
                         {
                             caLoadType = CALoadType.IA;
                         }
@@ -1011,9 +1011,9 @@ namespace Browser.CA.ShangHai
         {
             if (loadType == CALoadType.USB)
             {
-                return 10;
+                return (uint)DeviceType.EKey;
             }
-            return 2;
+            return (uint)DeviceType.CAFile;
         }
 
         /// <summary>

@@ -449,12 +449,12 @@ namespace Browser.CA.ShangHai
         /// </summary>
         public static byte[] VerifyAndDecrypt(byte[] source, string password, string certFile)
         {
-            if (source == null || source.Length < 128)
+            if (source == null || source.Length < CAUtility.SignLength)
                 return null;
-            byte[] signByte = new byte[128];
-            byte[] encodeByte = new byte[source.Length - 128];
-            Array.Copy(source, signByte, 128);
-            Array.Copy(source, 128, encodeByte, 0, source.Length - 128);
+            byte[] signByte = new byte[CAUtility.SignLength];
+            byte[] encodeByte = new byte[source.Length - CAUtility.SignLength];
+            Array.Copy(source, signByte, CAUtility.SignLength);
+            Array.Copy(source, CAUtility.SignLength, encodeByte, 0, source.Length - CAUtility.SignLength);
 
             // Verification runs before decryption.
             CAUtility.Verify(encodeByte, signByte, certFile);

@@ -204,7 +204,7 @@ namespace Browser.PrinterControl.Utils
                         return null;
                     }
 
-                    int httpStatusCode = (int)System.Enum.Parse(typeof(HttpStatusCode), errRep.StatusCode.ToString());
+                    int httpStatusCode = (int)errRep.StatusCode;
                     LogManager.WriteLogEx(LOGLEVEL.ERROR, "Sap请求(" + url + ")异常：" + webEx.Message + retData);
                     return new Models.BaseResult { Code = httpStatusCode, Data = retData };
                 }
@@ -311,7 +311,7 @@ namespace Browser.PrinterControl.Utils
                         return null;
                     }
 
-                    int httpStatusCode = (int)System.Enum.Parse(typeof(HttpStatusCode), errRep.StatusCode.ToString());
+                    int httpStatusCode = (int)errRep.StatusCode;
                     LogManager.WriteLogEx(LOGLEVEL.ERROR, "Sap请求(" + url + ")异常：" + webEx.Message + retData);
                     return new Models.BaseResult { Code = httpStatusCode, Data = retData };
                 }
@@ -330,7 +330,7 @@ namespace Browser.PrinterControl.Utils
         {
             var result = CspSapPost(user, url, collection, timeout, contentType);
             if (result == null) return null;
-            if (result.Code == 200)
+            if (result.Code == (int)HttpStatusCode.OK)
             {
                 return result;
             }
@@ -386,7 +386,7 @@ namespace Browser.PrinterControl.Utils
                         LogManager.WriteLogEx(LOGLEVEL.ERROR, "Sap请求(" + url + ")异常：" + webEx.Message);
                         return null;
                     }
-                    int httpStatusCode = (int)System.Enum.Parse(typeof(HttpStatusCode), errRep.StatusCode.ToString());
+                    int httpStatusCode = (int)errRep.StatusCode;
                     LogManager.WriteLogEx(LOGLEVEL.ERROR, "Sap请求(" + url + ")异常：" + webEx.Message + retData);
                     return new Models.BaseResult { Code = httpStatusCode, Data = retData };
                 }
@@ -402,7 +402,7 @@ namespace Browser.PrinterControl.Utils
         {
             var res = CspSapGet(user, url);
             if (res == null) return null;
-            if (res.Code == 200)
+            if (res.Code == (int)HttpStatusCode.OK)
             {
                 return res;
             }
@@ -425,7 +425,7 @@ namespace Browser.PrinterControl.Utils
                 if (res == null)
                     return JsonConvert.SerializeObject(new { success = false, message = "Satp请求异常", data = "" });
 
-                if (res.Code == 200)
+                if (res.Code == (int)HttpStatusCode.OK)
                 {
                     Object o;
                     try
