@@ -105,10 +105,8 @@ namespace Browser.PrinterControl.Utils
             using (QRCodeData data = generator.CreateQrCode(content, QRCodeGenerator.ECCLevel.M))
             {
                 byte[] png = new PngByteQRCode(data).GetGraphic(4);
-                using (MemoryStream ms = new MemoryStream(png))
-                {
-                    return new Bitmap(ms);
-                }
+                // GDI+ reads a bitmap from its stream while it is in use, so the stream stays open.
+                return new Bitmap(new MemoryStream(png));
             }
         }
 
