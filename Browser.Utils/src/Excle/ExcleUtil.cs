@@ -151,7 +151,7 @@ namespace Browser.Utils.Excle
                     // The width of the first existing row at or after startIndex caps every later
                     // row, so cells to the right of that row's last cell are never read. That row is
                     // usually the header or the first data row.
-                    int maxCellIndex = (sheet.GetRow(startIndex) ?? Enumerable.Range(startIndex, sheet.LastRowNum - startIndex + 1).Select(r => sheet.GetRow(r)).FirstOrDefault(r => r != null))?.LastCellNum ?? 0;//有数据行的最大单元格个数
+                    int maxCellIndex = Enumerable.Range(startIndex, sheet.LastRowNum - startIndex + 1).Select(sheet.GetRow).FirstOrDefault(r => r != null)?.LastCellNum ?? 0;//有数据行的最大单元格个数
 
                     int maxRowNum = sheet.LastRowNum;
                     for (int rowI = startIndex; rowI <= maxRowNum; rowI++)
@@ -275,7 +275,7 @@ namespace Browser.Utils.Excle
 
                 if (sheet != null)
                 {
-                    int maxCellIndex = (sheet.GetRow(startIndex) ?? Enumerable.Range(startIndex, sheet.LastRowNum - startIndex + 1).Select(r => sheet.GetRow(r)).FirstOrDefault(r => r != null))?.LastCellNum ?? 0;//有数据行的最大单元格个数
+                    int maxCellIndex = Enumerable.Range(startIndex, sheet.LastRowNum - startIndex + 1).Select(sheet.GetRow).FirstOrDefault(r => r != null)?.LastCellNum ?? 0;//有数据行的最大单元格个数
 
                     int maxRowNum = sheet.LastRowNum;
                     for (int rowI = startIndex; rowI <= maxRowNum; rowI++)
