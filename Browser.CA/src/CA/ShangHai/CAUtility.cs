@@ -219,8 +219,7 @@ namespace Browser.CA.ShangHai
                         throw new CAException("CA签名失败（EncodeCert）！", ca.caRet, loadType);
                     }
 
-                    // On success the session is not uninitialised here; only the error paths call
-                    // UnInit.
+                    ca.UnInit();
                     mutex.ReleaseMutex();
 
                     return encodeSign;
@@ -242,8 +241,7 @@ namespace Browser.CA.ShangHai
         }
 
         /// <summary>
-        /// No mutex is taken here. If the certificate file cannot be loaded, the data is returned
-        /// unencrypted.
+        /// No mutex is taken here. If the certificate file cannot be loaded, CAException is thrown.
         /// </summary>
         public static byte[] Encryt(byte[] source, string certFile)
         {
@@ -251,7 +249,11 @@ namespace Browser.CA.ShangHai
             ca.Init("", "", "");
 
             byte[] certificate;
-            ca.LoadCert(certFile, out certificate);
+            if (!ca.LoadCert(certFile, out certificate))
+            {
+                ca.UnInit();
+                throw new CAException("装载证书失败！", ca.caRet, CALoadType.File);
+            }
             byte[] encryted;
             if (certificate != null)
             {
@@ -479,13 +481,24 @@ namespace Browser.CA.ShangHai
         #endregion
 
         /// <summary>
-        /// Skips the leading 128-byte signature without checking it and decrypts the rest. Input
+        /// Verifies the leading 128-byte signature against certfile and decrypts the rest. Input
         /// shorter than 128 bytes makes the array length negative and throws.
         /// </summary>
         public static byte[] VerifyAndDecrytInProxyUSB(byte[] signencryedbytes, string password, string chainfile, string certfile)
         {
+            byte[] certificate;
+            if (!usbCAAPI.LoadCert(certfile, out certificate))
+            {
+                throw new CAException("装载证书失败！", usbCAAPI.caRet, CALoadType.USB);
+            }
+            byte[] signed = new byte[SignLength];
             byte[] data = new byte[signencryedbytes.Length - SignLength];
+            Array.Copy(signencryedbytes, 0, signed, 0, SignLength);
             Array.Copy(signencryedbytes, SignLength, data, 0, data.Length);
+            if (!usbCAAPI.VerifySign(data, signed, certificate))
+            {
+                throw new CAException("验证失败！", usbCAAPI.caRet, CALoadType.USB);
+            }
             byte[] outstr;
             if (!usbCAAPI.Expose(data, out outstr))
             {
@@ -498,29 +511,29 @@ namespace Browser.CA.ShangHai
         {
             #region USB
 
-            // Replaces the shared USB session object with a verify-only one and leaves it open, so
-            // a later NoInit call will use this session.
-            usbCAAPI = new CAAPI();
-            usbCAAPI.OtherCertDeviceType = GetDeviceID(CALoadType.USB);
-            if (!usbCAAPI.Init("", "", ""))
+            // A verify-only session of its own, so the shared USB signing session stays in place.
+            CAAPI usbCaApi = new CAAPI();
+            usbCaApi.OtherCertDeviceType = GetDeviceID(CALoadType.USB);
+            if (!usbCaApi.Init("", "", ""))
             {
-                throw new CAException("证书初始化失败！", usbCAAPI.caRet, CALoadType.USB);
+                throw new CAException("证书初始化失败！", usbCaApi.caRet, CALoadType.USB);
             }
 
             byte[] certificate;
-            if (!usbCAAPI.LoadCert(USBKeyFile, out certificate))
+            if (!usbCaApi.LoadCert(USBKeyFile, out certificate))
             {
-                throw new CAException("装载证书失败！", usbCAAPI.caRet, CALoadType.USB);
+                throw new CAException("装载证书失败！", usbCaApi.caRet, CALoadType.USB);
             }
 
             byte[] signed;
             // The DecodeCert result is not checked; a bad Base64 signature shows up as a verify
             // failure.
-            usbCAAPI.DecodeCert(signedString, out signed);
-            if (!usbCAAPI.VerifySign(Encoding.Default.GetBytes(sourceString), signed, certificate))
+            usbCaApi.DecodeCert(signedString, out signed);
+            if (!usbCaApi.VerifySign(Encoding.Default.GetBytes(sourceString), signed, certificate))
             {
-                throw new CAException("验证失败！", usbCAAPI.caRet, CALoadType.USB);
+                throw new CAException("验证失败！", usbCaApi.caRet, CALoadType.USB);
             }
+            usbCaApi.UnInit();
             #endregion
         }
 
