@@ -599,8 +599,8 @@ namespace Browser.BrowserUI
                         break;
                     case CloseTabType.CloseCurrentTab://关闭当前标签
                         // Closing the only tab asks first. The button arrays are "yes" then "no",
-                        // and the tab is removed only in the cancel handler. Since RemoveTab does
-                        // not close the window, the window stays open with no tabs.
+                        // and "yes" is the left button, whose click raises the cancel handler:
+                        // it removes the tab and closes the browser as its close button does.
                         if (tabablzControlModel.Items.ToList().Count == 1)
                         {
                             CustomNoticeControl confirmDialog = new CustomNoticeControl("是否关闭浏览器？", "提示", new String[] { "是", "否" }, OptionType.WARNING_MESSAGE, true);
@@ -618,6 +618,7 @@ namespace Browser.BrowserUI
                                 // items and curIndex are captured when the dialog is shown, so the
                                 // tab removed is the one that was current then.
                                 RemoveTab(items[curIndex]);
+                                Close_Click(this, null);
                             };
                             MaskHelper.ShowMask(confirmDialog, null, 0.5);
                         }

@@ -185,7 +185,8 @@ namespace Browser.Tests.BrowserUI
             var nodes = list();
             Assert.Equal(2, nodes.Count);
 
-            // The edit dialog works on a copy; saving writes the copy's values (quotes included).
+            // The edit dialog works on a copy; saving writes the copy's values (quotes included)
+            // and keeps the remark.
             var copy = nodes[0].Clone(new PasswordNode());
             copy.Username = "user'1";
             copy.Password = "new'pw";
@@ -193,6 +194,7 @@ namespace Browser.Tests.BrowserUI
             var saved = list()[0];
             Assert.Equal("user'1", saved.Username);
             Assert.Equal("new'pw", saved.Password);
+            Assert.Equal(nodes[0].Bz, saved.Bz);
 
             Assert.Equal(2, PasswordHelper.Delete(nodes.Select(a => a.RowId).ToList()));
             Assert.Empty(list());

@@ -19,6 +19,7 @@ namespace Browser.BrowserUI.Controls.HintUI
             // The cancel button is also wired to btn_Close_Click, so it raises CloseEventHandler
             // like the × button.
             btn_Cancel.Visibility = showCancelBtn ? Visibility.Visible : Visibility.Collapsed;
+            btn_Close.Visibility = showClose ? Visibility.Visible : Visibility.Collapsed;
         }
         /// <summary>
         /// This overload always shows the second button, labelled btn2Name.
@@ -30,6 +31,7 @@ namespace Browser.BrowserUI.Controls.HintUI
             this.btn_OK.Content = btnName;
             this.btn_Cancel.Content = btn2Name;
             btn_Cancel.Visibility = Visibility.Visible;
+            btn_Close.Visibility = showClose ? Visibility.Visible : Visibility.Collapsed;
         }
         private void Button_Click(object sender, RoutedEventArgs e)
         {

@@ -61,7 +61,8 @@ namespace Browser.BrowserUI.Controls.SettingsUI.PwdSetting.ViewModel
                 var dbs = BrowserDbBusiness.BrowserDb;
                 var userName = node.Username?.Replace("'", "''");
                 var password = node.Password?.Replace("'", "''");
-                var sql = $"update AutoAccounts  set Username = '{userName}',Password = '{password}' , Bz = '{password} ' where rowid ={node.RowId};";
+                var bz = node.Bz?.Replace("'", "''");
+                var sql = $"update AutoAccounts  set Username = '{userName}',Password = '{password}' , Bz = '{bz}' where rowid ={node.RowId};";
                 return dbs.Excute(sql);
             }
             catch (Exception ex)
