@@ -39,7 +39,7 @@ namespace Browser.Utils.Excle
         {
             int maxColumnNum = 0;
             // The style map lives for one sheet only, so each sheet starts a fresh mapping.
-            Dictionary<int, XSSFCellStyle> styleMap = new Dictionary<int, XSSFCellStyle>();
+            Dictionary<int, HSSFCellStyle> styleMap = new Dictionary<int, HSSFCellStyle>();
             for (int i = source.FirstRowNum; i <= source.LastRowNum; i++)
             {
   
@@ -68,7 +68,7 @@ namespace Browser.Utils.Excle
             }
         }
 
-        private static void CopyRow(XSSFSheet srcSheet, HSSFSheet destSheet, XSSFRow srcRow, HSSFRow destRow, Dictionary<int, XSSFCellStyle> styleMap, HSSFWorkbook retVal)
+        private static void CopyRow(XSSFSheet srcSheet, HSSFSheet destSheet, XSSFRow srcRow, HSSFRow destRow, Dictionary<int, HSSFCellStyle> styleMap, HSSFWorkbook retVal)
         {
             // This list is rebuilt for every row, so it only stops repeats within one row. A
             // region spanning several rows is found again on each of its rows, and is added only
@@ -136,24 +136,35 @@ namespace Browser.Utils.Excle
         /// Copies the cell value by type. A formula is copied as text, so it must also parse under
         /// the legacy format.
         /// </summary>
-        private static void CopyCell(XSSFCell oldCell, HSSFCell newCell, Dictionary<int, XSSFCellStyle> styleMap, HSSFWorkbook retVal)
+        private static void CopyCell(XSSFCell oldCell, HSSFCell newCell, Dictionary<int, HSSFCellStyle> styleMap, HSSFWorkbook retVal)
         {
 
             if (styleMap != null)
             {
-                // The key is the source style index, not a hash; the map is filled but its value
-                // is never applied to the new cell.
+                // The key is the source style index; each source style gets one style of the new
+                // workbook, carrying its number format, alignment, borders and font.
                 int styleIndex = oldCell.CellStyle.Index;
-                XSSFCellStyle newCellStyle = null;
+                HSSFCellStyle newCellStyle = null;
                 styleMap.TryGetValue(styleIndex, out newCellStyle);
-                // The style taken from the new cell is changed in place. For cells that still
-                // share the default style, this changes that shared style for all of them.
-                HSSFCellStyle hssfcellStyle = (HSSFCellStyle)newCell.CellStyle;
                 if (newCellStyle == null)
                 {
-                    // This adds an unused style to the source workbook for every source style
-                    // index the first time it is seen.
-                    newCellStyle = (XSSFCellStyle)oldCell.Sheet.Workbook.CreateCellStyle();
+                    ICellStyle oldStyle = oldCell.CellStyle;
+                    newCellStyle = (HSSFCellStyle)retVal.CreateCellStyle();
+                    newCellStyle.DataFormat = retVal.CreateDataFormat().GetFormat(oldStyle.GetDataFormatString());
+                    newCellStyle.Alignment = oldStyle.Alignment;
+                    newCellStyle.WrapText = oldStyle.WrapText;
+                    newCellStyle.BorderTop = oldStyle.BorderTop;
+                    newCellStyle.BorderBottom = oldStyle.BorderBottom;
+                    newCellStyle.BorderLeft = oldStyle.BorderLeft;
+                    newCellStyle.BorderRight = oldStyle.BorderRight;
+                    IFont oldFont = oldStyle.GetFont(oldCell.Sheet.Workbook);
+                    IFont newFont = retVal.CreateFont();
+                    newFont.FontName = oldFont.FontName;
+                    newFont.FontHeight = oldFont.FontHeight;
+                    newFont.IsBold = oldFont.IsBold;
+                    newFont.IsItalic = oldFont.IsItalic;
+                    newFont.Underline = oldFont.Underline;
+                    newCellStyle.SetFont(newFont);
                 }
 
               
@@ -163,8 +174,8 @@ namespace Browser.Utils.Excle
                 }
 
                 //居上
-                hssfcellStyle.VerticalAlignment = VerticalAlignment.Top;
-                newCell.CellStyle = hssfcellStyle;
+                newCellStyle.VerticalAlignment = VerticalAlignment.Top;
+                newCell.CellStyle = newCellStyle;
 
                
 

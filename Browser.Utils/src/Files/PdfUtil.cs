@@ -237,6 +237,7 @@ namespace Browser.Utils.Files
             }
             catch (Exception ex)
             {
+                return false;
             }
 
             return true;
@@ -302,8 +303,9 @@ namespace Browser.Utils.Files
                                 converRes = PdfUtil.ImageToPdf(fileName, bitmap, widthScale, heightScale);
                             }
 
-                            Gdi32.DeleteDC(sourceDC);
+                            User32.ReleaseDC(formHandle, sourceDC);
                             Gdi32.DeleteDC(iBmpDc);
+                            Gdi32.DeleteObject(iBmp);
                         }
                     }
 

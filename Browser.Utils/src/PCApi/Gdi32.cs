@@ -19,5 +19,8 @@ namespace Browser.Utils.PCApi
 
         [DllImport("gdi32.dll")]
         public static extern bool DeleteDC(IntPtr hdc);
+
+        [DllImport("gdi32.dll")]
+        public static extern bool DeleteObject(IntPtr hObject);
     }
 }

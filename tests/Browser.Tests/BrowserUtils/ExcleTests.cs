@@ -92,6 +92,14 @@ namespace Browser.Tests.BrowserUtils
                 source = new XSSFWorkbook(fs);
             }
             source.GetSheetAt(0).AddMergedRegion(new CellRangeAddress(0, 1, 2, 2));
+            var dateStyle = source.CreateCellStyle();
+            dateStyle.DataFormat = source.CreateDataFormat().GetFormat("yyyy-mm-dd");
+            var bold = source.CreateFont();
+            bold.IsBold = true;
+            dateStyle.SetFont(bold);
+            var dateCell = source.CreateSheet("日期").CreateRow(0).CreateCell(0);
+            dateCell.SetCellValue(45000);
+            dateCell.CellStyle = dateStyle;
             var xls = ConvertXLSXToXLS.ConvertWorkbookXSSFToHSSF(source);
             var xlsPath = Path.Combine(dir, "dst.xls");
             using (var fs = File.Create(xlsPath))
@@ -102,6 +110,9 @@ namespace Browser.Tests.BrowserUtils
             Assert.Equal("发票", xls.GetSheetAt(0).SheetName);
             Assert.Equal("号码", xls.GetSheetAt(0).GetRow(0).GetCell(0).StringCellValue);
             Assert.Equal(1, xls.GetSheetAt(0).NumMergedRegions);
+            var dateStyleCopy = xls.GetSheetAt(1).GetRow(0).GetCell(0).CellStyle;
+            Assert.Equal("yyyy-mm-dd", dateStyleCopy.GetDataFormatString());
+            Assert.True(dateStyleCopy.GetFont(xls).IsBold);
             var read = ExcleUtil.GetList<Invoice>(xlsPath, 1).Single();
             Assert.Equal("9|d|1", read.Fphm + "|" + read.Kprq + "|" + read.Je);
         }

@@ -73,7 +73,8 @@ namespace Browser.Tests.BrowserUtils
             var dest = Path.Combine(dir, "img.pdf");
             using (var bmp = new Bitmap(100, 50))
             {
-                PdfUtil.ImageToPdf(dest, bmp, 2f, 2f);
+                Assert.True(PdfUtil.ImageToPdf(dest, bmp, 2f, 2f));
+                Assert.False(PdfUtil.ImageToPdf(Path.Combine(dir, "missing", "img.pdf"), bmp, 2f, 2f));
             }
             // The written file is closed, so others may open it at once.
             using (new FileStream(dest, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
