@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -26,7 +27,7 @@ namespace ScreenCaptureTool
         readonly double showMarginLeft;
         readonly int showLocation = 0;
         Bitmap ShowBitmap;
-        Queue<int> mouseWheelQueue;
+        ConcurrentQueue<int> mouseWheelQueue;
         int mouseWheelOffset = 0;
         int invalidCount = 0;
         bool refreshShowPicture = false;
@@ -189,11 +190,18 @@ namespace ScreenCaptureTool
 
         Bitmap CaptureSelectedRect(Rectangle rect)
         {
+            // The screen is copied at its physical size and drawn down to the selection's size.
             Bitmap fullScreen = new Bitmap(rect.Width, rect.Height);
-            using (var g = Graphics.FromImage(fullScreen))
+            using (var physical = new Bitmap((int)(rect.Width * f_Scale), (int)(rect.Height * f_Scale)))
             {
-                g.CopyFromScreen(new System.Drawing.Point((int)(rect.Left * f_Scale), (int)(rect.Top * f_Scale)), new System.Drawing.Point(0, 0),
-                    new System.Drawing.Size((int)(rect.Width * f_Scale), (int)(rect.Height * f_Scale)));
+                using (var g = Graphics.FromImage(physical))
+                {
+                    g.CopyFromScreen(new System.Drawing.Point((int)(rect.Left * f_Scale), (int)(rect.Top * f_Scale)), new System.Drawing.Point(0, 0), physical.Size);
+                }
+                using (var g = Graphics.FromImage(fullScreen))
+                {
+                    g.DrawImage(physical, 0, 0, rect.Width, rect.Height);
+                }
             }
 
             return fullScreen;
@@ -225,16 +233,15 @@ namespace ScreenCaptureTool
                 {
                     if (mouseWheelQueue == null)
                     {
-                        mouseWheelQueue = new Queue<int>();
+                        mouseWheelQueue = new ConcurrentQueue<int>();
                         refreshShowPicture = true;
 
                         Task.Factory.StartNew(() =>
                         {
                             while (refreshShowPicture)
                             {
-                                if (mouseWheelQueue.Count > 0)
+                                if (mouseWheelQueue.TryDequeue(out int wheel))
                                 {
-                                    var wheel = mouseWheelQueue.Dequeue();
 
                                     if (mouseWheelOffset != 0 && Math.Abs(mouseWheelOffset + wheel) < Math.Abs(mouseWheelOffset))
                                     {
@@ -255,7 +262,7 @@ namespace ScreenCaptureTool
                                     }
 
                                     System.Threading.Thread.Sleep(100);
-                                    var newScreen = CaptureSelectedRect(selectRect);
+                                    using var newScreen = CaptureSelectedRect(selectRect);
 
                                     if (showLocation == 2)
                                     {
@@ -299,7 +306,9 @@ namespace ScreenCaptureTool
                                                 if (selectRect.Contains(needRect))
                                                 {
                                                     DebugConsoleWriteLine("向上滚动合并图片");
+                                                    var oldBitmap = ShowBitmap;
                                                     ShowBitmap = CombineImages(ShowBitmap, newScreen, new Rectangle(0, 0, same_width, sameRow), false);
+                                                    oldBitmap.Dispose();
 
                                                     this.Dispatcher.Invoke(new Action(() =>
                                                     {
@@ -358,7 +367,9 @@ namespace ScreenCaptureTool
                                                 if (selectRect.Contains(needRect))
                                                 {
                                                     DebugConsoleWriteLine("向下滚动合并图片");
+                                                    var oldBitmap = ShowBitmap;
                                                     ShowBitmap = CombineImages(ShowBitmap, newScreen, new Rectangle(0, startRow, same_width, newScreen.Height - startRow), true);
+                                                    oldBitmap.Dispose();
 
                                                     this.Dispatcher.Invoke(new Action(() =>
                                                     {
