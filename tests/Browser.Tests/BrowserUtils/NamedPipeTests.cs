@@ -15,13 +15,10 @@ namespace Browser.Tests.BrowserUtils
             Task.Run(() => server.Run());
             try
             {
-                // The listener closes the pipe after each reply, so each request uses a new client.
+                // The listener closes the pipe after each reply, so the client connects again.
                 using (var client = new NamedPipeClient(".", pipe))
                 {
                     Assert.Equal("echo:第一", client.Query("第一"));
-                }
-                using (var client = new NamedPipeClient(".", pipe))
-                {
                     Assert.Equal("echo:second", client.Query("second"));
                 }
             }
