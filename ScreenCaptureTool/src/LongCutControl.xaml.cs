@@ -242,7 +242,6 @@ namespace ScreenCaptureTool
                             {
                                 if (mouseWheelQueue.TryDequeue(out int wheel))
                                 {
-
                                     if (mouseWheelOffset != 0 && Math.Abs(mouseWheelOffset + wheel) < Math.Abs(mouseWheelOffset))
                                     {
                                         mouseWheelOffset = mouseWheelOffset + wheel;
